@@ -1,0 +1,22 @@
+#pragma warning disable 1591
+
+namespace LMSMobile {
+	
+	
+	/// <summary>
+	///  Весь класс создан из ресурсов приложения. Не изменяйте его.
+	/// </summary>
+	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.2.120")]
+	public partial class Resource {
+		
+		public partial class Color {
+			
+			static Color() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Color() {
+			}
+		}
+	}
+}

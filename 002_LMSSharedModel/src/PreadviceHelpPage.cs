@@ -1,0 +1,14 @@
+using System.Data.SqlClient;
+using Dapper.Contrib.Extensions;
+
+namespace LMSShared.Model
+{
+    /// <summary>
+    /// Help page text, keyed by page name.
+    /// </summary>
+    public class PreadviceHelpPage
+    {
+        public string pageName;
+        public string description;
+    }
+}

@@ -1,0 +1,15 @@
+using System.Data.SqlClient;
+using Dapper.Contrib.Extensions;
+
+namespace LMSShared.Model
+{
+    /// <summary>
+    /// Identifies a log and its reconcile entry within a lot.
+    /// </summary>
+    public class ReconcileLogParameter
+    {
+        public int LotID { get; set; }
+        public int LogID;
+        public int LogReconcileID;
+    }
+}
