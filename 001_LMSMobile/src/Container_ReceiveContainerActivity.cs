@@ -19,7 +19,6 @@ using LMSShared.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ZXing;
-using ZXing.Mobile;
 
 namespace LMSMobile
 {

@@ -44,7 +44,7 @@ namespace LMSMobile
 
       // False is passed to the container details lookup; the spinner items carry the fields read
       // by index below.
-      var containers = await continfo.getcontainerdetails(false);
+      var containers = await continfo.getcontainerdetails(false, true);
 
       LstAdapter inadapter = new(this, containers);
       cmbContainer.Adapter = inadapter;

@@ -9,8 +9,6 @@ using AndroidX.Core.View;
 using AndroidX.DrawerLayout.Widget;
 using Java.Interop;
 using LMSMobile.Classes;
-using LMSMobile.Signalr;
-using LMSShared.Interfaces;
 using LMSShared.Model;
 using Newtonsoft.Json.Linq;
 using System;

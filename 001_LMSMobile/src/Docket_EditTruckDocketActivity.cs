@@ -319,7 +319,7 @@ namespace LMSMobile
                     // throws on blanks or other text, including a trailing comma.
                     if (!linkedstrings.Any(lss => int.Parse(lss) == lspec.ID))
                     {
-                        foreach (var y in await WebService.GetYardsForLogSpec(lspec.ID, isdispatch: true))
+                        foreach (var y in await WebService.GetYardsForLogSpec(lspec.ID, open: true))
                         {
                             yards.Add(y);
                         }

@@ -16,12 +16,10 @@ using AndroidX.AppCompat.App;
 using AndroidX.RecyclerView.Widget;
 using AndroidX.DrawerLayout.Widget;
 using Android.Text;
-using Android.Text.Method;
 using Android.Views;
 using Android.Widget;
 
 using Java.IO;
-using Java.Util;
 
 using Newtonsoft.Json;
 

@@ -6,7 +6,6 @@ using Android.Runtime;
 using AndroidX.AppCompat.App;
 using Android.Views;
 using Android.Widget;
-using Java.Util;
 using LMSMobile.Classes;
 using LMSShared.Model;
 using Newtonsoft.Json;

@@ -2,11 +2,9 @@ using Android;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Hardware.Camera2;
 using Android.Net;
 using Android.OS;
 using Android.Runtime;
-using Android.Text.Method;
 using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.App;
@@ -22,7 +20,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xamarin.Essentials;
-using ZXing.Mobile;
 
 namespace LMSMobile
 {

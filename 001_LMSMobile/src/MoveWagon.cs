@@ -2,7 +2,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using LMSMobile.Classes;
-using LMSShared.Helper;
 using LMSShared.Model;
 using System;
 using System.Collections.Generic;

@@ -10,7 +10,6 @@ using LMSMobile;
 using Android.Graphics;
 using Android.Content;
 using Android.Content.PM;
-using Android.Text.Method;
 using Android.Views.InputMethods;
 
 namespace LMSMobile

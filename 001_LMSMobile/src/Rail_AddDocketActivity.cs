@@ -24,7 +24,6 @@ using android = Android;
 using LMSShared.Model;
 using AndroidX.RecyclerView.Widget;
 using zxing = ZXing;
-using ZXing.Mobile;
 using ZXing.Common;
 using Newtonsoft.Json.Linq;
 using Android.Util;
@@ -378,7 +377,7 @@ namespace LMSMobile
                                                 return saved;
                                             }
                                         }
-                                        List<KeyValuePair<String, JToken>> reply = await
+                                        JObject reply = await
                                             WebService.AddUpdateWagonDocket(
                                                  Regex.Replace(txtdocket.Text.Trim().ToUpper(), "[^0-9a-zA-Z]+", ""),
                                                   txtcrew.Text,

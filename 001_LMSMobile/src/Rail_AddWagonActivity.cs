@@ -12,7 +12,6 @@ using Com.Tubb.Smrv;
 using Google.Android.Material.Tabs;
 using LMSMobile.Classes;
 using LMSShared.Model;
-using LMSShared.ViewModel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

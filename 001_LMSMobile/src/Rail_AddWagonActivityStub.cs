@@ -7,10 +7,8 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using AndroidX.AppCompat.Widget;
 using AndroidX.DrawerLayout.Widget;
 using AndroidX.RecyclerView.Widget;
-using ZXing.Mobile;
 using LMSMobile.Classes;
 using LMSShared.Model;
 

@@ -1,4 +1,4 @@
-using LMSShared.Classes.Enums;
+using static LMSShared.Classes.Enums;
 
 namespace LMSShared.Model
 {

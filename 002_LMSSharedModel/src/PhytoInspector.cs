@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Xml.Schema;
 using System.Web;
-using System.Web.UI.WebControls;
-using Dapper.Contrib.Extensions;
 
 namespace LMSShared.Model
 {

@@ -1,4 +1,3 @@
-using Dapper.Contrib.Extensions;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 

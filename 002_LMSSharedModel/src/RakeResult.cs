@@ -1,4 +1,3 @@
-using Dapper.Contrib.Extensions;
 using System.Data.SqlClient;
 
 namespace LMSShared.Model

@@ -1,5 +1,4 @@
 using System.Data.SqlClient;
-using Dapper.Contrib.Extensions;
 
 namespace LMSShared.Model
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Xml.Serialization;
 using System.Xml.Schema;
-using Dapper.Contrib.Extensions;
 
 
 namespace LMSShared.Model

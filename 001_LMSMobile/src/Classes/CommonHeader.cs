@@ -396,16 +396,16 @@ namespace LMSMobile.Classes
         /// </summary>
         public async System.Threading.Tasks.Task<int> UpdateContainer(int Id, int? YardID,
                                                     int? sizecodeid, int? containerreleaseid,
-                                                    bool? passedinspection, float? tareWeight, float? maxGrossWeight, float? targetWeight, bool? mixedloads, string rejectReason, string sealnumber)
+                                                    bool? passedinspection, float? tareWeight, float? maxGrossWeight, float? targetWeight, bool? mixedloads, string rejectReason, string sealnumber = null)
         {
 
             int returncode = -1;
 
             var msg = await WebService.AddUpdateContainer(Id, YardID,
-                                                    locationId: null, sizecodeid: sizecodeid, containerreleaseid: containerreleaseid,
-                                                    passedInspection: passedinspection,
+                                                    containerNumber: null, sizecodeid: sizecodeid, containerreleaseid: containerreleaseid,
+                                                    passedinspection: passedinspection,
                                                     tareWeight: tareWeight, maxGrossWeight: maxGrossWeight,
-                                                    targetWeight: targetWeight, mixedLoads: mixedloads, rejectReason: rejectReason, sealnumber: sealnumber);
+                                                    targetWeight: targetWeight, mixedloads: mixedloads, rejectReason: rejectReason, sealnumber: sealnumber);
             if (msg != null)
             {
                 foreach (var m in msg)
@@ -492,7 +492,7 @@ namespace LMSMobile.Classes
         /// <summary>
         /// Shows or hides an inline label; when hiding, msg and type are ignored.
         /// </summary>
-        public static void ShowHideMsg(Context context, TextView lblMsg, string msg, Sound.Type type, bool Show)
+        public static void ShowHideMsg(Context context, TextView lblMsg, string msg, Sound.Type type, bool Show = true)
         {
             if (!Show)
                 lblMsg.Visibility = ViewStates.Gone;

@@ -6,7 +6,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using LMSShared.Model;
-using LMSShared.Model.ViewModel;
 
 namespace LMSMobile.Classes
 {

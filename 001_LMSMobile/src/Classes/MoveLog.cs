@@ -1,6 +1,5 @@
 using Android.Content;
 using Android.Widget;
-using LMSMobile.Services;
 using static Android.App.ActionBar;
 using System.Collections.Generic;
 using System.Linq;

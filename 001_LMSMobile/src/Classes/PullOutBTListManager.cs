@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using LMSMobile.Services;
 using LMSShared.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

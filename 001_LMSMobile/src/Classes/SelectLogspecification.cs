@@ -6,9 +6,7 @@ using System.Linq;
 using static Android.Views.View;
 using Android.Views;
 using JavaObject = Java.Lang.Object;
-using LMSMobile.Source;
 using System.Timers;
-using Java.Security;
 using LMSShared.Model;
 
 namespace LMSMobile.Classes
@@ -42,7 +40,7 @@ namespace LMSMobile.Classes
         /// </summary>
         private LogSpecificationForMobile plspec = new LogSpecificationForMobile();
 
-        public SelectLogspecification(Android.Content.Context context, UserCompany principal)
+        public SelectLogspecification(Android.Content.Context context, UserCompany principal = null)
         {
             BuildLogspecification(context, principal, 0, null);
         }

@@ -4,7 +4,7 @@ using Android.OS;
 using Android.Provider;
 using Android.Widget;
 using LMSShared;
-using LMSShared.Classes.Enums;
+using static LMSShared.Classes.Enums;
 using LMSShared.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -282,7 +282,7 @@ namespace LMSMobile.Classes
             }
             return null;
         }
-        public async static System.Threading.Tasks.Task<UploadLogContainerfaceImageResult> UploadContainerFaceImage(int containerid, string containernumber, int facenumber, byte[] photo, int logcount)
+        public async static System.Threading.Tasks.Task<UploadLogContainerfaceImageResult> UploadContainerFaceImage(int containerid, string containernumber, int facenumber, byte[] photo, int logcount = 0)
         {
             UploadLogContainerfaceImageResult rslt= new UploadLogContainerfaceImageResult();
             try
@@ -416,7 +416,7 @@ namespace LMSMobile.Classes
         #endregion
 
         #region Docket Methods
-        public async static System.Threading.Tasks.Task<Docketsummary> GetDeliveryDocketSummaryMobile(string barcode, string docketnumber)
+        public async static System.Threading.Tasks.Task<Docketsummary> GetDeliveryDocketSummaryMobile(string barcode, string docketnumber = null)
         {
             Docketsummary _docket = new Docketsummary();
             try
@@ -968,7 +968,7 @@ namespace LMSMobile.Classes
             return rc;
         }
 
-        public async static System.Threading.Tasks.Task<List<LogsForMobileWorker>> GetLogsForMobileWorker(string brcode, string fDate, int? _DocketID)
+        public async static System.Threading.Tasks.Task<List<LogsForMobileWorker>> GetLogsForMobileWorker(string brcode, string fDate = null, int? _DocketID = null)
         {
             List<LogsForMobileWorker> logs = new List<LogsForMobileWorker>();
             try
@@ -1327,7 +1327,7 @@ namespace LMSMobile.Classes
         #endregion
 
         #region Order Methods
-        public async static System.Threading.Tasks.Task<List<OrderSummary>> GetOrdersSummary(int? OrderId)
+        public async static System.Threading.Tasks.Task<List<OrderSummary>> GetOrdersSummary(int? OrderId = null)
         {
             List<OrderSummary> orders = new List<OrderSummary>();
             try
@@ -1793,7 +1793,7 @@ namespace LMSMobile.Classes
             }
             return rc;
         }
-        public async static System.Threading.Tasks.Task<JObject> AddUpdateWagonDocket(string DocketNumber, int packetid, int packetlogspecificationid, int logcount, int? docketid, bool isdelivery)
+        public async static System.Threading.Tasks.Task<JObject> AddUpdateWagonDocket(string DocketNumber, int packetid, int packetlogspecificationid, int logcount, int? docketid, bool isdelivery = false)
         {
             return await AddUpdateWagonDocket(DocketNumber, "", packetid, packetlogspecificationid, logcount, null, docketid, null, isdelivery, 0);
         }
@@ -2794,7 +2794,7 @@ namespace LMSMobile.Classes
             return rc;
         }
 
-        public async static System.Threading.Tasks.Task<JObject> AddBTOrPullOutTask(int TaskType, int? RowID, int? NewRowID, int? YardID, int LogSpecificationID, string NewRowName, int? _OrderID)
+        public async static System.Threading.Tasks.Task<JObject> AddBTOrPullOutTask(int? TaskType, int? RowID, int? NewRowID, int? YardID, int LogSpecificationID, string NewRowName, int? _OrderID)
         {
             try
             {
@@ -2863,7 +2863,7 @@ namespace LMSMobile.Classes
             return null;
         }
 
-        public async static void SendBTEmail(JObject _jobject)
+        public async static System.Threading.Tasks.Task SendBTEmail(JObject _jobject)
         {
             try
             {
@@ -3076,7 +3076,7 @@ namespace LMSMobile.Classes
 
             return yards;
         }
-        public async static System.Threading.Tasks.Task<List<Yard>> GetYards(int? Id)
+        public async static System.Threading.Tasks.Task<List<Yard>> GetYards(int? Id = null)
         {
             List<Yard> yards = new List<Yard>(); ;
             try

@@ -15,7 +15,6 @@ using AndroidX.DrawerLayout.Widget;
 using Android.Util;
 using Android.Views;
 using Android.Views.InputMethods;
-using Android.Webkit;
 using Android.Widget;
 using static Android.Widget.Filter;
 using Java.Interop;

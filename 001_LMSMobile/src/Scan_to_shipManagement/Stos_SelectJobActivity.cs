@@ -15,15 +15,12 @@ using AndroidX.Core.App;
 using AndroidX.Core.Content;
 using Android.Content.PM;
 using Newtonsoft.Json;
-using ZXing.Mobile;
-using Android.Text.Method;
 using Android.Media;
 
 using LMSMobile.Classes;
 using LMSShared;
 using LMSShared.Model;
 using System.Net.Http;
-using LMSShared.Connectivity;
 using AndroidX.DrawerLayout.Widget;
 using AndroidX.Core.View;
 using Android.Views.InputMethods;

@@ -6,7 +6,7 @@ using AndroidX.AppCompat.App;
 using AndroidX.RecyclerView.Widget;
 using LMSMobile.Classes;
 using LMSMobile.Scan_to_shipManagement;
-using LMSShared.Classes.Enums;
+using static LMSShared.Classes.Enums;
 using LMSShared.Model;
 using Newtonsoft.Json;
 using System;

@@ -17,7 +17,6 @@ using AndroidX.DrawerLayout.Widget;
 using AndroidX.RecyclerView.Widget;
 using Com.Tubb.Smrv;
 using LMSMobile.Classes;
-using LMSShared.Common;
 using LMSShared.Model;
 using Microsoft.AspNet.SignalR.Client;
 using Newtonsoft.Json.Linq;

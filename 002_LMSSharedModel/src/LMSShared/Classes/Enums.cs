@@ -40,6 +40,7 @@ namespace LMSShared.Classes
             Receiver,
             Rail_Operator,
             Shipper,
+            BUYER = Customer,
         }
 
         public enum CONVEYANCE_TYPE
@@ -171,7 +172,10 @@ namespace LMSShared.Classes
             JAS = 1,
             ThreeDScaling,
             Weight,
-            Brereton
+            Brereton,
+            LBF,
+            KN,
+            CM
         }
 
         public enum LOCATION_TYPE
@@ -392,7 +396,12 @@ namespace LMSShared.Classes
         {
             Processing = 1,
             Completed,
-            Dumped
+            Dumped,
+            /// <summary>
+            /// Compared by name with the server's status text.
+            /// </summary>
+            OPEN,
+            dispatched
         }
 
         public enum VEHICLE_TYPE
@@ -448,6 +457,15 @@ namespace LMSShared.Classes
             Reconciled,
             Paused,
             PhytoMismatch
+        }
+
+        /// <summary>
+        /// Lot statuses as StoSStatusLOT numbers them; a status above INPROGRESS is finished.
+        /// </summary>
+        public enum LOTSTATUS
+        {
+            ORDERED = StoSStatusLOT.Ready,
+            INPROGRESS = StoSStatusLOT.Processing
         }
     }
 }

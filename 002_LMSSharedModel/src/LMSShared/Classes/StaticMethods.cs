@@ -93,7 +93,7 @@ namespace LMSShared.Classes
             return false;
         }
 
-        public static string GenerateMD5Hash(string password)
+        public static string GenerateMD5Hash(this string password)
         {
             byte[] textBytes = System.Text.Encoding.Default.GetBytes(password);
             MD5 cryptHandler = MD5.Create();
