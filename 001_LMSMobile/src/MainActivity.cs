@@ -144,7 +144,7 @@ namespace LMSMobile
             {
                 pgBar.Visibility = ViewStates.Visible;
                 List<Countryservice> lst;
-                lst = await WebService.GetCountryService("https://lms.service.example/LMS/");
+                lst = await WebService.GetCountryService(System.Environment.GetEnvironmentVariable("LMS_COUNTRY_SERVICE") ?? "https://lms.service.example/LMS/");
                 cmbCountry = FindViewById<Spinner>(Resource.Id.spinner_te2);
                 var sselect = this.GetString(Resource.String.selectcountry);
                 // countrylst is only appended to, so each reload from a network change adds
@@ -359,13 +359,15 @@ namespace LMSMobile
                                             customToast.DispatchNotification(this, GetString(Resource.String.invalidcredential), Sound.Type.Error);
                                             break;
                                         // Password must be changed: the user name and password are
-                                        // kept on CurrentUser for ChangePasswordActivity to use.
+                                        // kept on CurrentUser, and the password goes as the "data"
+                                        // extra that ChangePasswordActivity checks the old one against.
                                         case 1102:
                                             sound.PlayCustomSound(Sound.Type.Warning);
                                             customToast.DispatchNotification(this, GetString(Resource.String.changepassword), Sound.Type.Error);
                                             CurrentUser.Password = _pswd;
                                             CurrentUser.UserName = _uname;
                                             Intent _i = new Intent(this, typeof(ChangePasswordActivity));
+                                            _i.PutExtra("data", _pswd);
                                             StartActivity(_i);
                                             OverridePendingTransition(Resource.Animation.activity_left, Resource.Animation.activity_right);
                                             break;

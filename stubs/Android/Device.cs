@@ -59,6 +59,8 @@ namespace Phone
         {
             DataFolder = Path.GetFullPath(dataFolder);
             Directory.CreateDirectory(DataFolder);
+            // The app's LocalApplicationData (country.txt) is this device's data folder.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
             context = new UiContext(this);
             uiThread = new Thread(Loop) { IsBackground = true, Name = "UI thread" };
             uiThread.Start();
@@ -155,7 +157,8 @@ namespace Phone
             public void Dispose() { lock (subscriptions) subscriptions.ForEach(s => s.Dispose()); }
         }
 
-        bool Busy => queue.Count > 0 || running != 0 || context.Operations > 0 || http.InFlight > 0;
+        bool Waiting => queue.Count > 0 || context.Operations > 0 || http.InFlight > 0;
+        bool Busy => Waiting || running != 0;
 
         /// <summary>Waits until the UI thread has nothing queued, no async handler is unfinished and no request is out; then lays out the screen.</summary>
         public void WaitIdle()
@@ -170,7 +173,7 @@ namespace Phone
                     using var done = new ManualResetEventSlim();
                     Post(() => { try { Layout(); } finally { done.Set(); } });
                     done.Wait();
-                    if (!Busy) return;
+                    if (!Waiting) return;
                     quiet = 0;
                 }
                 if (DateTime.UtcNow > deadline)

@@ -42,8 +42,15 @@ namespace Phone
         /// <summary>The hardware scanner: it types the code into the field, then sends Enter.</summary>
         public void Scan(string view, string text)
         {
-            Type(view, text);
-            Act(() => PressEnter((TextView)Find(view)));
+            TextView field = null;
+            Act(() =>
+            {
+                field = (TextView)Find(view);
+                field.RequestFocus();
+                field.Text = text;
+            });
+            // The Enter goes to the field if it is still on screen (the typing may have moved on).
+            Act(() => { if (Roots().SelectMany(r => Shown(r, true)).Contains(field)) PressEnter(field); });
         }
 
         public void Tap(string view) => Act(() =>

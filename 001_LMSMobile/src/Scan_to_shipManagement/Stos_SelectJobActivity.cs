@@ -269,15 +269,9 @@ namespace LMSMobile.Scan_to_shipManagement
                     }
                    
                 }
-                else
-                {
-                    buildblankdd(cmbOrder);
-                }
             }
-            else
-            {
-                buildblankdd(cmbPrincipal);
-            }
+            // With no vessel or principal chosen, the spinner above has already blanked this list
+            // and the labels; rebuilding a list here would fire its selection again, endlessly.
         }
 
         [Java.Interop.Export("btnSaveClicked")]

@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using System.Linq;
+using LmsServer;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using Phone;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace LMSMobile.Tests
+{
+    /// <summary>
+    /// One run of the app as a user meets it: a fresh LmsServer on a free loopback port, and the
+    /// app started from its launcher on a Device whose data folder is new.
+    /// </summary>
+    public sealed class AppRun : IDisposable
+    {
+        public readonly WebApplication Server;
+        public readonly Store Store;
+        public readonly string DataFolder = Directory.CreateTempSubdirectory("lmsdevice").FullName;
+        public Device Device { get; private set; }
+
+        public AppRun()
+        {
+            Server = LmsServerApp.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            Server.StartAsync().GetAwaiter().GetResult();
+            Store = Server.Services.GetRequiredService<Store>();
+            Environment.SetEnvironmentVariable("LMS_COUNTRY_SERVICE", Server.Urls.First() + "/");
+            Start();
+        }
+
+        /// <summary>Starts the app again on the same data folder, as a user reopens it.</summary>
+        public void Start()
+        {
+            Device?.Dispose();
+            Device = Device.Start(typeof(MainActivity).Assembly, DataFolder);
+        }
+
+        public string Screen => Device.Top?.GetType().Name;
+        public string Show() => Device.Show();
+
+        public void Login(string user, string password)
+        {
+            Device.Pick("spinner_te2", "New Zealand");
+            Device.Type("edt1", user);
+            Device.Type("edt2", password);
+            Device.Tap("Button#1");
+        }
+
+        /// <summary>Opens the side drawer and taps its item n (0 Change location, 1 Change password, 2 Settings, 3 Logout).</summary>
+        public void Drawer(int item)
+        {
+            Device.Tap("btnnav");
+            Device.Tap("lstmenu", item);
+        }
+
+        /// <summary>The texts of the rows of a list on the screen.</summary>
+        public string[] Rows(string list) => Device.Show().Split('\n')
+            .SkipWhile(l => !l.TrimStart().StartsWith(list + " ")).Skip(1)
+            .TakeWhile(l => l.TrimStart().StartsWith("[")).Select(l => l.Substring(l.IndexOf(']') + 2).TrimEnd()).ToArray();
+
+        public void Dispose()
+        {
+            Device.Dispose();
+            Server.StopAsync().GetAwaiter().GetResult();
+            ((IDisposable)Server).Dispose();
+            try { Directory.Delete(DataFolder, true); } catch (IOException) { }
+            Assert.Empty(Device.Crashes);
+        }
+    }
+}
