@@ -93,7 +93,8 @@ namespace Phone
 
         public void Post(Action action)
         {
-            if (!queue.IsAddingCompleted) queue.Add(action);
+            try { queue.Add(action); }
+            catch (InvalidOperationException) { }
         }
 
         public void RunOnUiThread(Action action)
@@ -219,10 +220,15 @@ namespace Phone
         {
             Toasts.Clear();
             Sounds.Clear();
-            Exception error = null;
-            Post(() => { try { action(); } catch (Exception e) { error = e; } });
+            ActionException error = null;
+            Post(() =>
+            {
+                try { action(); }
+                catch (ActionException e) { error = e; }
+                catch (Exception e) { Crashes.Add(e is TargetInvocationException t ? t.InnerException : e); }
+            });
             WaitIdle();
-            if (error != null) throw new InvalidOperationException(error.Message, error);
+            if (error != null) throw error;
         }
 
         // ---- activities ----
@@ -341,23 +347,33 @@ namespace Phone
             {
                 var kind = name.Substring(0, hash);
                 int n = int.Parse(name.Substring(hash + 1));
-                return shown.Where(v => Kind(v) == kind).ElementAtOrDefault(n - 1) ?? throw new InvalidOperationException($"No {name} is shown");
+                return shown.Where(v => Kind(v) == kind).ElementAtOrDefault(n - 1) ?? throw new ActionException($"No {name} is shown");
             }
-            int id = AppResources.IdOf("Id", name);
-            return shown.FirstOrDefault(v => v.Id == id) ?? throw new InvalidOperationException($"No view {name} is shown");
+            int id;
+            try { id = AppResources.IdOf("Id", name); }
+            catch (InvalidOperationException e) { throw new ActionException(e.Message); }
+            return shown.FirstOrDefault(v => v.Id == id) ?? throw new ActionException($"No view {name} is shown");
         }
+
+        T Find<T>(string name) where T : View => Find(name) as T ?? throw new ActionException($"{name} is not a {typeof(T).Name}");
 
         /// <summary>The views of row n of a list: an adapter view's row or a recycler view's item.</summary>
         View Row(View list, int row)
         {
-            if (list is AdapterView a) return a.Rows.ElementAtOrDefault(row) ?? throw new InvalidOperationException($"{Name(list)} has no row {row}");
-            if (list is RecyclerView r) return r.Holders.ElementAtOrDefault(row)?.ItemView ?? throw new InvalidOperationException($"{Name(list)} has no row {row}");
-            throw new InvalidOperationException($"{Name(list)} is not a list");
+            if (list is AdapterView a) return a.Rows.ElementAtOrDefault(row) ?? throw new ActionException($"{Name(list)} has no row {row}");
+            if (list is RecyclerView r) return r.Holders.ElementAtOrDefault(row)?.ItemView ?? throw new ActionException($"{Name(list)} has no row {row}");
+            throw new ActionException($"{Name(list)} is not a list");
         }
 
         static string Name(View v) => v.Id != 0 ? AppResources.NameOf("Id", v.Id) ?? Kind(v) : Kind(v);
 
         /// <summary>The texts a view shows, joined: what a user reads on a row.</summary>
         public static string TextOf(View v) => string.Join(" | ", Shown(v, true).OfType<TextView>().Select(t => t.Text).Where(t => !string.IsNullOrEmpty(t)));
+        }
+
+    /// <summary>A user action that cannot be done: the view is not shown, no dialog is open ...</summary>
+    public sealed class ActionException : InvalidOperationException
+    {
+        public ActionException(string message) : base(message) { }
     }
 }

@@ -23,13 +23,13 @@ namespace Phone
         /// <summary>Focus the field and set its text.</summary>
         public void Type(string view, string text) => Act(() =>
         {
-            var field = (TextView)Find(view);
+            var field = Find<TextView>(view);
             field.RequestFocus();
             field.Text = text;
         });
 
         /// <summary>The Enter key on the field: key down, the editor action unless a key listener took the key, key up.</summary>
-        public void Enter(string view) => Act(() => PressEnter((TextView)Find(view)));
+        public void Enter(string view) => Act(() => PressEnter(Find<TextView>(view)));
 
         void PressEnter(TextView field)
         {
@@ -45,7 +45,7 @@ namespace Phone
             TextView field = null;
             Act(() =>
             {
-                field = (TextView)Find(view);
+                field = Find<TextView>(view);
                 field.RequestFocus();
                 field.Text = text;
             });
@@ -56,8 +56,8 @@ namespace Phone
         public void Tap(string view) => Act(() =>
         {
             var v = Find(view);
-            if (!v.Enabled) throw new InvalidOperationException($"{view} is disabled");
-            if (!v.PerformClick()) throw new InvalidOperationException($"Tapping {view} does nothing");
+            if (!v.Enabled) throw new ActionException($"{view} is disabled");
+            if (!v.PerformClick()) throw new ActionException($"Tapping {view} does nothing");
         });
 
         /// <summary>Taps row n of a list, or a view inside that row.</summary>
@@ -65,7 +65,7 @@ namespace Phone
         {
             var l = Find(list);
             if (inRow != null) { Find(inRow, Row(l, row)).PerformClick(); return; }
-            if (l is AdapterView a) { _ = Row(l, row); if (!a.PerformItemClick(row)) throw new InvalidOperationException($"Tapping a row of {list} does nothing"); }
+            if (l is AdapterView a) { _ = Row(l, row); if (!a.PerformItemClick(row)) throw new ActionException($"Tapping a row of {list} does nothing"); }
             else Row(l, row).PerformClick();
         });
 
@@ -79,40 +79,41 @@ namespace Phone
         /// <summary>Chooses a spinner item by its row number or by the text it shows.</summary>
         public void Pick(string view, string rowOrText) => Act(() =>
         {
-            var spinner = (Spinner)Find(view);
-            if (!spinner.Enabled) throw new InvalidOperationException($"{view} is disabled");
+            var spinner = Find<Spinner>(view);
+            if (!spinner.Enabled) throw new ActionException($"{view} is disabled");
             int row = int.TryParse(rowOrText, out var n) ? n
                 : spinner.Rows.Select((r, i) => (r, i)).FirstOrDefault(x => TextOf(x.r) == rowOrText || TextOf(x.r).Split(" | ").Contains(rowOrText), (null, -1)).i;
-            if (row < 0 || row >= spinner.Count) throw new InvalidOperationException($"{view} has no item {rowOrText}");
+            if (row < 0 || row >= spinner.Count) throw new ActionException($"{view} has no item {rowOrText}");
             spinner.SetSelection(row);
         });
 
         public void Check(string view, bool on) => Act(() =>
         {
-            var box = (CompoundButton)Find(view);
+            var box = Find<CompoundButton>(view);
             if (box.Checked != on) box.PerformClick();
         });
 
-        public void Tab(string view, int n) => Act(() => ((TabLayout)Find(view)).GetTabAt(n).Select());
+        public void Tab(string view, int n) => Act(() => Find<TabLayout>(view).GetTabAt(n).Select());
 
         /// <summary>Presses positive, negative or neutral on the open dialog.</summary>
         public void DialogButton(string button) => Act(() =>
         {
-            var dialog = Dialogs.LastOrDefault() as AlertDialog ?? throw new InvalidOperationException("No dialog is open");
-            dialog.Press(Enum.Parse<DialogButtonType>(button, true));
+            var dialog = Dialogs.LastOrDefault() as AlertDialog ?? throw new ActionException("No dialog is open");
+            if (!Enum.TryParse<DialogButtonType>(button, true, out var which)) throw new ActionException("No such button: " + button);
+            dialog.Press(which);
         });
 
         /// <summary>Answers the open date picker.</summary>
         public void Date(DateTime date) => Act(() =>
         {
-            var picker = Dialogs.OfType<DatePickerDialog>().LastOrDefault() ?? throw new InvalidOperationException("No date picker is open");
+            var picker = Dialogs.OfType<DatePickerDialog>().LastOrDefault() ?? throw new ActionException("No date picker is open");
             picker.SetDate(date.Year, date.Month - 1, date.Day);
         });
 
         /// <summary>The camera app takes this picture for the pending photo request and returns to the app.</summary>
         public void Camera(string jpegFile) => Act(() =>
         {
-            var (requester, code, path) = pendingPhoto ?? throw new InvalidOperationException("No photo was asked for");
+            var (requester, code, path) = pendingPhoto ?? throw new ActionException("No photo was asked for");
             pendingPhoto = null;
             if (path != null) File.Copy(jpegFile, path, true);
             requester.PerformActivityResult(code, Result.Ok, null);
@@ -122,14 +123,18 @@ namespace Phone
         /// <summary>The barcode camera sees a code in the middle of its frame; its detector hears of it on the camera's thread.</summary>
         public void Barcode(string text)
         {
-            var camera = Cameras.LastOrDefault() ?? throw new InvalidOperationException("No barcode camera is running");
+            var camera = Cameras.LastOrDefault() ?? throw new ActionException("No barcode camera is running");
             var items = new Android.Util.SparseArray();
             int cx = camera.Width / 2, cy = camera.Height / 2;
             items.Put(0, new Barcode { RawValue = text, BoundingBox = new Android.Graphics.Rect(cx - 50, cy - 20, cx + 50, cy + 20) });
             var detections = new Detector.Detections(items, new Frame.Metadata { Width = camera.Width, Height = camera.Height });
             Toasts.Clear();
             Sounds.Clear();
-            var thread = new Thread(() => camera.Detector.Processor?.ReceiveDetections(detections));
+            var thread = new Thread(() =>
+            {
+                try { camera.Detector.Processor?.ReceiveDetections(detections); }
+                catch (Exception e) { Crashes.Add(e); }
+            });
             thread.Start();
             thread.Join();
             WaitIdle();
@@ -171,6 +176,12 @@ namespace Phone
             var w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (w.Length == 0 || w[0].StartsWith("#")) return;
             string Rest(int from) => string.Join(" ", line.Trim().Split(' ', from + 1, StringSplitOptions.RemoveEmptyEntries).Skip(from));
+            try { Run(w, Rest); }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) { throw new ActionException("Cannot read the action: " + line.Trim()); }
+        }
+
+        void Run(string[] w, Func<int, string> Rest)
+        {
             switch (w[0])
             {
                 case "show": break;
@@ -190,7 +201,7 @@ namespace Phone
                 case "back": Back(); break;
                 case "network": Network(w[1] == "on"); break;
                 case "wait": Wait(w.Length > 1 ? int.Parse(w[1]) : 0); break;
-                default: throw new InvalidOperationException("Unknown action: " + w[0]);
+                default: throw new ActionException("Unknown action: " + w[0]);
             }
         }
 
@@ -207,6 +218,8 @@ namespace Phone
             }
             return text;
         }
+
+        int crashesShown;
 
         string Describe()
         {
@@ -229,7 +242,8 @@ namespace Phone
             }
             foreach (var t in Toasts) sb.AppendLine("toast: " + t);
             foreach (var s in Sounds) sb.AppendLine("sound: " + s);
-            foreach (var c in Crashes) sb.AppendLine("CRASH: " + c.GetType().Name + ": " + c.Message);
+            foreach (var c in Crashes.Skip(crashesShown)) sb.AppendLine("CRASH: " + c.GetType().Name + ": " + c.Message);
+            crashesShown = Crashes.Count;
             return sb.ToString();
         }
 

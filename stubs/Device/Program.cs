@@ -22,6 +22,7 @@ while ((line = input.ReadLine()) != null)
     if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#")) continue;
     Console.WriteLine("> " + line.Trim());
     try { device.Do(line); }
-    catch (Exception e) { Console.WriteLine("! " + (e.InnerException?.Message ?? e.Message)); }
+    catch (ActionException e) { Console.WriteLine("! " + e.Message); }
+    catch (TimeoutException e) { Console.WriteLine("! " + e.Message); }
     Console.Write(device.Show());
 }
