@@ -215,8 +215,9 @@ namespace AndroidX.ViewPager.Widget
 
         public void AddOnPageChangeListener(IOnPageChangeListener listener) { listeners.Add(listener); }
 
-        /// <summary>Only the current page is on screen.</summary>
+        /// <summary>Only the current page is on screen, but every page is laid out.</summary>
         public override IEnumerable<View> Children => base.Children.Skip(current).Take(1);
+        public override IEnumerable<View> LaidOutChildren => base.Children;
 
         public interface IOnPageChangeListener : global::Android.Runtime.IJavaObject
         {

@@ -186,13 +186,33 @@ namespace Phone
         /// <summary>Android's layout pass: lists build the rows they show, surfaces appear or go.</summary>
         void Layout()
         {
-            foreach (var root in Roots())
-                foreach (var v in Shown(root, true))
-                {
-                    if (v is AdapterView a) _ = a.Rows;
-                    if (v is RecyclerView r) _ = r.Holders;
-                }
+            foreach (var v in Windows().SelectMany(LaidOut).ToList())
+            {
+                if (v is AdapterView a) _ = a.Rows;
+                if (v is RecyclerView r) _ = r.Holders;
+                if (v is AbsSpinner s) s.Notify();
+            }
             UpdateSurfaces();
+        }
+
+        /// <summary>The windows laid out now: the resumed top activity's content and its open dialogs.</summary>
+        IEnumerable<View> Windows()
+        {
+            if (Top == null || !Top.Resumed) return Array.Empty<View>();
+            var dialogs = Dialogs.OfType<AlertDialog>().Where(d => d.View != null).Select(d => d.View);
+            return Top.ContentView != null ? dialogs.Prepend(Top.ContentView) : dialogs;
+        }
+
+        internal bool IsLaidOut(View view) => Windows().Any(w => LaidOut(w).Contains(view));
+
+        /// <summary>A window's views that take part in layout: all but those gone (and inside gone ones).</summary>
+        static IEnumerable<View> LaidOut(View root)
+        {
+            if (root.Visibility == ViewStates.Gone) yield break;
+            yield return root;
+            foreach (var c in root.LaidOutChildren)
+                foreach (var v in LaidOut(c))
+                    yield return v;
         }
 
         /// <summary>SurfaceView callbacks: a surface exists while its view is shown on the resumed screen.</summary>

@@ -83,8 +83,11 @@ namespace Android.Views
                     yield return v;
         }
 
-        /// <summary>The views inside this one as Android lays them out (rows of a list come from its adapter).</summary>
+        /// <summary>The views inside this one as the user sees them (rows of a list come from its adapter).</summary>
         public virtual IEnumerable<View> Children => Enumerable.Empty<View>();
+
+        /// <summary>The views inside this one that Android lays out, seen or not (a pager's other pages).</summary>
+        public virtual IEnumerable<View> LaidOutChildren => Children;
 
         public bool IsFocused => Device.Current.Focus == this;
         public bool HasFocus => Device.Current.Focus == this;

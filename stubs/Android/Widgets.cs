@@ -535,10 +535,16 @@ namespace Android.Widget
             Device.Current.Post(() =>
             {
                 pending = false;
-                if (selected == notified) return;
-                notified = selected;
-                RaiseItemSelected(selected);
+                Notify();
             });
+        }
+
+        /// <summary>Android's layout pass tells the listener of a changed selection, once the spinner is on screen.</summary>
+        internal void Notify()
+        {
+            if (selected == notified || !Device.Current.IsLaidOut(this)) return;
+            notified = selected;
+            RaiseItemSelected(selected);
         }
     }
 
