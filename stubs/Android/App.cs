@@ -54,6 +54,7 @@ namespace Android.App
         public override Context ApplicationContext => Application.Context;
 
         // The Device's bookkeeping: who asked for a result, and the result to hand back.
+        internal Device Device;
         internal Activity Caller;
         internal int RequestCode = -1;
         internal Result ResultCode = Result.Canceled;
@@ -101,16 +102,16 @@ namespace Android.App
         {
             if (IsFinishing) return;
             IsFinishing = true;
-            Device.Current.FinishActivity(this);
+            Device.Of(this).FinishActivity(this);
         }
 
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }
 
-        public void RunOnUiThread(Action action) => Device.Current.RunOnUiThread(action);
+        public void RunOnUiThread(Action action) => Device.Of(this).RunOnUiThread(action);
 
-        public override void StartActivity(Intent intent) => Device.Current.StartActivity(intent, this, -1);
+        public override void StartActivity(Intent intent) => Device.Of(this).StartActivity(intent, this, -1);
         public void StartActivity(Type type) => StartActivity(new Intent(this, type));
-        public void StartActivityForResult(Intent intent, int requestCode) => Device.Current.StartActivity(intent, this, requestCode);
+        public void StartActivityForResult(Intent intent, int requestCode) => Device.Of(this).StartActivity(intent, this, requestCode);
         public void StartActivityForResult(Type activityType, int requestCode) => StartActivityForResult(new Intent(this, activityType), requestCode);
 
         public void SetResult(Result resultCode) => SetResult(resultCode, null);
@@ -133,14 +134,14 @@ namespace Android.App
         {
             if (IsShowing) return;
             IsShowing = true;
-            Device.Current.Dialogs.Add(this);
+            Device.Of(Context).Dialogs.Add(this);
         }
 
         public void Dismiss()
         {
             if (!IsShowing) return;
             IsShowing = false;
-            Device.Current.Dialogs.Remove(this);
+            Device.Of(Context).Dialogs.Remove(this);
         }
 
         public void Cancel()
@@ -238,7 +239,7 @@ namespace AndroidX.Core.App
         public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode)
         {
             var grants = permissions.Select(_ => Permission.Granted).ToArray();
-            Device.Current.Post(() => activity.PerformPermissionsResult(requestCode, permissions, grants));
+            Device.Of(activity).Post(() => activity.PerformPermissionsResult(requestCode, permissions, grants));
         }
     }
 }

@@ -27,7 +27,11 @@ namespace Phone
         static Device current;
         static string fallbackDir;
 
+        /// <summary>The running device (after it stops, the last one: its queue takes no more work).</summary>
         public static Device Current => current ?? throw new InvalidOperationException("No Device is running");
+
+        /// <summary>The device an activity runs on; other contexts belong to the current one.</summary>
+        internal static Device Of(Context context) => (context as Activity)?.Device ?? Current;
 
         /// <summary>The folder that holds this device's files: app data, preferences, pictures.</summary>
         public static string DataDir => current?.DataFolder ?? (fallbackDir ??= Directory.CreateTempSubdirectory("lmsdevice").FullName);
@@ -69,7 +73,7 @@ namespace Phone
         /// <summary>Starts the app: its launcher activity, on a new device whose files live in dataFolder.</summary>
         public static Device Start(Assembly app, string dataFolder)
         {
-            if (current != null) throw new InvalidOperationException("A Device is already running");
+            if (current != null && !current.queue.IsAddingCompleted) throw new InvalidOperationException("A Device is already running");
             AppResources.App = app;
             var device = new Device(dataFolder);
             current = device;
@@ -78,11 +82,21 @@ namespace Phone
             return device;
         }
 
+        /// <summary>Stops the app: its activities pause, stop and are destroyed, then the UI thread ends.</summary>
         public void Dispose()
         {
+            if (queue.IsAddingCompleted) return;
+            using (var done = new ManualResetEventSlim())
+            {
+                Post(() =>
+                {
+                    try { foreach (var a in Enumerable.Reverse(Stack).ToList()) Destroy(a); }
+                    finally { done.Set(); }
+                });
+                done.Wait(IdleTimeout);
+            }
             queue.CompleteAdding();
             http.Dispose();
-            if (current == this) current = null;
         }
 
         public Activity Top => Stack.LastOrDefault();
@@ -280,6 +294,7 @@ namespace Phone
             }
             var activity = (Activity)Activator.CreateInstance(intent.Component);
             activity.Intent = intent;
+            activity.Device = this;
             activity.Caller = caller;
             activity.RequestCode = requestCode;
             if (prev != null && prev.Resumed) prev.PerformPause();

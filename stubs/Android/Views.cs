@@ -111,7 +111,7 @@ namespace Android.Views
 
         public bool Post(Action action)
         {
-            Device.Current.Post(action);
+            Device.Of(Context).Post(action);
             return true;
         }
 

@@ -532,7 +532,7 @@ namespace Android.Widget
         {
             if (pending) return;
             pending = true;
-            Device.Current.Post(() =>
+            Device.Of(Context).Post(() =>
             {
                 pending = false;
                 Notify();
@@ -542,7 +542,7 @@ namespace Android.Widget
         /// <summary>Android's layout pass tells the listener of a changed selection, once the spinner is on screen.</summary>
         internal void Notify()
         {
-            if (selected == notified || !Device.Current.IsLaidOut(this)) return;
+            if (selected == notified || !Device.Of(Context).IsLaidOut(this)) return;
             notified = selected;
             RaiseItemSelected(selected);
         }
