@@ -110,7 +110,6 @@ namespace Android.App
         public void RunOnUiThread(Action action) => Device.Of(this).RunOnUiThread(action);
 
         public override void StartActivity(Intent intent) => Device.Of(this).StartActivity(intent, this, -1);
-        public void StartActivity(Type type) => StartActivity(new Intent(this, type));
         public void StartActivityForResult(Intent intent, int requestCode) => Device.Of(this).StartActivity(intent, this, requestCode);
         public void StartActivityForResult(Type activityType, int requestCode) => StartActivityForResult(new Intent(this, activityType), requestCode);
 
@@ -187,7 +186,6 @@ namespace Android.App
             public Builder SetOnCancelListener(IDialogInterfaceOnCancelListener listener) { dialog.CancelListener = listener; return this; }
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton((int)DialogButtonType.Positive, text, handler); return this; }
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton((int)DialogButtonType.Negative, text, handler); return this; }
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { dialog.SetButton((int)DialogButtonType.Neutral, text, handler); return this; }
             public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(dialog.Context.GetString(textId), handler);
             public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(dialog.Context.GetString(textId), handler);
 
@@ -277,8 +275,6 @@ namespace AndroidX.Fragment.App
         internal FragmentActivity Host { get; }
 
         public IList<Fragment> Fragments => fragments;
-
-        public FragmentTransaction BeginTransaction() => new FragmentTransaction();
 
         /// <summary>Adds the fragment to its activity: OnCreate, then OnCreateView into the container.</summary>
         internal void Attach(Fragment fragment, ViewGroup container)

@@ -60,8 +60,6 @@ namespace AndroidX.RecyclerView.Widget
             public virtual int GetItemViewType(int position) => 0;
             public void NotifyDataSetChanged() => Changed?.Invoke();
             public void NotifyItemMoved(int fromPosition, int toPosition) => Changed?.Invoke();
-            public void NotifyItemRemoved(int position) => Changed?.Invoke();
-            public void NotifyItemChanged(int position) => Changed?.Invoke();
         }
 
         public abstract class ViewHolder : Java.Lang.Object
@@ -69,7 +67,6 @@ namespace AndroidX.RecyclerView.Widget
             protected ViewHolder(View itemView) { ItemView = itemView; }
             public View ItemView { get; }
             public int AdapterPosition { get; internal set; } = -1;
-            public int LayoutPosition => AdapterPosition;
         }
 
         public abstract class LayoutManager : Java.Lang.Object { }
@@ -242,7 +239,6 @@ namespace Google.Android.Material.Tabs
         public event EventHandler<TabSelectedEventArgs> TabSelected;
 
         public IReadOnlyList<Tab> Tabs => tabs;
-        public int TabCount => tabs.Count;
         public int SelectedTabPosition { get; private set; }
 
         public Tab NewTab() => new Tab(this);

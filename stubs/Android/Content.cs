@@ -11,10 +11,10 @@ using Phone;
 
 namespace Android.Content
 {
-    public enum FileCreationMode { Private = 0, Append = 32768 }
+    public enum FileCreationMode { Private = 0 }
 
     [Flags]
-    public enum ActivityFlags { NewTask = 0x10000000, ClearTop = 0x4000000, NoHistory = 0x40000000, SingleTop = 0x20000000 }
+    public enum ActivityFlags { NewTask = 0x10000000, ClearTop = 0x4000000 }
 
     public enum DialogButtonType { Positive = -1, Negative = -2, Neutral = -3 }
 

@@ -20,10 +20,8 @@ namespace Android.Graphics
         public static Color ParseColor(string colorString) => new Color((int)(SKColor.TryParse(colorString, out var c) ? (uint)c : throw new ArgumentException("Unknown color " + colorString)));
 
         public static Color Black => Rgb(0, 0, 0);
-        public static Color White => Rgb(255, 255, 255);
         public static Color Red => Rgb(255, 0, 0);
         public static Color Green => Rgb(0, 255, 0);
-        public static Color Blue => Rgb(0, 0, 255);
         public static Color Transparent => new Color(0);
 
         public static implicit operator int(Color c) => c.ToArgb;
@@ -68,7 +66,6 @@ namespace Android.Graphics
             CompressFormat(SKEncodedImageFormat f) { Format = f; }
             internal SKEncodedImageFormat Format { get; }
             public static CompressFormat Jpeg { get; } = new CompressFormat(SKEncodedImageFormat.Jpeg);
-            public static CompressFormat Png { get; } = new CompressFormat(SKEncodedImageFormat.Png);
         }
 
         public sealed class Config
@@ -114,7 +111,6 @@ namespace Android.Graphics
         public class Options : Java.Lang.Object
         {
             public bool InPurgeable { get; set; }
-            public int InSampleSize { get; set; } = 1;
         }
 
         public static Bitmap DecodeFile(string pathName) => DecodeFile(pathName, null);

@@ -82,7 +82,6 @@ namespace Android.Net
         Uri(string path) { Path = path; }
         public string Path { get; }
         public static Uri FromFile(Java.IO.File file) => new Uri(file.AbsolutePath);
-        public static Uri Parse(string uriString) => new Uri(new System.Uri(uriString).LocalPath);
         public override string ToString() => "file://" + Path;
     }
 

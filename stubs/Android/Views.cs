@@ -18,7 +18,7 @@ namespace Android.Views
     [Flags]
     public enum GravityFlags { NoGravity = 0, Top = 48, Bottom = 80, Left = 3, Right = 5, CenterVertical = 16, CenterHorizontal = 1, Center = 17, Start = 8388611, End = 8388613 }
 
-    public enum Keycode { Unknown = 0, Back = 4, Enter = 66, Tab = 61, Del = 67 }
+    public enum Keycode { Unknown = 0, Enter = 66 }
 
     public enum KeyEventActions { Down = 0, Up = 1 }
 
@@ -179,8 +179,6 @@ namespace Android.Views
         public ViewGroup(Context context) : base(context) { }
 
         public override IEnumerable<View> Children => children;
-        public int ChildCount => children.Count;
-        public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
 
         public virtual void AddView(View child)
         {
@@ -193,11 +191,6 @@ namespace Android.Views
         {
             child.LayoutParameters = p;
             AddView(child);
-        }
-
-        public void RemoveView(View child)
-        {
-            if (children.Remove(child)) child.Parent = null;
         }
 
         public void RemoveAllViews()

@@ -416,7 +416,6 @@ namespace Android.Widget
         public ExpandableListView(Context context) : base(context) { }
 
         public event EventHandler<GroupExpandEventArgs> GroupExpand;
-        public event EventHandler<GroupCollapseEventArgs> GroupCollapse;
 
         public void SetAdapter(IExpandableListAdapter adapter)
         {
@@ -440,11 +439,8 @@ namespace Android.Widget
         {
             if (!expanded.Remove(groupPos)) return false;
             DataChanged();
-            GroupCollapse?.Invoke(this, new GroupCollapseEventArgs(groupPos));
             return true;
         }
-
-        public bool IsGroupExpanded(int groupPosition) => expanded.Contains(groupPosition);
 
         protected override List<View> BuildRows()
         {
@@ -483,11 +479,6 @@ namespace Android.Widget
             public int GroupPosition { get; }
         }
 
-        public class GroupCollapseEventArgs : EventArgs
-        {
-            public GroupCollapseEventArgs(int groupPosition) { GroupPosition = groupPosition; }
-            public int GroupPosition { get; }
-        }
     }
 
     public abstract class AbsSpinner : AdapterView<ISpinnerAdapter>
