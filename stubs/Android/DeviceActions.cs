@@ -21,12 +21,15 @@ namespace Phone
     public sealed partial class Device
     {
         /// <summary>Focus the field and set its text.</summary>
-        public void Type(string view, string text) => Act(() =>
+        public void Type(string view, string text) => Act(() => TypeInto(view, text));
+
+        TextView TypeInto(string view, string text)
         {
             var field = Find<TextView>(view);
             field.RequestFocus();
             field.Text = text;
-        });
+            return field;
+        }
 
         /// <summary>The Enter key on the field: key down, the editor action unless a key listener took the key, key up.</summary>
         public void Enter(string view) => Act(() => PressEnter(Find<TextView>(view)));
@@ -43,12 +46,7 @@ namespace Phone
         public void Scan(string view, string text)
         {
             TextView field = null;
-            Act(() =>
-            {
-                field = Find<TextView>(view);
-                field.RequestFocus();
-                field.Text = text;
-            });
+            Act(() => field = TypeInto(view, text));
             // The Enter goes to the field if it is still on screen (the typing may have moved on).
             Act(() => { if (Roots().SelectMany(r => Shown(r, true)).Contains(field)) PressEnter(field); });
         }
