@@ -5,9 +5,9 @@ using Newtonsoft.Json;
 namespace LmsServer;
 
 /// <summary>
-/// All server state, loaded from one JSON data file with one array per entity (the field names
-/// below). Each area adds its own collections in its own file as `public partial class Store`;
-/// the data file gets an array of the same name. Handlers lock the store while they read or write.
+/// All server state, loaded from a JSON data file with one array per entity (the field names
+/// below) and the area files beside it. Each area adds its own collections in its own file as `public partial class Store`;
+/// its data goes into its own lmsdata.<area>.json with arrays of the same names. Handlers lock the store while they read or write.
 /// </summary>
 public partial class Store
 {
@@ -23,7 +23,15 @@ public partial class Store
     /// <summary>The live SignalR connections and their groups; areas push with Hub.Push(group, method, json).</summary>
     [JsonIgnore] public readonly SignalR Hub = new();
 
-    public static Store Load(string path) => JsonConvert.DeserializeObject<Store>(File.ReadAllText(path));
+    /// <summary>Loads the data file, then each area's file beside it (lmsdata.&lt;area&gt;.json), whose arrays add rows.</summary>
+    public static Store Load(string path)
+    {
+        var store = JsonConvert.DeserializeObject<Store>(File.ReadAllText(path));
+        var dir = Path.GetDirectoryName(Path.GetFullPath(path));
+        foreach (var file in Directory.GetFiles(dir, Path.GetFileNameWithoutExtension(path) + ".*.json").Order())
+            JsonConvert.PopulateObject(File.ReadAllText(file), store);
+        return store;
+    }
 
     public UserLocation GetLocation(int? id) => Locations.FirstOrDefault(l => l.ID == id);
     public Company GetCompany(int? id) => Companies.FirstOrDefault(c => c.ID == id);
