@@ -148,7 +148,7 @@ namespace LMSMobile
 					// decides the kind of lookup.
 					_Barcode = null;
 
-					if(this.scanMode == 1)
+					if(this.scanMode == 2)
                     {
 						_Barcode = this.txtScan.Text.Trim();
 					}
@@ -302,7 +302,7 @@ namespace LMSMobile
 				{
 					// The length-check screen reads from the "docket" extra and also receives the
 					// scanned barcode. That barcode is null when the lookup was made by PO number.
-					var data = Newtonsoft.Json.Linq.JObject.FromObject(new { docket = _docket, Barcode = _Barcode, forceLengthCheck = true });
+					var data = Newtonsoft.Json.Linq.JObject.FromObject(new { docket = _docket, scannedBarcode = _Barcode, ForceLengthCheck = true });
 					var intent = new Intent(this, typeof(Scale_LengthCheckActivity));
 					intent.PutExtra("docket", data.ToString());
 					this.StartActivity(intent);

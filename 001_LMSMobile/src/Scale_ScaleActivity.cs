@@ -137,11 +137,11 @@ namespace LMSMobile
                 CustomToast.ShowHideMsg(this, lblMsg, "", Sound.Type.Error, false);
                 dynamic d = new
                 {
-                    barcodes = barcodestscale,
+                    barcodestscale = barcodestscale,
                     docketid = _docket.ID,
-                    docketnumber = DocketOrRowNumber,
+                    DocketNumberOrRowName = DocketOrRowNumber,
                     inorder = scaleinrow,
-                    tbd=true
+                    togo=true
                 };
                 Intent i = new Intent(this, typeof(Scale_ScaleListActivity));
                 i.PutExtra("data", JObject.FromObject(d).ToString());
@@ -161,11 +161,11 @@ namespace LMSMobile
                     UpdateScaledList();
                     dynamic d = new
                     {
-                        barcodes = AllBarcodes.Where(p => !barcodestscale.Any(p2 => p2 == p)).ToList(),
+                        barcodestscale = AllBarcodes.Where(p => !barcodestscale.Any(p2 => p2 == p)).ToList(),
                         docketid = _docket.ID,
-                        docketnumber = DocketOrRowNumber,
+                        DocketNumberOrRowName = DocketOrRowNumber,
                         inorder = scaleinrow,
-                        tbd=false
+                        togo=false
                     };
                     Intent i = new Intent(this, typeof(Scale_ScaleListActivity));
                     i.PutExtra("data", JObject.FromObject(d).ToString());

@@ -55,13 +55,13 @@ namespace LMSMobile
                 case 0:   //byNameId
                     // Both ticket rows open the same activity; only the byvolume flag differs, and
                     // it travels with the docket in one JSON string.
-                    JObject jsonItem = JObject.FromObject(new { DocketSummary = _docket, byvolume = false });
+                    JObject jsonItem = JObject.FromObject(new { docket = _docket, byvolume = false });
                     var obj = new Intent(this, typeof(Scale_AddticketActivity));
                     obj.PutExtra("data", jsonItem.ToString());
                     this.StartActivity(obj);
                     break;
                 case 1:  //byvolume
-                    JObject byvolume = JObject.FromObject(new { DocketSummary = _docket, byvolume = true });
+                    JObject byvolume = JObject.FromObject(new { docket = _docket, byvolume = true });
                     var obj2 = new Intent(this, typeof(Scale_AddticketActivity));
                     obj2.PutExtra("data", byvolume.ToString());
                     this.StartActivity(obj2);

@@ -1,0 +1,230 @@
+// Part of the stand-in backend replacing the LMS REST/SignalR server: scaling (docket lookup, logs, ScaleLogs, tickets, length check, log lookup).
+using LMSShared.Classes;
+using LMSShared.Model;
+using Newtonsoft.Json;
+
+namespace LmsServer;
+
+public static class ScaleRoutes
+{
+    public static void Map(WebApplication app, Store store)
+    {
+        // [q-enc] {SessionID, locationID, Scannedbarcode | ScanTypeDocket}: the inbound docket owning the log, or by docket number.
+        app.MapGet("/api/docket/GetDeliveryDocketSummaryMobile", (HttpRequest r) =>
+        {
+            var q = Http.QueryEnc(r);
+            var barcode = q.Get<string>("Scannedbarcode");
+            var number = q.Get<string>("ScanTypeDocket");
+            lock (store)
+            {
+                var loc = store.SessionLocation(q.Get<string>("SessionID"));
+                var docket = barcode != null
+                    ? store.GetDocket(store.GetLog(barcode) is { LocationID: var l } log && l == loc ? log.DocketID : null)
+                    : store.Dockets.FirstOrDefault(d => d.LocationID == loc && d.IsDelivery && string.Equals(d.DocketNumber, number, StringComparison.OrdinalIgnoreCase));
+                return Http.Json(docket == null ? new Docketsummary() : store.DocketView(docket));
+            }
+        });
+
+        // [q-enc] {SessionID, locationID, docketid}: the docket's details, as a one-element list.
+        app.MapGet("/api/docket/GetDocketsFaster", (HttpRequest r) =>
+        {
+            var q = Http.QueryEnc(r);
+            lock (store)
+            {
+                var loc = store.SessionLocation(q.Get<string>("SessionID"));
+                var docket = store.GetDocket(q.Get<int?>("docketid"));
+                return Http.Json(docket == null || docket.LocationID != loc ? new List<Docketsummary>() : new List<Docketsummary> { store.DocketView(docket) });
+            }
+        });
+
+        // [body] allocates ticket barcodes to a docket (new logs), or takes them off it; adds or removes pseudo logs.
+        app.MapPost("/api/docket/MobileAllocationDeallocation", async (HttpRequest r) =>
+        {
+            var b = await Http.Body(r);
+            var barcodes = (b.Get<List<string>>("lstbarcode") ?? new()).Select(s => s.Trim().ToUpperInvariant()).ToList();
+            lock (store)
+            {
+                var docket = store.GetDocket(b.Get<int?>("docketId"));
+                if (store.GetSession(b.Get<string>("sessionId")) == null) return Http.Json(ReturnCode.SQL_INVALID_SESSION);
+                if (docket == null) return Http.Json(ReturnCode.GENERAL_INVALID_ID);
+                var changed = new List<StoredLog>();
+                if (b.Get<bool>("newLogScanned"))
+                {
+                    if (barcodes.Any(c => store.GetLog(c) != null)) return Http.Json(ReturnCode.LOG_DUPLICATES_FOUND);
+                    changed.AddRange(barcodes.Select(c => AddLog(store, docket, c)));
+                }
+                else
+                {
+                    var logs = barcodes.Select(c => store.GetLog(c)).ToList();
+                    if (logs.Any(l => l == null || l.DocketID != docket.ID)) return Http.Json(ReturnCode.LOG_INVALID_ID);
+                    if (logs.Any(l => l.StatusID != 1)) return Http.Json(ReturnCode.LOG_STATUS_INVALID);
+                    logs.ForEach(l => { l.Active = false; l.ChangedUtc = DateTime.UtcNow; });
+                    changed.AddRange(logs);
+                }
+                var pseudo = b.Get<int>("pseudologstoadd");
+                for (int i = 0; i < pseudo; i++) changed.Add(AddLog(store, docket, null));
+                foreach (var l in store.Logs.Where(l => l.Active && !l.Ticketed && l.DocketID == docket.ID && l.StatusID == 1).Take(-pseudo).ToList())
+                {
+                    l.Active = false;
+                    changed.Add(l);
+                }
+                docket.LogCount = b.Get<int>("logcount");
+                docket.ScaleRate = b.Get<float?>("scalerate") ?? docket.ScaleRate;
+                if (changed.Count > 0) PushScaled(store, docket, changed);
+                return Http.Json(ReturnCode.OK);
+            }
+        });
+
+        // [q-enc] {SessionId, LocationID, DocketID?, Barcode?, fromDate?}: logs of a docket or with a barcode, changed since fromDate.
+        app.MapGet("/api/log/GetLogsForMobileWorker", (HttpRequest r) =>
+        {
+            var q = Http.QueryEnc(r);
+            var docketId = q.Get<int?>("DocketID");
+            var barcode = q.Get<string>("Barcode");
+            var from = DateTime.TryParse(q.Get<string>("fromDate"), out var f) ? f : DateTime.MinValue;
+            lock (store)
+            {
+                var loc = store.SessionLocation(q.Get<string>("SessionId"));
+                var logs = store.Logs.Where(l => l.LocationID == loc && l.ChangedUtc > from
+                    && (docketId == null || l.DocketID == docketId)
+                    && (barcode == null || store.GetLog(barcode) == l));
+                return Http.Json(logs.Select(l => store.WorkerView(l)).ToList());
+            }
+        });
+
+        // [body] {sessionId, locationId, logs, outofspeclogcount, scaleinrow}: one code per log, in order.
+        app.MapPost("/api/log/ScaleLogs", async (HttpRequest r) =>
+        {
+            var b = await Http.Body(r);
+            var sent = b.Get<List<LogsForMobileWorker>>("logs") ?? new();
+            lock (store)
+            {
+                var session = store.GetSession(b.Get<string>("sessionId"));
+                var codes = sent.Select(s => Scale(store, session, s)).ToList();
+                foreach (var group in sent.Zip(codes).Where(p => p.Second == ReturnCode.OK).GroupBy(p => p.First.DeliveryDocketID))
+                    PushScaled(store, store.GetDocket(group.Key), group.Select(p => store.Logs.First(l => l.ID == p.First.ID)).ToList());
+                return Http.Json(codes);
+            }
+        });
+
+        // [path-enc] sid/barcode: the log's QC record, made on the first lookup; ID 0 for an unknown ticket.
+        app.MapGet("/api/log/GetQCLog/{**rest}", (HttpRequest r) =>
+        {
+            var p = Http.PathEnc(r);
+            lock (store)
+            {
+                var log = store.GetSession(p[0]) == null ? null : store.GetLog(p.Length > 1 ? p[1] : "");
+                if (log == null) return Http.Json(new QCLog { ID = 0 });
+                var qc = store.QCLogs.FirstOrDefault(q => q.LogID == log.ID);
+                if (qc == null) store.QCLogs.Add(qc = new QCLog { ID = Store.NextId(store.QCLogs, q => q.ID), LogID = log.ID });
+                var spec = store.GetLogSpec(log.LogSpecificationID);
+                qc.Barcode = log.Barcode; qc.PrincipalID = log.PrincipalID; qc.RejectCodeID = log.RejectCodeID;
+                qc.DocketNumber = store.GetDocket(log.DocketID)?.DocketNumber; qc.SED1 = log.SED1; qc.SED2 = log.SED2;
+                qc.BarcodeEnd2ED1 = log.BarcodeEnd2ED1; qc.BarcodeEnd2ED2 = log.BarcodeEnd2ED2; qc.StatusID = log.StatusID;
+                qc.LogSpecificationID = log.LogSpecificationID; qc.Species = spec?.Species; qc.Grade = spec?.Grade; qc.Treatment = spec?.Treatment;
+                qc.CutLength = spec?.CutLength ?? 0; qc.SaleLength = spec?.SaleLength ?? 0; qc.UOM = spec?.UOM;
+                qc.EFFSED = log.SED1 == null || log.SED2 == null ? null : (float)Math.Round(Log.GetAverageSED(log.SED1.Value / 100, log.SED2.Value / 100) * 100);
+                return Http.Json(qc);
+            }
+        });
+
+        // [body] {sessionId, QcLogId, docket}: the measured length of the docket's logs (and of the QC log).
+        app.MapPost("/api/log/CorrectQCActuallength", async (HttpRequest r) =>
+        {
+            var b = await Http.Body(r);
+            var sent = b.Get<Docketsummary>("docket");
+            lock (store)
+            {
+                if (store.GetSession(b.Get<string>("sessionId")) == null) return Http.Json(ReturnCode.SQL_INVALID_SESSION);
+                var docket = store.GetDocket(sent?.ID);
+                var qc = store.QCLogs.FirstOrDefault(q => q.ID == b.Get<int?>("QcLogId"));
+                if (docket == null && qc == null) return Http.Json(ReturnCode.GENERAL_INVALID_ID);
+                if (docket != null)
+                {
+                    docket.ActualLength = sent.ActualLength;
+                    docket.ForceLengthCheckDone = true;
+                }
+                if (qc != null) qc.ActualLength = sent?.ActualLength;
+                return Http.Json(ReturnCode.OK);
+            }
+        });
+
+        // [q-enc] {SessionId, LocationID, Barcode}: the logs with that barcode at the location.
+        app.MapGet("/api/log/LogsSearchByBarcodeMobile", (HttpRequest r) =>
+        {
+            var q = Http.QueryEnc(r);
+            var barcode = q.Get<string>("Barcode");
+            lock (store)
+            {
+                var loc = store.SessionLocation(q.Get<string>("SessionId"));
+                return Http.Json(store.Logs.Where(l => l.LocationID == loc && string.Equals(l.Barcode, barcode, StringComparison.OrdinalIgnoreCase))
+                    .Select(l => SearchView(store, l)).ToList());
+            }
+        });
+    }
+
+    /// <summary>A new unscaled log on the docket: ticketed with a barcode, or a pseudo log (NN) without one.</summary>
+    static StoredLog AddLog(Store store, Docketsummary docket, string barcode)
+    {
+        var log = new StoredLog
+        {
+            ID = Store.NextId(store.Logs, l => l.ID), Active = true, Ticketed = barcode != null, DocketID = docket.ID.Value,
+            LocationID = docket.LocationID, PrincipalID = docket.PrincipalID ?? 0, LogSpecificationID = docket.LogSpecificationID ?? 0,
+            RowID = docket.RowID, StatusID = 1, CreateDate = DateTime.Now,
+        };
+        log.Barcode = barcode ?? "NN" + log.ID;
+        store.Logs.Add(log);
+        return log;
+    }
+
+    /// <summary>
+    /// Saves one log's ends: 102005 when its docket is already complete (UOM 1), 2100 for an unknown log.
+    /// The volume comes from the spec's sale length (JAS for UOM 1, both ends for UOM 2 and 4); the
+    /// docket is Processing, and Complete once none of its logs is left unscaled.
+    /// </summary>
+    static int Scale(Store store, Session session, LogsForMobileWorker sent)
+    {
+        if (session == null) return ReturnCode.SQL_INVALID_SESSION;
+        var log = store.Logs.FirstOrDefault(l => l.ID == sent.ID && l.Active);
+        var docket = store.GetDocket(log?.DocketID);
+        var spec = store.GetLogSpec(log?.LogSpecificationID);
+        if (log == null || docket == null || spec == null) return ReturnCode.LOG_INVALID_ID;
+        if (docket.StatusID >= 6 && spec.UOMID == 1) return ReturnCode.DELIVERYDOCKET_ALREADY_COMPLETE;
+        log.SED1 = sent.ED1; log.SED2 = sent.ED2; log.BarcodeEnd2ED1 = sent.ED3; log.BarcodeEnd2ED2 = sent.ED4;
+        log.Condition = sent.Condition; log.FlaggedORMarked = sent.FlaggedORMarked;
+        log.ScaleUser = session.UserName; log.ScaleDate = DateTime.Now; log.StatusID = 2; log.ChangedUtc = DateTime.UtcNow;
+        if (spec.UOMID == 1)
+            log.Volume = Log.GetJasVolume(spec.SaleLength, (sent.ED1 ?? 0) / 100, (sent.ED2 ?? 0) / 100);
+        else
+        {
+            var ends = new Log { UOMID = spec.UOMID, SaleLength = spec.SaleLength, SED1 = sent.ED1 / 100, SED2 = sent.ED2 / 100, BarcodeEnd2ED1 = sent.ED3 / 100, BarcodeEnd2ED2 = sent.ED4 / 100 };
+            ends.BothEndScale();
+            log.Volume = ends.Volume;
+        }
+        docket.StatusID = store.Logs.Any(l => l.Active && l.DocketID == docket.ID && l.StatusID == 1) ? 5 : 6;
+        docket.ScaleDate ??= DateTime.Now;
+        return ReturnCode.OK;
+    }
+
+    /// <summary>scalelogUpdate to "&lt;docketId&gt;Scalelog": the changed logs, ends in metres.</summary>
+    static void PushScaled(Store store, Docketsummary docket, List<StoredLog> logs) =>
+        store.Hub.Push(docket.ID + "Scalelog", "scalelogUpdate", JsonConvert.SerializeObject(logs.Select(l => store.WorkerView(l, true)).ToList()));
+
+    static LogSearchResult SearchView(Store store, StoredLog l)
+    {
+        var docket = store.GetDocket(l.DocketID);
+        var row = store.GetRow(l.RowID);
+        var spec = store.GetLogSpec(l.LogSpecificationID);
+        return new LogSearchResult
+        {
+            ID = l.ID, Barcode = l.Barcode, StatusID = l.StatusID ?? 0, DeliveryDocketID = l.DocketID, DocketNumber = docket?.DocketNumber,
+            DocketStatusID = docket?.StatusID ?? 0, RowID = l.RowID, RowName = row?.RowName, Open = row?.Open, YardID = row?.YardID,
+            YardName = store.GetYard(row?.YardID)?.YardName, PrincipalID = l.PrincipalID, Principal = store.GetCompany(l.PrincipalID)?.FullName,
+            LogSpecificationID = l.LogSpecificationID, Species = spec?.Species, Grade = spec?.Grade, Treatment = spec?.Treatment,
+            SaleLength = spec?.SaleLength ?? 0, CutLength = spec?.CutLength ?? 0, UOM = spec?.UOM, UOMID = spec?.UOMID ?? 0,
+            SED1inCM = l.SED1, SED2inCM = l.SED2, AvgSEDinCM = l.SED1 == null || l.SED2 == null ? null : (float)Math.Round(Log.GetAverageSED(l.SED1.Value / 100, l.SED2.Value / 100) * 100),
+            Volume = l.Volume, Condition = l.Condition, ScaleUser = l.ScaleUser, ScaleDate = l.ScaleDate, LocationID = l.LocationID,
+            Truck = docket?.Truck, Trailer = docket?.Trailer, Carrier = store.GetCompany(docket?.CarrierID)?.FullName,
+        };
+    }
+}
