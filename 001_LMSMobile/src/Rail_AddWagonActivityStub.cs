@@ -89,8 +89,8 @@ namespace LMSMobile
                                     alert.SetView(ls.view);
                                     alert.SetPositiveButton(_context.GetString(Resource.String.strsave), async (senderAlert, args) =>
                                     {
-                                        Spinner cmbToPacket = ls.view.FindViewById<Spinner>(Resource.Id.cmbToPacket);
-                                        Spinner cmbFromWagon = ls.view.FindViewById<Spinner>(Resource.Id.cmbFromWagon);
+                                        Spinner cmbToPacket = ls.view.FindViewById<Spinner>(Resource.Id.cmbToWagonToSearch);
+                                        Spinner cmbFromWagon = ls.view.FindViewById<Spinner>(Resource.Id.cmbTo_Wagon);
                                         // The spinners' selected item ids are matched against
                                         // PacketID, so their adapters must report PacketID as the
                                         // item id.
@@ -297,10 +297,7 @@ namespace LMSMobile
         public readonly Com.Tubb.Smrv.SwipeHorizontalMenuLayout Sml;
         public WagonListViewHolder(View itemView) : base(itemView)
         {
-            // The edit button starts hidden and the add area is shown. The field below refers to
-            // the same button, so it can be revealed later.
-            Button btnEdit = itemView.FindViewById<Button>(Resource.Id.btnEdit);
-            btnEdit.Visibility = ViewStates.Gone;
+            // The add area with the move, edit and delete buttons is shown.
             GridLayout fabAdd = itemView.FindViewById<GridLayout>(Resource.Id.fabAdd);
             fabAdd.Visibility = ViewStates.Visible;
             Sml = itemView.FindViewById<Com.Tubb.Smrv.SwipeHorizontalMenuLayout>(Resource.Id.Sml);

@@ -32,6 +32,12 @@ namespace AndroidX.RecyclerView.Widget
 
         public Adapter GetAdapter() => adapter;
 
+        /// <summary>The ItemTouchHelper attached to this list: the Device's drag goes through its callback.</summary>
+        internal ItemTouchHelper TouchHelper { get; set; }
+
+        /// <summary>The items are laid out with the list.</summary>
+        public override IEnumerable<View> LaidOutChildren => Holders.Select(h => h.ItemView);
+
         /// <summary>One view holder a shown item: created and bound by the app's adapter (rebuilt after it reports a change).</summary>
         public IReadOnlyList<ViewHolder> Holders
         {
@@ -91,7 +97,7 @@ namespace AndroidX.RecyclerView.Widget
         public Callback TouchCallback { get; }
         public RecyclerView Attached { get; private set; }
 
-        public void AttachToRecyclerView(RecyclerView recyclerView) { Attached = recyclerView; }
+        public void AttachToRecyclerView(RecyclerView recyclerView) { Attached = recyclerView; recyclerView.TouchHelper = this; }
 
         public abstract class Callback : Java.Lang.Object
         {

@@ -91,6 +91,16 @@ namespace Phone
             if (box.Checked != on) box.PerformClick();
         });
 
+        /// <summary>Drags item from of a list to place to, passing one neighbour at a time, through the list's ItemTouchHelper callback.</summary>
+        public void Drag(string list, int from, int to) => Act(() =>
+        {
+            var r = Find<RecyclerView>(list);
+            var callback = r.TouchHelper?.TouchCallback ?? throw new ActionException($"{list} cannot be dragged");
+            if (Math.Min(from, to) < 0 || Math.Max(from, to) >= r.Holders.Count) throw new ActionException($"{list} has no row {Math.Max(from, to)}");
+            for (int at = from, step = Math.Sign(to - from); at != to; at += step)
+                callback.OnMove(r, r.Holders[at], r.Holders[at + step]);
+        });
+
         public void Tab(string view, int n) => Act(() => Find<TabLayout>(view).GetTabAt(n).Select());
 
         /// <summary>Presses positive, negative or neutral on the open dialog.</summary>
@@ -191,6 +201,7 @@ namespace Phone
                 case "longtap": LongTap(w[1], int.Parse(w[2])); break;
                 case "pick": Pick(w[1], Rest(2)); break;
                 case "check": Check(w[1], w[2] == "on"); break;
+                case "drag": Drag(w[1], int.Parse(w[2]), int.Parse(w[3])); break;
                 case "tab": Tab(w[1], int.Parse(w[2])); break;
                 case "dialog": DialogButton(w[1]); break;
                 case "date": Date(DateTime.ParseExact(w[1], "yyyy-MM-dd", CultureInfo.InvariantCulture)); break;

@@ -404,6 +404,9 @@ namespace Android.Widget
     public class ListView : AbsListView
     {
         public ListView(Context context) : base(context) { }
+
+        /// <summary>The rows are laid out with the list (their spinners report their selection).</summary>
+        public override IEnumerable<View> LaidOutChildren => Rows.Where(r => r != null);
     }
 
     public class ExpandableListView : ListView
