@@ -27,6 +27,7 @@ public static class LmsServerApp
         UserRoutes.Map(app, store);
         LocationRoutes.Map(app, store);
         ScaleRoutes.Map(app, store);
+        RailRoutes.Map(app, store);
         store.Hub.Map(app);
         return app;
     }
