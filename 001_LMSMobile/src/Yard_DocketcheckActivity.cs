@@ -202,8 +202,8 @@ namespace LMSMobile
                     var _dockets = JsonConvert.SerializeObject(DocketsToLocate.Where(d => (d.TypeID != 1 || d.TypeID == null) && (d.Resolved != true)).Select(d => new Docketsummary() { ID = d.DeliveryDocketID, DocketNumber = d.DocketNumber }).DistinctBy(d => d.ID).ToList());
                     JObject o1 = JObject.FromObject(new
                     {
-                        year = true,
-                        data = _dockets,
+                        showmissing = true,
+                        dockets = _dockets,
                     });
 
                     var intent = new Intent(this, typeof(Yard_DocketlistActivity));
@@ -221,13 +221,13 @@ namespace LMSMobile
             {
                 if (_expected > 0)
                 {
-                    // The expected list sends every docket, one entry per docket ID. The year flag
+                    // The expected list sends every docket, one entry per docket ID. The showmissing flag
                     // is false here and true for the missing list.
                     var _dockets = JsonConvert.SerializeObject(DocketsToLocate.Select(d => new Docketsummary() { ID = d.DeliveryDocketID, DocketNumber = d.DocketNumber }).DistinctBy(d => d.ID).ToList());
                     JObject o1 = JObject.FromObject(new
                     {
-                        year = false,
-                        data = _dockets,
+                        showmissing = false,
+                        dockets = _dockets,
                     });
 
                     var intent = new Intent(this, typeof(Yard_DocketlistActivity));

@@ -173,7 +173,7 @@ namespace LMSMobile
             {
                 // The length check screen receives the barcode and log ID as a JSON string in the
                 // "docket" extra.
-                JObject jsonparam = JObject.FromObject(new { barcode = qclog.Barcode, qclogid = qclog.ID });
+                JObject jsonparam = JObject.FromObject(new { scannedBarcode = qclog.Barcode, qclogid = qclog.ID });
                 var intent = new Android.Content.Intent(this, typeof(Scale_LengthCheckActivity));
                 intent.PutExtra("docket", jsonparam.ToString());
                 StartActivity(intent);
@@ -204,6 +204,7 @@ namespace LMSMobile
             if (conditions != null)
             {
                 List<CustomList> dataList = new List<CustomList>();
+                dataList.Add(new CustomList { ID = 0, Displaydata = new string[] { GetString(Resource.String.label_select) }, ItemType = ListType.ScanMode });
                 // Options are sorted by name. If an ID repeats, only the first entry in name order
                 // is kept.
                 foreach (var item in conditions.OrderBy(r => r.FullName))

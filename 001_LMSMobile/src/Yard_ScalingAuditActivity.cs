@@ -86,10 +86,10 @@ namespace LMSMobile
         private void Lblscanval_Click(object sender, EventArgs e)
         {
             // Opens the list of audited barcodes only when at least one has been saved. The
-            // barcodes are passed as JSON {"values":[...]}.
+            // barcodes are passed as JSON {"AuditedBarcodes":[...]}.
             if (TotalLogCount > 0)
             {
-                JObject jObject = JObject.FromObject(new { values = AuditedBarcodes.Select(l => l.Barcode).ToList() });
+                JObject jObject = JObject.FromObject(new { AuditedBarcodes = AuditedBarcodes.Select(l => l.Barcode).ToList() });
 
                 Intent nextScreen = new Intent(this, typeof(Yard_DocketlistActivity));
                 nextScreen.PutExtra("data", jObject.ToString());
