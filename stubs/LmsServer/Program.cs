@@ -28,6 +28,7 @@ public static class LmsServerApp
         LocationRoutes.Map(app, store);
         ScaleRoutes.Map(app, store);
         RailRoutes.Map(app, store);
+        QualityRoutes.Map(app, store);
         store.Hub.Map(app);
         return app;
     }

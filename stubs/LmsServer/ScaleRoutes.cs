@@ -1,4 +1,4 @@
-// Part of the stand-in backend replacing the LMS REST/SignalR server: scaling (docket lookup, logs, ScaleLogs, tickets, length check, log lookup).
+// Part of the stand-in backend replacing the LMS REST/SignalR server: scaling (docket lookup, ScaleLogs, tickets, length check).
 using LMSShared.Classes;
 using LMSShared.Model;
 using Newtonsoft.Json;
@@ -75,23 +75,6 @@ public static class ScaleRoutes
             }
         });
 
-        // [q-enc] {SessionId, LocationID, DocketID?, Barcode?, fromDate?}: logs of a docket or with a barcode, changed since fromDate.
-        app.MapGet("/api/log/GetLogsForMobileWorker", (HttpRequest r) =>
-        {
-            var q = Http.QueryEnc(r);
-            var docketId = q.Get<int?>("DocketID");
-            var barcode = q.Get<string>("Barcode");
-            var from = DateTime.TryParse(q.Get<string>("fromDate"), out var f) ? f : DateTime.MinValue;
-            lock (store)
-            {
-                var loc = store.SessionLocation(q.Get<string>("SessionId"));
-                var logs = store.Logs.Where(l => l.LocationID == loc && l.ChangedUtc > from
-                    && (docketId == null || l.DocketID == docketId)
-                    && (barcode == null || store.GetLog(barcode) == l));
-                return Http.Json(logs.Select(l => store.WorkerView(l)).ToList());
-            }
-        });
-
         // [body] {sessionId, locationId, logs, outofspeclogcount, scaleinrow}: one code per log, in order.
         app.MapPost("/api/log/ScaleLogs", async (HttpRequest r) =>
         {
@@ -104,27 +87,6 @@ public static class ScaleRoutes
                 foreach (var group in sent.Zip(codes).Where(p => p.Second == ReturnCode.OK).GroupBy(p => p.First.DeliveryDocketID))
                     PushScaled(store, store.GetDocket(group.Key), group.Select(p => store.Logs.First(l => l.ID == p.First.ID)).ToList());
                 return Http.Json(codes);
-            }
-        });
-
-        // [path-enc] sid/barcode: the log's QC record, made on the first lookup; ID 0 for an unknown ticket.
-        app.MapGet("/api/log/GetQCLog/{**rest}", (HttpRequest r) =>
-        {
-            var p = Http.PathEnc(r);
-            lock (store)
-            {
-                var log = store.GetSession(p[0]) == null ? null : store.GetLog(p.Length > 1 ? p[1] : "");
-                if (log == null) return Http.Json(new QCLog { ID = 0 });
-                var qc = store.QCLogs.FirstOrDefault(q => q.LogID == log.ID);
-                if (qc == null) store.QCLogs.Add(qc = new QCLog { ID = Store.NextId(store.QCLogs, q => q.ID), LogID = log.ID });
-                var spec = store.GetLogSpec(log.LogSpecificationID);
-                qc.Barcode = log.Barcode; qc.PrincipalID = log.PrincipalID; qc.RejectCodeID = log.RejectCodeID;
-                qc.DocketNumber = store.GetDocket(log.DocketID)?.DocketNumber; qc.SED1 = log.SED1; qc.SED2 = log.SED2;
-                qc.BarcodeEnd2ED1 = log.BarcodeEnd2ED1; qc.BarcodeEnd2ED2 = log.BarcodeEnd2ED2; qc.StatusID = log.StatusID;
-                qc.LogSpecificationID = log.LogSpecificationID; qc.Species = spec?.Species; qc.Grade = spec?.Grade; qc.Treatment = spec?.Treatment;
-                qc.CutLength = spec?.CutLength ?? 0; qc.SaleLength = spec?.SaleLength ?? 0; qc.UOM = spec?.UOM;
-                qc.EFFSED = log.SED1 == null || log.SED2 == null ? null : (float)Math.Round(Log.GetAverageSED(log.SED1.Value / 100, log.SED2.Value / 100) * 100);
-                return Http.Json(qc);
             }
         });
 
@@ -149,18 +111,6 @@ public static class ScaleRoutes
             }
         });
 
-        // [q-enc] {SessionId, LocationID, Barcode}: the logs with that barcode at the location.
-        app.MapGet("/api/log/LogsSearchByBarcodeMobile", (HttpRequest r) =>
-        {
-            var q = Http.QueryEnc(r);
-            var barcode = q.Get<string>("Barcode");
-            lock (store)
-            {
-                var loc = store.SessionLocation(q.Get<string>("SessionId"));
-                return Http.Json(store.Logs.Where(l => l.LocationID == loc && string.Equals(l.Barcode, barcode, StringComparison.OrdinalIgnoreCase))
-                    .Select(l => SearchView(store, l)).ToList());
-            }
-        });
     }
 
     /// <summary>A new unscaled log on the docket: ticketed with a barcode, or a pseudo log (NN) without one.</summary>
@@ -209,22 +159,4 @@ public static class ScaleRoutes
     /// <summary>scalelogUpdate to "&lt;docketId&gt;Scalelog": the changed logs, ends in metres.</summary>
     static void PushScaled(Store store, Docketsummary docket, List<StoredLog> logs) =>
         store.Hub.Push(docket.ID + "Scalelog", "scalelogUpdate", JsonConvert.SerializeObject(logs.Select(l => store.WorkerView(l, true)).ToList()));
-
-    static LogSearchResult SearchView(Store store, StoredLog l)
-    {
-        var docket = store.GetDocket(l.DocketID);
-        var row = store.GetRow(l.RowID);
-        var spec = store.GetLogSpec(l.LogSpecificationID);
-        return new LogSearchResult
-        {
-            ID = l.ID, Barcode = l.Barcode, StatusID = l.StatusID ?? 0, DeliveryDocketID = l.DocketID, DocketNumber = docket?.DocketNumber,
-            DocketStatusID = docket?.StatusID ?? 0, RowID = l.RowID, RowName = row?.RowName, Open = row?.Open, YardID = row?.YardID,
-            YardName = store.GetYard(row?.YardID)?.YardName, PrincipalID = l.PrincipalID, Principal = store.GetCompany(l.PrincipalID)?.FullName,
-            LogSpecificationID = l.LogSpecificationID, Species = spec?.Species, Grade = spec?.Grade, Treatment = spec?.Treatment,
-            SaleLength = spec?.SaleLength ?? 0, CutLength = spec?.CutLength ?? 0, UOM = spec?.UOM, UOMID = spec?.UOMID ?? 0,
-            SED1inCM = l.SED1, SED2inCM = l.SED2, AvgSEDinCM = l.SED1 == null || l.SED2 == null ? null : (float)Math.Round(Log.GetAverageSED(l.SED1.Value / 100, l.SED2.Value / 100) * 100),
-            Volume = l.Volume, Condition = l.Condition, ScaleUser = l.ScaleUser, ScaleDate = l.ScaleDate, LocationID = l.LocationID,
-            Truck = docket?.Truck, Trailer = docket?.Trailer, Carrier = store.GetCompany(docket?.CarrierID)?.FullName,
-        };
-    }
 }
