@@ -126,14 +126,12 @@ namespace LMSMobile
                 alert.SetPositiveButton(GetString(Resource.String.txttitleSelect), (senderAlert, args) =>
                 {
                     rejectreason = txtreason.Text;
-                    // After the reason is confirmed, the spinner goes back to the placeholder (ID
-                    // 0). Save will then send passed = true even though a reason is kept.
-                    cmbinspection.SetSelection(0);
                 });
 
                 alert.SetNegativeButton(GetString(Resource.String.lbl_cancel), (senderAlert, args) =>
                 {
                     rejectreason = "";
+                    cmbinspection.SetSelection(0);
                 });
 
                 alert.Create().Show();

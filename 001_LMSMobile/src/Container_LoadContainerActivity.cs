@@ -113,6 +113,12 @@ namespace LMSMobile
             cmbmode.ItemSelected += CmbMode_ItemSelected;
             cmbFace.ItemSelected += CmbFace_ItemSelected;
 
+            // This is the hub group that HubConnection_StateChanged subscribes to once the
+            // connection reaches Connected. It is built from the user's last location, so Value
+            // must be set by this point; it is set before the first await, since OnResume may
+            // connect the hub meanwhile.
+            groupName = MainActivity.CurrentUser.LastLocationId.Value + "ContainerTask,facelift";
+
             //container selection based on order
 
             if (MainActivity.NetworkAvailable(this))
@@ -132,9 +138,6 @@ namespace LMSMobile
                 linkedLogspecs = await WebService.GetLinkedLogspecs();
 
 
-                Instance.ContainerTaskEvent += Instance_ContainerTaskEvent;
-                Instance.ContainerFaceLiftEvent += Instance_ContainerFaceLiftEvent;
-                Instance.hubConnection.StateChanged += HubConnection_StateChanged;
                 // Start is called only from Disconnected, so a connection that is already starting
                 // or connected is not started twice.
                 if (Instance.hubConnection.State == Microsoft.AspNet.SignalR.Client.ConnectionState.Disconnected)
@@ -153,10 +156,6 @@ namespace LMSMobile
             pgbar.Visibility = ViewStates.Gone;
             temppath = global::Android.OS.Environment.GetExternalStoragePublicDirectory(global::Android.OS.Environment.DirectoryPictures).AbsolutePath;
             Window.SetSoftInputMode(SoftInput.StateAlwaysHidden);
-            // This is the hub group that HubConnection_StateChanged subscribes to once the
-            // connection reaches Connected. It is built from the user's last location, so Value
-            // must be set by this point.
-            groupName = MainActivity.CurrentUser.LastLocationId.Value + "ContainerTask,facelift";
             if (failedLogsTimer == null)
             {
                 // The timer fires right away and then every 30000 ms (30 s) to retry failed
@@ -173,8 +172,7 @@ namespace LMSMobile
                 CustomToast.ShowHideMsg(this, lblMsg, "", Sound.Type.Error, false);
                 if (MainActivity.NetworkAvailable(this))
                 {
-                    // These handlers are added again on every resume, on top of the ones added in
-                    // OnCreate. OnStop removes one copy of each.
+                    // These handlers are added on every resume; OnStop removes them.
                     Instance.ContainerTaskEvent += Instance_ContainerTaskEvent;
                     Instance.ContainerFaceLiftEvent += Instance_ContainerFaceLiftEvent;
                     Instance.hubConnection.StateChanged += HubConnection_StateChanged;

@@ -109,6 +109,10 @@ namespace LMSMobile
             OrderId = data.OrderID.GetValueOrDefault();
 
             cmbFace.ItemSelected += CmbFace_ItemSelected;
+            // Hub group name derived from the user's last location, e.g. location 12 gives
+            // "12ContainerTask,facelift". LastLocationId must have a value or this throws. It is
+            // set before the first await, since OnResume may connect the hub meanwhile.
+            groupName = MainActivity.CurrentUser.LastLocationId.Value.ToString() + "ContainerTask,facelift";
 
             if (MainActivity.NetworkAvailable(this))
             {
@@ -145,9 +149,6 @@ namespace LMSMobile
             temppath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryPictures).AbsolutePath;
             this.Window.SetSoftInputMode(SoftInput.StateAlwaysHidden);
 
-            // Hub group name derived from the user's last location, e.g. location 12 gives
-            // "12ContainerTask,facelift". LastLocationId must have a value or this throws.
-            groupName = MainActivity.CurrentUser.LastLocationId.Value.ToString() + "ContainerTask,facelift";
         }
 
         /// <summary>

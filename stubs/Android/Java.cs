@@ -115,7 +115,9 @@ namespace Java.Net
 
         public static URI Create(string str) => new URI(new System.Uri(str, UriKind.RelativeOrAbsolute));
 
-        public string Path => uri.IsAbsoluteUri ? System.Uri.UnescapeDataString(uri.AbsolutePath) : uri.OriginalString;
+        /// <summary>As Java reads it: "file:/a/b" (which .NET leaves relative) has the path "/a/b".</summary>
+        public string Path => uri.IsAbsoluteUri ? System.Uri.UnescapeDataString(uri.AbsolutePath)
+            : uri.OriginalString.StartsWith("file:/") ? System.Uri.UnescapeDataString(uri.OriginalString.Substring(5)) : uri.OriginalString;
 
         public override string ToString() => uri.ToString();
     }
