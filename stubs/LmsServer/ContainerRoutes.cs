@@ -374,7 +374,7 @@ public static class ContainerRoutes
         l.totalloadedWeight = (float)Math.Round(logs.Sum(x => x.Weight ?? 0), 3);
     }
 
-    /// <summary>A container as the screens read it: counts, volume and net weight from its logs.</summary>
+    /// <summary>A container as the screens read it: counts, volume and net weight from its logs; no seal yet reads "" (the seal screen compares it).</summary>
     static ContainerByOrder View(Store store, StoredContainer c)
     {
         var logs = store.ContainerLogs(c.ID).ToList();
@@ -384,7 +384,7 @@ public static class ContainerRoutes
             ID = c.ID, LocationID = c.LocationID, StatusID = c.StatusID, ContainerNumber = c.ContainerNumber, SizeCodeID = c.SizeCodeID, YardID = c.YardID ?? 0,
             MaxGrossWeight = c.MaxGrossWeight, TareWeight = c.TareWeight, TargetWeight = c.TargetWeight, MixedLoads = c.MixedLoads,
             HasMixedLoads = logs.Select(l => l.LogSpecificationID).Distinct().Count() > 1, ContainerReleaseID = c.ContainerReleaseID,
-            PassedInspection = c.PassedInspection, RejectReason = c.RejectReason, SealNumber = c.SealNumber, SealDate = c.SealDate,
+            PassedInspection = c.PassedInspection, RejectReason = c.RejectReason, SealNumber = c.SealNumber ?? "", SealDate = c.SealDate,
             LogCount = logs.Count, LogVolume = Math.Round(logs.Sum(l => (double)(l.Volume ?? 0)), 3), LogWeight = Math.Round(logs.Sum(l => (double)(l.Weight ?? 0)), 3),
             NetWeight = c.MaxGrossWeight - c.TareWeight, ScaleRate = spec?.ScaleRate, PrincipalID = spec?.PrincipalID, Principal = spec?.PrincipalShort,
             ReleaseNumber = store.ContainerReleases.FirstOrDefault(x => x.ID == c.ContainerReleaseID)?.ReleaseNumber,
