@@ -29,6 +29,7 @@ public static class LmsServerApp
         ScaleRoutes.Map(app, store);
         RailRoutes.Map(app, store);
         QualityRoutes.Map(app, store);
+        ContainerRoutes.Map(app, store);
         store.Hub.Map(app);
         return app;
     }

@@ -219,15 +219,16 @@ public static class QualityRoutes
             }
         });
 
-        // [path] sid/principalId/orderId/loc → the principal's specs (or, with principal 0, those of the order's principal), with grade SED ranges.
+        // [path] sid/principalId/orderId/loc → the principal's specs, or (0, order) those of the order, with grade SED ranges.
         app.MapGet("/api/logspec/GetLogSpecificationsByPrincipal/{sid}/{principal}/{order}/{loc}", (string sid, int principal, int order, string loc) =>
         {
             lock (store)
             {
                 var session = store.GetSession(sid);
                 if (session == null) return Http.Json(new List<LogSpecificationForMobile>());
-                if (principal == 0) principal = store.Orders.FirstOrDefault(o => o.ID == order)?.PrincipalID ?? 0;
-                return Http.Json(store.LogSpecs.Where(s => s.PrincipalID == principal && s.Active != false).Select(s =>
+                // With an order: the specs of the rows allocated to it.
+                var ids = store.Rows.Where(w => order > 0 && w.OrderID == order).Select(w => w.LogSpecificationID).ToHashSet();
+                return Http.Json(store.LogSpecs.Where(s => s.Active != false && (order > 0 ? ids.Contains(s.ID) : s.PrincipalID == principal)).Select(s =>
                 {
                     var range = store.GradeRanges.FirstOrDefault(g => g.GradeID == s.GradeID);
                     return new LogSpecificationForMobile
