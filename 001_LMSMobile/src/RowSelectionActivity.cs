@@ -145,9 +145,8 @@ namespace LMSMobile
             if (FilterValues != string.Empty)
             {
                 Filters = FilterValues.Split(',').ToList();
-                // This matches a row's full Country string, so a row listing several countries
-                // passes only if that exact combined string was selected.
-                InspectionRowsFiltered = InspectionRowsFiltered.Where(ir => Filters.Contains(ir.Country)).ToList();
+                // A row listing several countries passes when any of them is selected.
+                InspectionRowsFiltered = InspectionRowsFiltered.Where(ir => ir.Country.Split(',').Any(c => Filters.Contains(c))).ToList();
             }
 
             Button btnFilter = (Button)FindViewById(Resource.Id.btnFilter);
