@@ -176,7 +176,7 @@ namespace Phone
         bool Waiting => queue.Count > 0 || (context.Operations > 0 && Dialogs.Count == 0) || http.InFlight > 0;
         bool Busy => Waiting || running != 0;
 
-        /// <summary>Waits until the UI thread has nothing queued, no async handler is unfinished and no request is out; then lays out the screen.</summary>
+        /// <summary>Waits until the UI thread has nothing queued, no async handler is unfinished (but for those awaiting an open dialog) and no request is out; then lays out the screen.</summary>
         public void WaitIdle()
         {
             var deadline = DateTime.UtcNow + IdleTimeout;
