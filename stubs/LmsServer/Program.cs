@@ -30,6 +30,7 @@ public static class LmsServerApp
         RailRoutes.Map(app, store);
         QualityRoutes.Map(app, store);
         ContainerRoutes.Map(app, store);
+        InspectionRoutes.Map(app, store);
         store.Hub.Map(app);
         return app;
     }
