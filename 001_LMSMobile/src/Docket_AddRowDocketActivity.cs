@@ -357,9 +357,9 @@ namespace LMSMobile
                                                 // → 10 in lines and 27 out of lines.
                                                 int solinlines = (int)Math.Ceiling(dd.LogCount * dd.ScaleRate);
                                                 var tobj = JObject.FromObject(new {
-                                                    docketsummary = dd,
-                                                    logsinlines = solinlines,
-                                                    logsoutoflines = dd.LogCount - solinlines
+                                                    docket = dd,
+                                                    toaddreallogs = solinlines,
+                                                    toaddpseudologs = dd.LogCount - solinlines
                                                 });
                                                 Intent ij = new Intent(this, typeof(Docket_AllocateTicketsActivity));
                                                 ij.PutExtra("data", tobj.ToString());

@@ -379,7 +379,7 @@ namespace LMSMobile
                                                         // 10.
                                                         int quantity = (int)Math.Ceiling(Math.Round((double)(dd.LogCount * dd.ScaleRate), 2));
 
-                                                        JObject jout = JObject.FromObject(new { docket = dd, quantity, remainder = dd.LogCount - quantity });
+                                                        JObject jout = JObject.FromObject(new { docket = dd, toaddreallogs = quantity, toaddpseudologs = dd.LogCount - quantity });
 
                                                         Intent intent = new Intent(this, typeof(Docket_AllocateTicketsActivity));
                                                         intent.PutExtra("data", jout.ToString());

@@ -588,10 +588,10 @@ namespace LMSMobile
                         {
                             string message = GetString(Resource.String.generic_successupdate) + ". " + GetString(Resource.String.request_allocate_tickets);
 
-                            // scaled_full_to_alloc is the change in the unscaled rest and can be
+                            // toaddpseudologs is the change in the unscaled rest and can be
                             // zero or negative. For example, 10 at 0.3 moving to 10 at 0.5 gives
                             // 5-3 = 2 to allocate and 5-7 = -2 here.
-                            JObject body = JObject.FromObject(new { docdetail = newdockdet, unscaled_to_alloc = newlogscaled - oldlogscaled, scaled_full_to_alloc = newlogtotalscale - oldlogtotalscale });
+                            JObject body = JObject.FromObject(new { docket = newdockdet, toaddreallogs = newlogscaled - oldlogscaled, toaddpseudologs = newlogtotalscale - oldlogtotalscale });
 
                             CustomToast.DispatchNotification(this, message, Sound.Type.Success);
                             var intent = new Intent(this, typeof(Docket_AllocateTicketsActivity));
@@ -606,7 +606,7 @@ namespace LMSMobile
                             // Both dealloc numbers are old minus new for the scaled part but new
                             // minus old for the rest. Going from 10 at 0.5 to 10 at 0.3 sends 2
                             // and 7-5 = 2.
-                            JObject body = JObject.FromObject(new { docdetail = newdockdet, unscaled_to_dealloc = oldlogscaled - newlogscaled, scaled_full_to_dealloc = newlogtotalscale - oldlogtotalscale });
+                            JObject body = JObject.FromObject(new { docket = newdockdet, toremovereallogs = oldlogscaled - newlogscaled, toaddpseudologs = newlogtotalscale - oldlogtotalscale });
 
                             CustomToast.DispatchNotification(this, message, Sound.Type.Success);
                             var intent = new Intent(this, typeof(Docket_DeallocateTicketsActivity));
@@ -755,7 +755,7 @@ namespace LMSMobile
                     // Unlike a save, the whole new scaled part is sent to be allocated, not the
                     // difference. This is only offered when no logs on the docket are ticketed
                     // yet.
-                    JObject body = JObject.FromObject(new { docdetail = newdockdet, unscaled_to_alloc = newlogscaled, scaled_full_to_alloc = newlogtotalscale - oldologtotalscale });
+                    JObject body = JObject.FromObject(new { docket = newdockdet, toaddreallogs = newlogscaled, toaddpseudologs = newlogtotalscale - oldologtotalscale });
 
                     var intent = new Intent(this, typeof(Docket_AllocateTicketsActivity));
                     intent.PutExtra("data", body.ToString());

@@ -211,7 +211,7 @@ namespace LMSMobile.DocketManagement
                 if (string.IsNullOrWhiteSpace(docket.DocketNumber))
                     sbLog.AppendLine(GetString(Resource.String.Scan_NoDocket));
                 // LogSpecificationID stays below 1 unless a positive "lsid" was parsed.
-                if (docket.LogSpecificationID < 1)
+                if ((docket.LogSpecificationID ?? 0) < 1)
                     sbLog.AppendLine(GetString(Resource.String.Scan_NoLogSpec));
                 if (sbLog.Length > 0)
                 {
