@@ -79,5 +79,152 @@ namespace LMSMobile.Tests
             Assert.Equal(new[] { "7000401", "7000402", "7000403", "7000404" },
                 run.Store.DocketLogs(docket.ID).Select(l => l.StatusID == 1 ? l.Barcode : "?").ToArray());
         }
+
+        [Fact]
+        public void PhotographDocketPackets()
+        {
+            using var run = Docket("scaler", "scaler2024");
+            run.Device.Tap("lstMenu", 0);
+            Assert.Equal(new[] { "Ready | D7001 | 10", "Processing | D7002 | 8", "Preadviced | D7003 | 6", "Processing | D7021 | 2" }, run.Rows("lstDocketListView"));
+            run.Device.Type("txtPhotoDOcketFilterText", " 7002");
+            Assert.Equal(new[] { "Processing | D7002 | 8" }, run.Rows("lstDocketListView"));
+            run.Device.Tap("lstDocketListView", 0);
+            Assert.Equal("Docket_ImageDocketDetailsActivity", run.Screen);
+            Assert.Contains("Docket number: | D7002", run.Rows("dockets"));
+            Assert.Contains("Row name: | A2", run.Rows("dockets"));
+
+            run.Device.Tap("RecyclerView#1", 0);
+            Assert.Contains("camera: waiting for a photo", run.Show());
+            run.Device.Camera(Jpeg(run));
+            var image = run.Store.ItemImages.Single();
+            Assert.Equal((202, 1), (image.ItemID, image.PacketNumber));
+            run.Device.Tap("RecyclerView#1", 0);
+            Assert.Equal(new[] { "", "+" }, run.Rows("RecyclerView#2"));
+            run.Device.Tap("RecyclerView#2", 1);
+            run.Device.Camera(Jpeg(run));
+            Assert.Equal(new int?[] { 1, 1 }, run.Store.ItemImages.Select(i => i.PacketNumber).ToArray());
+            run.Device.Tap("RecyclerView#2", 0);
+            var preview = run.Show();
+            Assert.Contains("-- dialog: Image Preview", preview);
+            Assert.Contains("image 64x48", preview);
+        }
+
+        [Fact]
+        public void AddRowDocketTakesTheDateAsNumberAndTransportModeThree()
+        {
+            using var run = Docket("scaler", "scaler2024");
+            run.Device.Tap("lstMenu", 2);
+            Assert.Equal("Docket_AddRowDocketActivity", run.Screen);
+            Assert.Matches("txtDocketnumber EditText \"\\d{8}-\\d{6}\"", run.Show());
+            run.Device.Pick("cmbPrincipal", "Tasman Forest Products");
+            PickSpec(run, "A", "12.1/12");
+            run.Device.Pick("cmbYard", "North Yard");
+            run.Device.Pick("cmbRow", "A1");
+            run.Device.Type("txtLogCount", "2");
+            run.Device.Tap("Button#1");
+            Assert.Equal("Docket_AllocateTicketsActivity", run.Screen);
+            Assert.Contains("lblreqticket TextView \"Required: 2\"", run.Show());
+
+            var docket = run.Store.Dockets.Last();
+            Assert.Matches("^\\d{14}$", docket.DocketNumber);
+            Assert.Equal((1, 3, 1), (docket.LocationID, docket.TransportModeId, docket.RowID));
+        }
+
+        /// <summary>Depot user: Docket → Edit → in-depot → the docket picked.</summary>
+        static AppRun EditDocket(string number)
+        {
+            var run = Docket("depot", "depot2024");
+            run.Device.Tap("lstMenu", 2);
+            run.Device.DialogButton("positive");
+            Assert.Equal("Docket_EditTruckDocketActivity", run.Screen);
+            run.Device.Pick("cmbDocket", number);
+            return run;
+        }
+
+        [Fact]
+        public void EditTruckDocketRaisingTheRateAllocatesTheNewTickets()
+        {
+            using var run = EditDocket("D7011");
+            Assert.Contains("btnReallocate Button", run.Show());
+            run.Device.Pick("cmbDocket", "D7010");
+            var screen = run.Show();
+            Assert.Contains("lblOpid TextView \"OP00210\"", screen);
+            Assert.Contains("txtScaleRate EditText \"50\"", screen);
+            Assert.Contains("cmbRow Spinner = \"D1\"", screen);
+            Assert.DoesNotContain("btnReallocate", screen);
+
+            run.Device.Type("txtScaleRate", "100");
+            run.Device.Tap("Button#1");
+            Assert.Equal("Docket_AllocateTicketsActivity", run.Screen);
+            Assert.Contains("lblreqticket TextView \"Required: 2\"", run.Show());
+            run.Device.Scan("txtfirstticket", "7000103");
+            run.Device.Tap("Button#1");
+            Assert.Equal("Docket_EditTruckDocketActivity", run.Screen);
+
+            var docket = run.Store.GetDocket(210);
+            Assert.Equal((4, 1f), (docket.LogCount, docket.ScaleRate));
+            Assert.Equal(new[] { "7000101", "7000102", "7000103", "7000104" }, run.Store.DocketLogs(210).Select(l => l.Barcode).ToArray());
+        }
+
+        [Fact]
+        public void EditTruckDocketLoweringTheRateDeallocatesScannedTickets()
+        {
+            using var run = EditDocket("D7010");
+            run.Device.Type("txtScaleRate", "25");
+            run.Device.Tap("Button#1");
+            Assert.Equal("Docket_DeallocateTicketsActivity", run.Screen);
+            Assert.Contains("lblreqticket TextView \"Required: 1\"", run.Show());
+            run.Device.Scan("txtScanTicket", "7000101");
+            Assert.Equal(new[] { "7000101" }, run.Rows("lstbarcode"));
+            run.Device.Tap("btnSave");
+            Assert.Equal(new[] { "Docket deallocated" }, run.Device.Toasts);
+
+            var logs = run.Store.DocketLogs(210).ToList();
+            Assert.Equal(new[] { "7000102" }, logs.Where(l => l.Ticketed).Select(l => l.Barcode).ToArray());
+            Assert.Equal(3, logs.Count(l => !l.Ticketed));
+            Assert.Equal(0.25f, run.Store.GetDocket(210).ScaleRate);
+        }
+
+        [Fact]
+        public void RegradeACompleteDocketScaledToday()
+        {
+            using var run = Docket("scaler", "scaler2024");
+            run.Device.Tap("lstMenu", 4);
+            run.Device.Scan("txtScan", "7000201");
+            Assert.Contains("Docket number: | D7020", run.Rows("lstLogInfo"));
+            run.Device.Tap("btnRegrade");
+            run.Device.Pick("Spinner#1", "Tasman Forest Products");
+            PickSpec(run, "K", "4.1/4");
+            Assert.Contains("btnRegrade Button \"Confirm\"", run.Show());
+            run.Device.Tap("btnRegrade");
+            Assert.Equal(new[] { "Regraded" }, run.Device.Toasts);
+
+            Assert.Equal(2, run.Store.GetDocket(220).LogSpecificationID);
+            Assert.All(run.Store.DocketLogs(220), l => Assert.Equal((2, 2), (l.LogSpecificationID, l.RowID)));
+        }
+
+        const string QR = "{\"dkt\":\"Q7001\",\"lsid\":1,\"pcs\":12,\"plt\":\"QRT701\",\"drv\":\"Kim\",\"fmoid\":50,\"forid\":201,\"conid\":205,\"carid\":30,\"std\":\"S7\",\"yard\":\"North Yard\",\"row\":\"A1\"}";
+
+        [Fact]
+        public void QRDocketIsCheckedThenCreated()
+        {
+            using var run = Docket("scaler", "scaler2024");
+            run.Device.Tap("lstMenu", 5);
+            Assert.Equal("Docket_QRAddTruckDocketActivity", run.Screen);
+            run.Device.Scan("txt_Scan", QR);
+            var rows = run.Rows("lstloginfo");
+            Assert.Contains("Docket number | Q7001", rows);
+            Assert.Contains("Forest | Kaingaroa North", rows);
+            run.Device.Tap("btnCreateDocket");
+            Assert.Equal(new[] { "Docket created" }, run.Device.Toasts);
+            var docket = run.Store.Dockets.Single(d => d.DocketNumber == "Q7001");
+            Assert.Equal((1, 10, 12, 1, 30, "QRT701"), (docket.LocationID, docket.PrincipalID, docket.LogCount, docket.RowID, docket.CarrierID, docket.Truck));
+
+            run.Device.Tap("Button#1");
+            run.Device.Barcode(QR);
+            Assert.Equal("Docket_QRAddTruckDocketActivity", run.Screen);
+            run.Device.Tap("btnCreateDocket");
+            Assert.Equal(new[] { "Docket number already exists" }, run.Device.Toasts);
+        }
     }
 }
