@@ -674,6 +674,7 @@ namespace LMSMobile
                                     PrincipalID = PrincipalId,
                                     LocationID = (int)MainActivity.CurrentUser.LastLocationId,
                                     LogSpecificationID = newlspecId,
+                                    LogCount = int.Parse(txtlogcount.Text),
                                     DocketNumber = Regex.Replace(txtdocket.Text.Trim().ToUpper(), "[^0-9a-zA-Z]+", ""),
                                     TransportModeId = (int)TransportMode.Road,
                                     IsDelivery = false,

@@ -226,5 +226,70 @@ namespace LMSMobile.Tests
             run.Device.Tap("btnCreateDocket");
             Assert.Equal(new[] { "Docket number already exists" }, run.Device.Toasts);
         }
+
+        /// <summary>Types into a field one key at a time, as a user does (the out-docket screen takes longer bursts for scans).</summary>
+        static void Key(AppRun run, string view, string text)
+        {
+            for (int i = 1; i <= text.Length; i++) run.Device.Type(view, text.Substring(0, i));
+        }
+
+        [Fact]
+        public void TruckOutOfTheDepotLoadsLogsAndDispatches()
+        {
+            using var run = Docket("depot", "depot2024");
+            run.Device.Tap("lstMenu", 1);
+            run.Device.DialogButton("negative");
+            Assert.Equal("Docket_AddTruckOutDepotDocketActivity", run.Screen);
+            run.Device.Type("txtdocket", "D7200");
+            Key(run, "txtTruck", "TRK72");
+            run.Device.Pick("spnCarrier", "BTC");
+            run.Device.Tap("btnLogspec");
+            run.Device.Pick("Spinner#1", "Tasman Forest Products");
+            PickSpec(run, "A", "12.1/12");
+            run.Device.Type("txtlogcount", "3");
+            run.Device.Tap("imgbtn");
+            Assert.Equal(new[] { "Out docket added successfully" }, run.Device.Toasts);
+            run.Device.Camera(Jpeg(run));
+            Assert.Contains("imgbtn ImageButton image 70x70", run.Show());
+            var docket = run.Store.Dockets.Single(d => d.DocketNumber == "D7200");
+            Assert.Equal((false, 2, "TRK72", 30, 1, 3), (docket.IsDelivery, docket.LocationID, docket.Truck, docket.CarrierID, docket.LogSpecificationID, docket.LogCount));
+            Assert.Single(run.Store.ItemImages, i => i.ItemID == docket.ID);
+
+            run.Device.Scan("txtscaninput", "7000301");
+            run.Device.Scan("txtscaninput", "7000302");
+            var screen = run.Show();
+            Assert.Contains("lblscanned TextView \"2\"", screen);
+            Assert.Contains("lbltogo TextView \"1\"", screen);
+            Assert.Equal(new[] { "7000302 | Loaded", "7000301 | Loaded" }, run.Rows("ListView1"));
+
+            run.Device.Tap("btndispatch");
+            run.Device.Pick("cmbRecipientMarshaller", "ISO Marshalling");
+            run.Device.DialogButton("positive");
+            Assert.Equal("Docket_DocketMenuActivity", run.Screen);
+
+            Assert.Equal((7, 1, 21), (docket.StatusID, docket.DestinationID, docket.MarshallerId));
+            Assert.All(run.Store.LoadedLogs(docket.ID), l => Assert.Equal(3, l.StatusID));
+            var inbound = run.Store.Dockets.Single(d => d.DocketNumber == "D7200" && d.LocationID == 1);
+            Assert.Equal((true, true, 2), (inbound.IsDelivery, inbound.InTransit, inbound.LogCount));
+            Assert.Equal(new[] { "7000301", "7000302" }, run.Store.DocketLogs(inbound.ID).Select(l => l.StatusID == 1 ? l.Barcode : "?").ToArray());
+        }
+
+        [Fact]
+        public void EditingAnOutDocketResumesLoadingAndLeavingCompletesIt()
+        {
+            using var run = Docket("depot", "depot2024");
+            run.Device.Tap("lstMenu", 2);
+            run.Device.DialogButton("negative");
+            run.Device.Pick("spnDocket", "D7040");
+            var screen = run.Show();
+            Assert.Contains("lblOpid TextView \"OP00240\"", screen);
+            Assert.Contains("txtTruck EditText \"TRK740\"", screen);
+            Assert.Contains("txtlogcount EditText \"3\"", screen);
+            run.Device.Scan("txtscaninput", "7000303");
+            Assert.Equal(new[] { "7000303 | Loaded", "7000306 | Loaded" }, run.Rows("ListView1"));
+            Assert.Equal(240, run.Store.GetLog("7000303").OutDocketID);
+            run.Device.Back();
+            Assert.Equal(6, run.Store.GetDocket(240).StatusID);
+        }
     }
 }
