@@ -291,5 +291,97 @@ namespace LMSMobile.Tests
             run.Device.Back();
             Assert.Equal(6, run.Store.GetDocket(240).StatusID);
         }
+
+        [Fact]
+        public void AddTruckDocketRefusesEachMissingFieldAndAnExistingNumber()
+        {
+            using var run = Docket("depot", "depot2024");
+            run.Device.Tap("lstMenu", 1);
+            run.Device.DialogButton("positive");
+            void Expect(string toast)
+            {
+                run.Device.Tap("Button#1");
+                Assert.Equal(new[] { toast }, run.Device.Toasts);
+                Assert.Equal("Docket_AddTruckDocketActivity", run.Screen);
+            }
+            Expect("Please enter a docket number");
+            run.Device.Type("txtDocketnumber", "D7010");
+            Expect("Please select a principal first");
+            run.Device.Pick("cmbPrincipal", "Tasman Forest Products");
+            run.Device.DialogButton("negative");
+            Expect("Please select a principal first");
+            run.Device.Pick("cmbPrincipal", "Tasman Forest Products");
+            PickSpec(run, "A", "12.1/12");
+            run.Device.Type("txtScaleRate", "");
+            Expect("Valid scale rate must be a valid integer");
+            run.Device.Type("txtScaleRate", "101");
+            Expect("Valid scale rate must be less than or equal to 100");
+            run.Device.Type("txtScaleRate", "100");
+            Expect("Please select yard");
+            run.Device.Pick("cmbYard", "Depot Yard");
+            Expect("Please select row");
+            run.Device.Pick("cmbRow", "D1");
+            Expect("Duplicate docket, check");
+            Assert.Single(run.Store.Dockets, d => d.DocketNumber == "D7010");
+        }
+
+        [Fact]
+        public void TicketsAlreadyInUseOrNotOnTheDocketAreRefused()
+        {
+            using var run = EditDocket("D7010");
+            run.Device.Type("txtScaleRate", "100");
+            run.Device.Tap("Button#1");
+            run.Device.Scan("txtfirstticket", "7000201");
+            run.Device.Tap("Button#1");
+            Assert.Equal(new[] { "Client already has RFC" }, run.Device.Toasts);
+            Assert.Equal("Docket_AllocateTicketsActivity", run.Screen);
+            Assert.Equal(2, run.Store.DocketLogs(210).Count(l => l.Ticketed));
+
+            run.Device.Back();
+            run.Device.Pick("cmbDocket", "D7010");
+            run.Device.Type("txtScaleRate", "25");
+            run.Device.Tap("Button#1");
+            Assert.Equal("Docket_DeallocateTicketsActivity", run.Screen);
+            run.Device.Scan("txtScanTicket", "7000201");
+            Assert.Equal(new[] { "7000201: not my docket ticket" }, run.Device.Toasts);
+            run.Device.Scan("txtScanTicket", "7000102");
+            run.Store.GetLog("7000102").StatusID = 2;
+            run.Device.Tap("btnSave");
+            Assert.Equal(new[] { "Final in-leg deallocation error" }, run.Device.Toasts);
+            Assert.True(run.Store.GetLog("7000102").Active);
+        }
+
+        [Fact]
+        public void RegradeQRAndTruckOutRefuseWhatTheyCannotTake()
+        {
+            using var run = Docket("scaler", "scaler2024");
+            run.Device.Tap("lstMenu", 4);
+            run.Device.Scan("txtScan", "7000211");
+            Assert.Equal(new[] { "DOCKET IN PROGRESS" }, run.Device.Toasts);
+            Assert.DoesNotContain("btnRegrade", run.Show());
+            run.Device.Back();
+
+            run.Device.Tap("lstMenu", 5);
+            run.Device.Scan("txt_Scan", "{\"pcs\":12,\"plt\":\"QRT701\",\"drv\":\"Kim\"}");
+            Assert.Contains("txtMsg TextView \"No docket" + Environment.NewLine + "No log spec", run.Show());
+            Assert.DoesNotContain("btnCreateDocket", run.Show());
+            run.Device.Scan("txt_Scan", QR.Replace("\"fmoid\":50", "\"fmoid\":60"));
+            Assert.Contains("txtMsg TextView \"60 ", run.Show());
+            run.Device.Scan("txt_Scan", QR.Replace("Q7001", "D7001"));
+            run.Device.Tap("btnCreateDocket");
+            Assert.Equal(new[] { "Docket number already exists" }, run.Device.Toasts);
+
+            run.Start();
+            run.Login("depot", "depot2024");
+            run.Device.Tap("lstmainitem", 1);
+            run.Device.Tap("lstMenu", 2);
+            run.Device.DialogButton("negative");
+            run.Device.Pick("spnDocket", "D7040");
+            run.Device.Scan("txtscaninput", "7000201");
+            Assert.Equal(new[] { "7000201 not found" }, run.Device.Toasts);
+            run.Device.Scan("txtscaninput", "7000311");
+            Assert.Equal(new[] { "7000311 logspec mismatch with the docket" }, run.Device.Toasts);
+            Assert.Equal(new[] { "7000306" }, run.Store.LoadedLogs(240).Select(l => l.Barcode).ToArray());
+        }
     }
 }
