@@ -31,6 +31,7 @@ public static class LmsServerApp
         QualityRoutes.Map(app, store);
         ContainerRoutes.Map(app, store);
         InspectionRoutes.Map(app, store);
+        DocketRoutes.Map(app, store);
         store.Hub.Map(app);
         return app;
     }

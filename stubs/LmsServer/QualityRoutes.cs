@@ -233,14 +233,14 @@ public static class QualityRoutes
                     var range = store.GradeRanges.FirstOrDefault(g => g.GradeID == s.GradeID);
                     return new LogSpecificationForMobile
                     {
-                        ID = s.ID.Value, CutLength = s.CutLength, SaleLength = s.SaleLength, ScaleRate = s.ScaleRate, PrincipalID = s.PrincipalID,
+                        ID = s.ID.Value, CutLength = s.CutLength, SaleLength = s.SaleLength, ScaleRate = (float)Math.Round((s.ScaleRate ?? 1) * 100), PrincipalID = s.PrincipalID,
                         Principal = s.PrincipalShort, AvgPieceSize = s.AvgPieceSize, ConcatenateLogspec = Store.SpecText(s),
                         RowExists = store.Rows.Any(w => w.LogSpecificationID == s.ID && w.LocationID == session.LocationId),
                         Species = new Species { SpeciesID = s.SpeciesID, ShortCode = s.Species },
                         Grade = new Grade { GradeID = s.GradeID, ShortCode = s.Grade, FullName = s.Grade, GradeMinSED = range?.MinSED, GradeMaxSED = range?.MaxSED },
                         Treatment = new Treatment { TreatmentID = s.TreatmentID, ShortCode = s.Treatment, FullName = s.Treatment },
                         UOM = new UOM { UOMID = s.UOMID, ShortCode = s.UOM, FullName = s.UOM },
-                        SCLengths = new SaleCutLengths { CutLength = s.CutLength, SaleLength = s.SaleLength, SaleCutLength = $"{s.SaleLength}/{s.CutLength}" },
+                        SCLengths = new SaleCutLengths { CutLength = s.CutLength, SaleLength = s.SaleLength, SaleCutLength = $"{s.CutLength}/{s.SaleLength}" },
                     };
                 }).ToList());
             }

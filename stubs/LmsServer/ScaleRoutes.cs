@@ -9,22 +9,6 @@ public static class ScaleRoutes
 {
     public static void Map(WebApplication app, Store store)
     {
-        // [q-enc] {SessionID, locationID, Scannedbarcode | ScanTypeDocket}: the inbound docket owning the log, or by docket number.
-        app.MapGet("/api/docket/GetDeliveryDocketSummaryMobile", (HttpRequest r) =>
-        {
-            var q = Http.QueryEnc(r);
-            var barcode = q.Get<string>("Scannedbarcode");
-            var number = q.Get<string>("ScanTypeDocket");
-            lock (store)
-            {
-                var loc = store.SessionLocation(q.Get<string>("SessionID"));
-                var docket = barcode != null
-                    ? store.GetDocket(store.GetLog(barcode) is { LocationID: var l } log && l == loc ? log.DocketID : null)
-                    : store.Dockets.FirstOrDefault(d => d.LocationID == loc && d.IsDelivery && string.Equals(d.DocketNumber, number, StringComparison.OrdinalIgnoreCase));
-                return Http.Json(docket == null ? new Docketsummary() : store.DocketView(docket));
-            }
-        });
-
         // [q-enc] {SessionID, locationID, docketid}: the docket's details, as a one-element list.
         app.MapGet("/api/docket/GetDocketsFaster", (HttpRequest r) =>
         {
@@ -33,45 +17,7 @@ public static class ScaleRoutes
             {
                 var loc = store.SessionLocation(q.Get<string>("SessionID"));
                 var docket = store.GetDocket(q.Get<int?>("docketid"));
-                return Http.Json(docket == null || docket.LocationID != loc ? new List<Docketsummary>() : new List<Docketsummary> { store.DocketView(docket) });
-            }
-        });
-
-        // [body] allocates ticket barcodes to a docket (new logs), or takes them off it; adds or removes pseudo logs.
-        app.MapPost("/api/docket/MobileAllocationDeallocation", async (HttpRequest r) =>
-        {
-            var b = await Http.Body(r);
-            var barcodes = (b.Get<List<string>>("lstbarcode") ?? new()).Select(s => s.Trim().ToUpperInvariant()).ToList();
-            lock (store)
-            {
-                var docket = store.GetDocket(b.Get<int?>("docketId"));
-                if (store.GetSession(b.Get<string>("sessionId")) == null) return Http.Json(ReturnCode.SQL_INVALID_SESSION);
-                if (docket == null) return Http.Json(ReturnCode.GENERAL_INVALID_ID);
-                var changed = new List<StoredLog>();
-                if (b.Get<bool>("newLogScanned"))
-                {
-                    if (barcodes.Any(c => store.GetLog(c) != null)) return Http.Json(ReturnCode.LOG_DUPLICATES_FOUND);
-                    changed.AddRange(barcodes.Select(c => AddLog(store, docket, c)));
-                }
-                else
-                {
-                    var logs = barcodes.Select(c => store.GetLog(c)).ToList();
-                    if (logs.Any(l => l == null || l.DocketID != docket.ID)) return Http.Json(ReturnCode.LOG_INVALID_ID);
-                    if (logs.Any(l => l.StatusID != 1)) return Http.Json(ReturnCode.LOG_STATUS_INVALID);
-                    logs.ForEach(l => { l.Active = false; l.ChangedUtc = DateTime.UtcNow; });
-                    changed.AddRange(logs);
-                }
-                var pseudo = b.Get<int>("pseudologstoadd");
-                for (int i = 0; i < pseudo; i++) changed.Add(AddLog(store, docket, null));
-                foreach (var l in store.Logs.Where(l => l.Active && !l.Ticketed && l.DocketID == docket.ID && l.StatusID == 1).Take(-pseudo).ToList())
-                {
-                    l.Active = false;
-                    changed.Add(l);
-                }
-                docket.LogCount = b.Get<int>("logcount");
-                docket.ScaleRate = b.Get<float?>("scalerate") ?? docket.ScaleRate;
-                if (changed.Count > 0) PushScaled(store, docket, changed);
-                return Http.Json(ReturnCode.OK);
+                return Http.Json(docket == null || docket.LocationID != loc ? new List<Docketsummary>() : new List<Docketsummary> { store.Project(docket) });
             }
         });
 
@@ -113,20 +59,6 @@ public static class ScaleRoutes
 
     }
 
-    /// <summary>A new unscaled log on the docket: ticketed with a barcode, or a pseudo log (NN) without one.</summary>
-    static StoredLog AddLog(Store store, Docketsummary docket, string barcode)
-    {
-        var log = new StoredLog
-        {
-            ID = Store.NextId(store.Logs, l => l.ID), Active = true, Ticketed = barcode != null, DocketID = docket.ID.Value,
-            LocationID = docket.LocationID, PrincipalID = docket.PrincipalID ?? 0, LogSpecificationID = docket.LogSpecificationID ?? 0,
-            RowID = docket.RowID, StatusID = 1, CreateDate = DateTime.Now,
-        };
-        log.Barcode = barcode ?? "NN" + log.ID;
-        store.Logs.Add(log);
-        return log;
-    }
-
     /// <summary>
     /// Saves one log's ends: 102005 when its docket is already complete (UOM 1), 2100 for an unknown log.
     /// The volume comes from the spec's sale length (JAS for UOM 1, both ends for UOM 2 and 4); the
@@ -157,6 +89,12 @@ public static class ScaleRoutes
     }
 
     /// <summary>scalelogUpdate to "&lt;docketId&gt;Scalelog": the changed logs, ends in metres.</summary>
-    static void PushScaled(Store store, Docketsummary docket, List<StoredLog> logs) =>
-        store.Hub.Push(docket.ID + "Scalelog", "scalelogUpdate", JsonConvert.SerializeObject(logs.Select(l => store.WorkerView(l, true)).ToList()));
+    public static void PushScaled(Store store, Docketsummary docket, List<StoredLog> logs) =>
+        store.Hub.Push(docket.ID + "Scalelog", "scalelogUpdate", JsonConvert.SerializeObject(logs.Select(l =>
+        {
+            var v = store.MobileLog(l);
+            v.ED1 /= 100;
+            v.ED2 /= 100;
+            return v;
+        }).ToList()));
 }
