@@ -26,6 +26,7 @@ public static class LmsServerApp
         CountryRoutes.Map(app, store);
         UserRoutes.Map(app, store);
         LocationRoutes.Map(app, store);
+        ShipRoutes.Map(app, store);
         store.Hub.Map(app);
         return app;
     }

@@ -1162,9 +1162,9 @@ namespace LMSMobile.Scan_to_shipManagement
                             if (_logspec != null && _logspec.ID > 0)
                             {
                                 
-                                // The delay screen receives JSON text. Its "vesselspace" field
+                                // The delay screen receives JSON text. Its "hatchnumber" field
                                 // carries the partial's Hatch, not the hold name.
-                                JObject _data = JObject.FromObject(new { lot = lot.Displaydata[0], vesselspace = _LotsVesselSpace.Hatch, logspec= _logspec.Displaydata[0], lotid= lot.ID, gangshiftid=_LotsVesselSpace.GangShiftID.Value });
+                                JObject _data = JObject.FromObject(new { lotnumber = lot.Displaydata[0], hatchnumber = _LotsVesselSpace.Hatch, logspec= _logspec.Displaydata[0], lotid= lot.ID, gangshiftid=_LotsVesselSpace.GangShiftID.Value });
                                 var intent = new Intent(this, typeof(Stos_AddDelayActivity));
                                 intent.PutExtra("data", _data.ToString());
                                 StartActivity(intent);

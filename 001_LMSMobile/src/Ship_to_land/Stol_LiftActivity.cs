@@ -229,7 +229,7 @@ namespace LMSMobile.Ship_to_land
 
         /// <summary>
         /// Rebuilds the place list for the chosen lot, with one entry per distinct VesselSpaceID
-        /// and the label "Hatch Level". Choosing the placeholder resets both dependent spinners,
+        /// and the label VesselSpace (Level + Hatch), which the figures compare with. Choosing the placeholder resets both dependent spinners,
         /// and each reset also rebinds the progress view.
         /// </summary>
         private void CmbLot_ItemSelected(object sender, Android.Widget.AdapterView.ItemSelectedEventArgs e)
@@ -253,7 +253,7 @@ namespace LMSMobile.Ship_to_land
                         places.Add(new CustomList()
                         {
                             ID = (int)item.VesselSpaceID,
-                            Displaydata = new string[] { item.Hatch + " " + item.Level },
+                            Displaydata = new string[] { item.VesselSpace },
                             ItemType = CustomList.ListType.ScanMode
                         });
                     }
