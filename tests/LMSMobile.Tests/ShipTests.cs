@@ -113,8 +113,9 @@ namespace LMSMobile.Tests
             run.Device.Scan("txt_scaninput", "1400101");
             run.Device.Scan("txt_scaninput", "1400102");
             Assert.Equal("2", Text(run, "txtscanned"));
-            run.Device.Wait(1000);   // the app's upload timer starts after 1 s
+            // The app's upload timer sends the scans 1 s after the screen opened, then every 7 s.
             var lift = run.Store.VesselLifts.Single(l => l.Conveyance == "TR1499");
+            for (int i = 0; i < 80 && run.Store.Logs.Count(l => l.VesselLiftID == lift.ID) < 2; i++) run.Device.Wait(100);
             Assert.Equal(new[] { 9001, 9002 }, run.Store.Logs.Where(l => l.VesselLiftID == lift.ID && l.StatusID == 3).Select(l => l.ID));
             run.Device.Type("txtcount", "4");
             run.Device.Enter("txtcount");
@@ -173,12 +174,10 @@ namespace LMSMobile.Tests
         public void H2_AnotherDeviceLoadingTheLotMovesTheFiguresAndTheLiftList()
         {
             using var run = LoadingL901();
-            run.Device.Wait(300);
             var lift = Post(run, "lot/AddVesselLift", new { SessionID = "seed-session-scaler", Vessellift = new { LotID = 901, LotPartialID = 901, LogSpecificationID = 1, JobID = 1, Conveyance = "TR1496", LocationID = 1, GangShiftID = 901 } });
             var rc = Post(run, "order/DispatchLogsInLiftToVesselNew", new { sessionId = "seed-session-scaler", logs = new[] { new { LogID = 9003 }, new { LogID = 9008 }, new { LogID = 9004 } }, _data = new { ID = (int)lift["ID"], VesselSpaceID = 901, OrderID = 1 } });
             Assert.Equal(ReturnCode.LOG_ALLOCATED_TO_DIFFERENT_LOT, (int)rc);
-            run.Device.Wait(1500);
-            Assert.Equal("7", Text(run, "lblSCANNEDVALUE"));
+            WaitFor(run, "lblSCANNEDVALUE TextView \"7\"");
             Assert.Equal("113", Text(run, "lblTOGovalue"));
             run.Device.Tab("tabs", 1);
             Assert.Equal(new[] { "TR1496 | 2 | OPEN", "TR1401 | 1 | Completed" }, run.Rows("lst_lifts"));
@@ -200,8 +199,8 @@ namespace LMSMobile.Tests
             run.Device.Tap("btnStopDelay");
             Assert.Equal(new[] { "Delay not started" }, run.Device.Toasts);
             run.Device.Tap("btnStartDelay");
-            run.Device.Wait(1100);
-            Assert.Equal("00:00:01", Text(run, "txtTimer"));
+            run.Device.Wait(1000);   // the clock ticks each second
+            WaitFor(run, "txtTimer TextView \"00:00:01\"");
             run.Device.Tap("btnStopDelay");
             var delay = Assert.Single(run.Store.JobDelays);
             Assert.Equal((901, 901, "2", 901), (delay.DelayTypeDefinitionID, delay.LotID.Value, delay.Hatch, delay.GangShiftID.Value));
