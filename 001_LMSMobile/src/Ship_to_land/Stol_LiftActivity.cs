@@ -229,8 +229,9 @@ namespace LMSMobile.Ship_to_land
 
         /// <summary>
         /// Rebuilds the place list for the chosen lot, with one entry per distinct VesselSpaceID
-        /// and the label VesselSpace (Level + Hatch), which the figures compare with. Choosing the placeholder resets both dependent spinners,
-        /// and each reset also rebinds the progress view.
+        /// and the label VesselSpace (Level + Hatch), the value the figures compare lifts with.
+        /// Choosing the placeholder resets both dependent spinners, and each reset also rebinds
+        /// the progress view.
         /// </summary>
         private void CmbLot_ItemSelected(object sender, Android.Widget.AdapterView.ItemSelectedEventArgs e)
         {
