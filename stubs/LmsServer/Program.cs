@@ -32,6 +32,7 @@ public static class LmsServerApp
         ContainerRoutes.Map(app, store);
         InspectionRoutes.Map(app, store);
         DocketRoutes.Map(app, store);
+        ShipRoutes.Map(app, store);
         store.Hub.Map(app);
         return app;
     }
