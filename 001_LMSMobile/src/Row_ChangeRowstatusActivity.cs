@@ -155,10 +155,9 @@ namespace LMSMobile
                         switch (result)
                         {
                             case 0:
-                                // On success only the Empty flag is flipped, whatever the mode;
-                                // Open is never changed here, so after an open or close the status
-                                // text is worked out from the old Open value.
-                                clickedrow.Empty = !clickedrow.Empty;
+                                // On success the flag of the mode is flipped: Empty when setting
+                                // empty, Open when opening or closing.
+                                if (settope) clickedrow.Empty = !clickedrow.Empty; else clickedrow.Open = !clickedrow.Open;
                                 if (clickedrow.Empty)
                                     clickedrow.Status = "Empty";
                                 else if (clickedrow.Open)

@@ -509,7 +509,7 @@ namespace LMSMobile
 						await WebService.UpdateTask(updateTask);
 						if (TaskType == 2)
 						{
-							JObject data = JObject.FromObject(new { TaskID = TaskNumber, RowID = _log.RowID, TargetRowID = NewRowID.Value });
+							JObject data = JObject.FromObject(new { TaskID = TaskNumber, CurrentRowID = _log.RowID, NewRowID = NewRowID.Value });
 							var intent = new Intent(this, typeof(Yard_PulloutActivity));
 							intent.PutExtra("data", data.ToString());
 							StartActivity(intent);

@@ -270,15 +270,9 @@ namespace LMSMobile
                         buildblankdd(cmbYard);
                     }
                 }
-                else
-                {
-                    buildblankdd(cmbOrder);
-                }
             }
-            else
-            {
-                buildblankdd(cmbPrincipal);
-            }
+            // With no vessel or principal chosen, the spinner above has already blanked this list
+            // and the labels; rebuilding a list here would fire its selection again, endlessly.
         }
         /// <summary>
         /// This puts only the placeholder into the given spinner. It also clears the chosen
@@ -434,8 +428,10 @@ namespace LMSMobile
                         // scanning screen opens.
                         await WebService.UpdateTask(task);
                         // These property names are the JSON keys the back-tally screen receives in
-                        // the "data" extra. Renaming any of them changes that payload.
-                        var taskData = JObject.FromObject(new { TaskID = TaskNumber, TargetRowID = NewRowID, Logspecs = logspecificationId, TargetRowName = NewRowName });
+                        // the "data" extra; the task and target row go in its statics.
+                        Yard_BacktallyActivity.TaskID = TaskNumber.Value;
+                        Yard_BacktallyActivity.TargetRowID = NewRowID.Value;
+                        var taskData = JObject.FromObject(new { LogSpecificationID = logspecificationId, NewRowName = NewRowName });
                         var intent = new Intent(this, typeof(Yard_BacktallyActivity));
                         intent.PutExtra("data", taskData.ToString());
                         StartActivity(intent);

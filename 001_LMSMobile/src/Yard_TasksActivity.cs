@@ -183,9 +183,7 @@ RowNameLength),
                         switch (task.TaskTypeID)
                         {
                             case 2:
-                                // The pull-out screen receives the target row ID under the name
-                                // LogTypeId.
-                                var po = new { TaskID = (int?)task.ID, RowID = task.RowID, LogTypeId = task.TargetRowID };
+                                var po = new { TaskID = (int?)task.ID, CurrentRowID = task.RowID, NewRowID = task.TargetRowID };
                                 JObject objpo = JObject.FromObject(po);
                                 Intent intpo = new Intent(_context, typeof(Yard_PulloutActivity));
 
@@ -199,9 +197,9 @@ RowNameLength),
                                 // back-tally task needs one to open.
                                 var bt = new
                                 {
-                                    TargetRowID = task.RowID.GetValueOrDefault(),
-                                    TargetLogSpecId = task.TargetLogSpecId.Value,
-                                    TargetRow = task.TargetRow,
+                                    CurrentRowID = task.RowID.GetValueOrDefault(),
+                                    LogSpecificationID = task.TargetLogSpecId.Value,
+                                    NewRowName = task.TargetRow,
                                     pieces = task.Pieces.GetValueOrDefault()
                                 };
                                 // The back-tally screen also gets the target row and task ID

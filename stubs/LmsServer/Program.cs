@@ -26,6 +26,7 @@ public static class LmsServerApp
         CountryRoutes.Map(app, store);
         UserRoutes.Map(app, store);
         LocationRoutes.Map(app, store);
+        YardRoutes.Map(app, store);
         store.Hub.Map(app);
         return app;
     }
