@@ -20,6 +20,8 @@ namespace AndroidX.RecyclerView.Widget
 
         public bool HasFixedSize { get; set; }
         public LayoutManager Layout { get; private set; }
+        /// <summary>The ItemTouchHelper attached to this list, which hears the user's drags.</summary>
+        internal ItemTouchHelper TouchHelper { get; set; }
 
         public void SetLayoutManager(LayoutManager layout) { Layout = layout; }
 
@@ -91,7 +93,7 @@ namespace AndroidX.RecyclerView.Widget
         public Callback TouchCallback { get; }
         public RecyclerView Attached { get; private set; }
 
-        public void AttachToRecyclerView(RecyclerView recyclerView) { Attached = recyclerView; }
+        public void AttachToRecyclerView(RecyclerView recyclerView) { Attached = recyclerView; recyclerView.TouchHelper = this; }
 
         public abstract class Callback : Java.Lang.Object
         {

@@ -172,7 +172,8 @@ namespace Phone
             public void Dispose() { lock (subscriptions) subscriptions.ForEach(s => s.Dispose()); }
         }
 
-        bool Waiting => queue.Count > 0 || context.Operations > 0 || http.InFlight > 0;
+        /// <summary>An async handler that awaits the user's answer to an open dialog does not keep the app busy.</summary>
+        bool Waiting => queue.Count > 0 || (context.Operations > 0 && Dialogs.Count == 0) || http.InFlight > 0;
         bool Busy => Waiting || running != 0;
 
         /// <summary>Waits until the UI thread has nothing queued, no async handler is unfinished and no request is out; then lays out the screen.</summary>

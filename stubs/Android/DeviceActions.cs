@@ -85,6 +85,17 @@ namespace Phone
             spinner.SetSelection(row);
         });
 
+        /// <summary>Drags row from of a recycler view to row to: its ItemTouchHelper hears each step past a neighbour.</summary>
+        public void Drag(string list, int from, int to) => Act(() =>
+        {
+            var r = Find(list) as RecyclerView ?? throw new ActionException($"{list} is not a recycler view");
+            var callback = r.TouchHelper?.TouchCallback ?? throw new ActionException($"{list} cannot be dragged");
+            _ = Row(r, from);
+            _ = Row(r, to);
+            for (int i = from, step = Math.Sign(to - from); i != to; i += step)
+                callback.OnMove(r, r.Holders[i], r.Holders[i + step]);
+        });
+
         public void Check(string view, bool on) => Act(() =>
         {
             var box = Find<CompoundButton>(view);
@@ -190,6 +201,7 @@ namespace Phone
                 case "tap": Tap(w[1], int.Parse(w[2]), w.Length > 3 ? w[3] : null); break;
                 case "longtap": LongTap(w[1], int.Parse(w[2])); break;
                 case "pick": Pick(w[1], Rest(2)); break;
+                case "drag": Drag(w[1], int.Parse(w[2]), int.Parse(w[3])); break;
                 case "check": Check(w[1], w[2] == "on"); break;
                 case "tab": Tab(w[1], int.Parse(w[2])); break;
                 case "dialog": DialogButton(w[1]); break;
