@@ -1,5 +1,5 @@
 // Part of the stand-in backend replacing the LMS REST/SignalR server: api/task, api/row, api/yard,
-// api/logspec, log/LookuplogForBTPO, order/GetOrdersSummary and the back-tally photos (Itemimage, Row).
+// api/logspec, log/LookuplogForBTPO and LogsSearchByBarcodeMobile, order/GetOrdersSummary and the back-tally photos (Itemimage, Row).
 using LMSShared.Classes;
 using LMSShared.Model;
 using Newtonsoft.Json.Linq;
@@ -397,6 +397,20 @@ public static class YardRoutes
             }
         });
 
+        // [q-enc] {SessionId, LocationID, Barcode} → the logs of the location with that barcode (either end).
+        app.MapGet("/api/log/LogsSearchByBarcodeMobile", (HttpRequest r) =>
+        {
+            var q = Http.QueryEnc(r);
+            var barcode = q.Get<string>("Barcode") ?? "";
+            lock (store)
+            {
+                if (store.GetSession(q.Get<string>("SessionId")) == null) return Http.Json(new List<LogSearchResult>());
+                return Http.Json(store.Logs.Where(l => l.Active && l.LocationID == q.Get<int>("LocationID")
+                        && new[] { l.Barcode, l.BarcodeEnd1, l.BarcodeEnd2 }.Contains(barcode, StringComparer.OrdinalIgnoreCase))
+                    .Select(l => LogForTask(store, l)).ToList());
+            }
+        });
+
         // [q-raw] {SessionID, locationID, TaskType, LogBarcode} → {log: LogSearchResult or null, bttask: the open back-tally task of the log's row or null}.
         app.MapGet("/api/log/LookuplogForBTPO", (HttpRequest r) =>
         {
@@ -426,18 +440,25 @@ public static class YardRoutes
         return (ids.Count, (float)Math.Round(store.Logs.Where(l => ids.Contains(l.ID)).Sum(l => l.Volume ?? 0), 3));
     }
 
+    /// <summary>A log as the lookups read it: its docket, row and yard, spec, ends and scaling.</summary>
     static LogSearchResult LogForTask(Store store, StoredLog l)
     {
         var spec = store.GetLogSpec(l.LogSpecificationID);
         var row = store.GetRow(l.RowID);
         var order = store.Orders.FirstOrDefault(o => o.ID == row?.OrderID);
+        var docket = store.GetDocket(l.DocketID);
         return new LogSearchResult
         {
-            Barcode = l.Barcode, BarcodeEnd1 = l.BarcodeEnd1, BarcodeEnd2 = l.BarcodeEnd2, StatusID = l.StatusID ?? 0, LocationID = l.LocationID, Volume = l.Volume,
+            ID = l.ID, Barcode = l.Barcode, BarcodeEnd1 = l.BarcodeEnd1, BarcodeEnd2 = l.BarcodeEnd2, StatusID = l.StatusID ?? 0, Status = l.Status, LocationID = l.LocationID,
+            Volume = l.Volume, Weight = l.Weight, Condition = l.Condition, RejectCodeID = l.RejectCodeID, RejectCode = l.RejectCode, ScaleUser = l.ScaleUser, ScaleDate = l.ScaleDate,
+            SED1inCM = l.SED1, SED2inCM = l.SED2, AvgSEDinCM = l.AvgSED ?? (l.SED1 + l.SED2) / 2, LED1inCM = l.BarcodeEnd2ED1, LED2inCM = l.BarcodeEnd2ED2,
             RowID = l.RowID, RowName = row?.RowName, YardID = row?.YardID, YardName = store.GetYard(row?.YardID)?.YardName, Open = row?.Open, Locked = row?.Locked,
             LogSpecificationID = l.LogSpecificationID, PrincipalID = spec?.PrincipalID ?? 0, Principal = spec?.Principal, Species = spec?.Species, Grade = spec?.Grade,
             Treatment = spec?.Treatment, SaleLength = spec?.SaleLength ?? 0, CutLength = spec?.CutLength ?? 0, UOM = spec?.UOM, UOMID = spec?.UOMID ?? 0,
+            MinTrim = spec?.MinTrim, MaxTrim = spec?.MaxTrim, LotID = l.LotID,
             OrderID = row?.OrderID, JobNumber = order?.JobNumber, VesselName = order?.VesselName, DeliveryDocketID = l.DocketID,
+            DocketNumber = docket?.DocketNumber, DocketStatusID = docket?.StatusID ?? 0, Truck = docket?.Truck, Trailer = docket?.Trailer, Carrier = docket?.Carrier,
+            LoggingCrew = docket?.LoggingCrew, LoggingContractor = docket?.LoggingContractor, IsDelivery = docket?.IsDelivery ?? false, TransportModeId = docket?.TransportModeId ?? 0,
         };
     }
 

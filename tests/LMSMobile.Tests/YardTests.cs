@@ -190,6 +190,12 @@ namespace LMSMobile.Tests
             Assert.Equal("Yard_TasksActivity", run.Screen);
             Assert.All(run.Store.Logs.Where(l => l.Barcode is "8000110" or "8000111"), l => Assert.Equal(301, l.RowID));
             Assert.Equal(300, run.Store.Logs.Single(l => l.Barcode == "8000104").RowID);
+            // A log lookup (main menu Logs) shows the log in its new row.
+            run.Device.Back();
+            run.Device.Back();
+            run.Device.Tap("lstmainitem", 5);
+            run.Device.Scan("txtScanTicket", "8000111");
+            Assert.Contains("Row | C2", run.Rows("lstlogLookup"));
         }
 
         [Fact]
