@@ -433,42 +433,6 @@ public static class DocketRoutes
     /// <summary>Reads the docket screens share with other areas: specs, yards, rows, companies, logs.</summary>
     static void MapShared(WebApplication app, Store store)
     {
-        // [path] sid/0/logspecId/open|null/loc: the yards at the location with rows of the spec (open ones when asked).
-        app.MapGet("/api/yard/GetYardsForLogSpec/{sid}/{zero}/{spec:int}/{open}/{loc:int}", (string sid, int spec, string open, int loc) =>
-        {
-            lock (store)
-            {
-                if (store.GetSession(sid) == null) return Http.Json(new List<Yard>());
-                bool? onlyOpen = bool.TryParse(open, out var o) ? o : null;
-                var yardIds = store.Rows.Where(x => x.LocationID == loc && x.LogSpecificationID == spec && x.Active != false && (onlyOpen != true || x.Open))
-                    .Select(x => x.YardID).Distinct().ToList();
-                return Http.Json(store.Yards.Where(y => yardIds.Contains(y.ID) && y.Active != false).Select(y =>
-                {
-                    var c = Store.Copy(y);
-                    c.LogSpecificationID = spec;
-                    c.LinkedLogspecs = null;
-                    return c;
-                }).ToList());
-            }
-        });
-
-        // [path] sid/yardId/loc: the rows of a yard (0 = every yard at the location) with counts and volumes from their logs.
-        app.MapGet("/api/row/GetRowsMobile/{sid}/{yard:int}/{loc:int}", (string sid, int yard, int loc) =>
-        {
-            lock (store)
-            {
-                if (store.GetSession(sid) == null) return Http.Json(new List<Row>());
-                return Http.Json(store.Rows.Where(x => x.LocationID == loc && (yard == 0 || x.YardID == yard) && x.Active != false).Select(x =>
-                {
-                    var c = Store.Copy(x);
-                    var logs = store.LogsAt(loc).Where(l => l.RowID == x.ID && l.StatusID == 2).ToList();
-                    c.LogCount = logs.Count;
-                    c.RowVolume = (decimal)logs.Sum(l => l.Volume ?? 0);
-                    c.YardName = store.GetYard(x.YardID)?.YardName;
-                    return c;
-                }).ToList());
-            }
-        });
 
     }
 

@@ -33,6 +33,7 @@ public static class LmsServerApp
         InspectionRoutes.Map(app, store);
         DocketRoutes.Map(app, store);
         ShipRoutes.Map(app, store);
+        YardRoutes.Map(app, store);
         store.Hub.Map(app);
         return app;
     }

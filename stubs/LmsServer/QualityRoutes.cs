@@ -226,8 +226,9 @@ public static class QualityRoutes
             {
                 var session = store.GetSession(sid);
                 if (session == null) return Http.Json(new List<LogSpecificationForMobile>());
-                // With an order: the specs of the rows allocated to it.
-                var ids = store.Rows.Where(w => order > 0 && w.OrderID == order).Select(w => w.LogSpecificationID).ToHashSet();
+                // With an order: the specs of its lots and of the rows allocated to it.
+                var ids = store.Rows.Where(w => order > 0 && w.OrderID == order).Select(w => w.LogSpecificationID)
+                    .Concat(store.LotPartials.Where(p => store.Lots.Any(l => l.ID == p.LotID && l.OrderID == order)).Select(p => (int?)p.LogSpecificationID)).ToHashSet();
                 return Http.Json(store.LogSpecs.Where(s => s.Active != false && (order > 0 ? ids.Contains(s.ID) : s.PrincipalID == principal)).Select(s =>
                 {
                     var range = store.GradeRanges.FirstOrDefault(g => g.GradeID == s.GradeID);

@@ -14,8 +14,6 @@ public partial class Store
     public List<ContainerRelease> ContainerReleases = new();
     /// <summary>Container-loading tasks (TaskTypeID 1) of an order; UOMID 3 loads by weight.</summary>
     public List<LoadoutTaskModel> LoadoutTasks = new();
-    /// <summary>Pairs of log specs that may share a container face.</summary>
-    public List<LinkedLogspecs> LinkedLogspecs = new();
 
     public StoredContainer GetContainer(int? id) => Containers.FirstOrDefault(c => c.ID == id);
 

@@ -17,8 +17,6 @@ public partial class Store
     public List<GradeRange> GradeRanges = new();
     public List<LogCheckScale> LogCheckScales = new();
     public List<LogAudit> LogAudits = new();
-    /// <summary>Yard tasks (TaskTypeID 1 docket check, 2 pull-out, 3 back-tally, 9 check scale); CloseDate set when closed.</summary>
-    public List<TaskModel> Tasks = new();
     /// <summary>Docket checks of a row: TypeID 1 found, 3 missing; the latest one of a docket in a row counts.</summary>
     public List<DocketCheck> DocketChecks = new();
     public List<DocketCheckedLog> DocketCheckedLogs = new();

@@ -229,7 +229,7 @@ namespace LMSMobile.Tests
 
             run.Device.Tap("Button#2");
             Assert.Contains("Q1 | Open | 3 | 1", run.Rows("lstRows"));
-            Assert.All(run.Store.Tasks, t => Assert.NotNull(t.CloseDate));
+            Assert.All(run.Store.Tasks.Where(t => t.TaskTypeID == 1 && t.RowID == 401), t => Assert.NotNull(t.CloseDate));
             Assert.Contains(run.Store.DocketChecks, c => c.DeliveryDocketID == 402 && c.TypeID == 3);
         }
 

@@ -199,7 +199,7 @@ namespace LMSMobile.Tests
             run.Device.Tap("btnStopDelay");
             Assert.Equal(new[] { "Delay not started" }, run.Device.Toasts);
             run.Device.Tap("btnStartDelay");
-            run.Device.Wait(1100);   // the clock ticks each second
+            for (int i = 0; i < 50 && Text(run, "txtTimer") == "00:00:00"; i++) run.Device.Wait(100);   // the clock ticks each second
             Assert.NotEqual("00:00:00", Text(run, "txtTimer"));
             run.Device.Tap("btnStopDelay");
             var delay = Assert.Single(run.Store.JobDelays);
