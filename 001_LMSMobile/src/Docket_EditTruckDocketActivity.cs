@@ -577,6 +577,7 @@ namespace LMSMobile
                     int oldlogtotalscale = docket.LogCount - oldlogscaled;
                     int newlogtotalscale = logcount - newlogscaled;
                     newdockdet.LogCount = logcount;
+                    newdockdet.DocketNumber = docket.DocketNumber;
                     newdockdet.ScaleRate = srate;
 
                     // The ticket screen is chosen only by the change in the scaled part. Allocate
@@ -750,6 +751,7 @@ namespace LMSMobile
                     int newlogscaled = (int)Math.Ceiling(Math.Round(Newlogcount * newsrate, 2));
                     int newlogtotalscale = Newlogcount - newlogscaled;
                     newdockdet.LogCount = Newlogcount;
+                    newdockdet.DocketNumber = docket.DocketNumber;
                     newdockdet.ScaleRate = newsrate;
 
                     // Unlike a save, the whole new scaled part is sent to be allocated, not the

@@ -349,7 +349,6 @@ public static class DocketRoutes
             }
         });
 
-        MapShared(app, store);
         MapOutDocket(app, store);
     }
 
@@ -428,12 +427,6 @@ public static class DocketRoutes
             RowID = d.RowID, YardID = d.YardID, StatusID = 1, UOMID = spec?.UOMID, CreateDate = DateTime.Now, ChangedUtc = DateTime.UtcNow,
             BarcodeEnd1 = barcode != null && spec?.UOMID == 2 ? barcode + "-1" : null, BarcodeEnd2 = barcode != null && spec?.UOMID == 2 ? barcode + "-2" : null,
         });
-    }
-
-    /// <summary>Reads the docket screens share with other areas: specs, yards, rows, companies, logs.</summary>
-    static void MapShared(WebApplication app, Store store)
-    {
-
     }
 
     /// <summary>Outbound depot dockets: loading logs that lie at the depot, and the end of loading.</summary>

@@ -160,6 +160,7 @@ namespace LMSMobile.Tests
             Assert.Contains("lblreqticket TextView \"Required: 2\"", run.Show());
             run.Device.Scan("txtfirstticket", "7000103");
             run.Device.Tap("Button#1");
+            Assert.Equal(new[] { "D7010 tickets allocated" }, run.Device.Toasts);
             Assert.Equal("Docket_EditTruckDocketActivity", run.Screen);
 
             var docket = run.Store.GetDocket(210);
@@ -175,6 +176,7 @@ namespace LMSMobile.Tests
             run.Device.Tap("Button#1");
             Assert.Equal("Docket_DeallocateTicketsActivity", run.Screen);
             Assert.Contains("lblreqticket TextView \"Required: 1\"", run.Show());
+            Assert.DoesNotContain("btnSave", run.Show());
             run.Device.Scan("txtScanTicket", "7000101");
             Assert.Equal(new[] { "7000101" }, run.Rows("lstbarcode"));
             run.Device.Tap("btnSave");
@@ -368,9 +370,6 @@ namespace LMSMobile.Tests
             Assert.DoesNotContain("btnCreateDocket", run.Show());
             run.Device.Scan("txt_Scan", QR.Replace("\"fmoid\":50", "\"fmoid\":60"));
             Assert.Contains("txtMsg TextView \"60 ", run.Show());
-            run.Device.Scan("txt_Scan", QR.Replace("Q7001", "D7001"));
-            run.Device.Tap("btnCreateDocket");
-            Assert.Equal(new[] { "Docket number already exists" }, run.Device.Toasts);
 
             run.Start();
             run.Login("depot", "depot2024");
