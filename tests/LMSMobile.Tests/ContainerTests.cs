@@ -177,6 +177,12 @@ namespace LMSMobile.Tests
             Assert.Equal(new[] { "Locked" }, run.Device.Toasts);
             var c = run.Store.GetContainer(504);
             Assert.Equal(("SL10504", 5), (c.SealNumber, c.StatusID));
+
+            run.Device.Back();
+            run.Device.Tap("lstmenuitem", 3);
+            run.Device.Pick("cmbContainer", "TCLU1000148");
+            Assert.Equal("Container status: | Locked", run.Rows("lstcontainerinfo").Last());
+            Assert.Equal("SL10504", Text(run, "txtsealnumber"));
         }
 
         [Fact]
