@@ -68,9 +68,9 @@ namespace LMSMobile
                     selectedWagonPacket = WagonLoadList.Where(w => w.WagonLoadID == e.Id).FirstOrDefault();
                     if (selectedWagonPacket != null){
 
-                        // The next screen reads the wagon under "data" and AddLocationDockerFlog
-                        // set to false. It gets these as one JSON string extra.
-                        JObject obj = JObject.FromObject(new { data = selectedWagonPacket, AddLocationDockerFlog = false });
+                        // The next screen reads the wagon under "selectedWagonPacket" and
+                        // "atdestination" set to false. It gets these as one JSON string extra.
+                        JObject obj = JObject.FromObject(new { selectedWagonPacket, atdestination = false });
 
                         Intent intent = new Intent(this, typeof(Rail_AddDocketActivity));
                         intent.PutExtra("data", obj.ToString());

@@ -173,9 +173,9 @@ namespace LMSMobile
                     selectedWagonPacket = new WagonsForActiveRake { WagonNumber = packetDetail.WagonNumber, WagonLoadID = packetDetail.WagonLoadID, ID = packetDetail.PacketID };
                     if (selectedWagonPacket != null)
                     {
-                        // The next screen receives the wagon and an empty-packet flag as one JSON
-                        // string under the "data" key.
-                        JObject jsonData = JObject.FromObject(new { wagon = selectedWagonPacket, isEmptyPacket = true });
+                        // The next screen receives the wagon and the at-destination flag as one
+                        // JSON string under the "data" key.
+                        JObject jsonData = JObject.FromObject(new { selectedWagonPacket, atdestination = true });
                         var nextActivity = new Intent(this, typeof(Rail_AddDocketActivity));
                         nextActivity.PutExtra("data", jsonData.ToString());
                         StartActivity(nextActivity);

@@ -58,11 +58,12 @@ namespace Phone
             if (!v.PerformClick()) throw new ActionException($"Tapping {view} does nothing");
         });
 
-        /// <summary>Taps row n of a list, or a view inside that row.</summary>
-        public void Tap(string list, int row, string inRow = null) => Act(() =>
+        /// <summary>Taps row n of a list, or a view inside that row, or item m of a list inside that row.</summary>
+        public void Tap(string list, int row, string inRow = null, int? item = null) => Act(() =>
         {
             var l = Find(list);
-            if (inRow != null) { Find(inRow, Row(l, row)).PerformClick(); return; }
+            if (inRow != null && item == null) { Find(inRow, Row(l, row)).PerformClick(); return; }
+            if (inRow != null) (l, row, list) = (Find(inRow, Row(l, row)), item.Value, inRow);
             if (l is AdapterView a) { _ = Row(l, row); if (!a.PerformItemClick(row)) throw new ActionException($"Tapping a row of {list} does nothing"); }
             else Row(l, row).PerformClick();
         });
@@ -198,7 +199,7 @@ namespace Phone
                 case "enter": Enter(w[1]); break;
                 case "scan": Scan(w[1], Rest(2)); break;
                 case "tap" when w.Length == 2: Tap(w[1]); break;
-                case "tap": Tap(w[1], int.Parse(w[2]), w.Length > 3 ? w[3] : null); break;
+                case "tap": Tap(w[1], int.Parse(w[2]), w.Length > 3 ? w[3] : null, w.Length > 4 ? int.Parse(w[4]) : null); break;
                 case "longtap": LongTap(w[1], int.Parse(w[2])); break;
                 case "pick": Pick(w[1], Rest(2)); break;
                 case "drag": Drag(w[1], int.Parse(w[2]), int.Parse(w[3])); break;

@@ -441,13 +441,13 @@ public static class DocketRoutes
     {
         var rail = app.MapGroup("/api/rail");
 
-        // [q-raw] {SessionID, PacketID?, docketID?}: the out-docket with its loading progress and first photo.
+        // [q-raw] {SessionID, PacketID?, docketID?}: the out-docket (given, or the rail packet's) with its loading progress and first photo.
         rail.MapGet("GetLoadedDocket", (HttpRequest r) =>
         {
             var q = Http.QueryRaw(r);
             lock (store)
             {
-                var d = store.GetDocket(q.Get<int?>("docketID"));
+                var d = store.GetDocket(q.Get<int?>("docketID") ?? store.GetPacket(q.Get<int?>("PacketID"))?.LoadLocationDocketID);
                 if (store.SessionLocation(q.Get<string>("SessionID")) == null || d == null) return Http.Json(new LoadedDocket());
                 return Http.Json(new LoadedDocket
                 {
@@ -482,7 +482,7 @@ public static class DocketRoutes
                     {
                         ID = l.ID, Barcode = l.Barcode, Loaded = l.OutDocketID != null, LogSpecificationID = l.LogSpecificationID,
                         LoadDate = l.OutDocketID != null ? l.ChangedUtc.ToLocalTime() : null, DocketId = l.OutDocketID, LogCount = outDocket?.LogCount ?? 0,
-                        Wagonnumber = outDocket?.DocketNumber,
+                        Wagonnumber = store.WagonOfDocket(l.OutDocketID) ?? outDocket?.DocketNumber,
                     };
                 }).ToList());
             }

@@ -28,6 +28,7 @@ public static class LmsServerApp
         LocationRoutes.Map(app, store);
         ScaleRoutes.Map(app, store);
         RailRoutes.Map(app, store);
+        RailDocketRoutes.Map(app, store);
         QualityRoutes.Map(app, store);
         ContainerRoutes.Map(app, store);
         InspectionRoutes.Map(app, store);

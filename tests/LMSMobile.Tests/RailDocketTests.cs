@@ -1,0 +1,121 @@
+using System;
+using System.IO;
+using System.Linq;
+using LmsServer;
+using SkiaSharp;
+using Xunit;
+
+namespace LMSMobile.Tests
+{
+    /// <summary>The rail docket, manifest and receiving jobs (F4–F9), from the launcher through the Device against LmsServer.</summary>
+    public class RailDocketTests
+    {
+        /// <summary>Logs in as the yard user, moves to location row n of the change-location list (0 Mount Maunganui, 1 Rotorua,
+        /// 2 Kawerau) unless it is the first, and opens Rail and its item.</summary>
+        static AppRun Rail(int location, int item, string user = "scaler", string password = "scaler2024")
+        {
+            var run = new AppRun();
+            run.Login(user, password);
+            if (location > 0)
+            {
+                run.Drawer(0);
+                run.Device.Tap("lstlocations", location);
+            }
+            run.Device.Tap("lstmainitem", 4);
+            Assert.Equal("Rail_RailMenuActivity", run.Screen);
+            run.Device.Tap("lstRaillmenuitem", item);
+            return run;
+        }
+
+        /// <summary>A photo for the camera to take.</summary>
+        static string Jpeg(AppRun run)
+        {
+            var path = Path.Combine(run.DataFolder, "packet.jpg");
+            using var bitmap = new SKBitmap(64, 48);
+            bitmap.Erase(SKColors.SaddleBrown);
+            using var data = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90);
+            File.WriteAllBytes(path, data.ToArray());
+            return path;
+        }
+
+        /// <summary>In the open log-spec dialog: principal, then Radiata A 12.1/12 UT JAS, then its positive button.</summary>
+        static void PickSpec(AppRun run, string principal = "Tasman Forest Products", string grade = "A", string length = "12.1/12")
+        {
+            run.Device.Pick("Spinner#1", principal);
+            run.Device.Pick("Spinner#2", "Radiata");
+            run.Device.Pick("Spinner#3", grade);
+            run.Device.Pick("Spinner#4", length);
+            run.Device.Pick("Spinner#5", "UT");
+            run.Device.Pick("Spinner#6", "JAS");
+            run.Device.DialogButton("positive");
+        }
+
+        [Fact]
+        public void DocketAWagonPacketAtTheSiding()
+        {
+            using var run = Rail(2, 1);
+            Assert.Equal("Rail_DocketActivity", run.Screen);
+            Assert.Equal(new[] { "UK1106 | 0 | 0", "UK1201 | 1 | 1", "UK1202 | 0 | 0" }, run.Rows("lstRakeWagon"));
+            run.Device.Tap("lstRakeWagon", 1);
+            Assert.Equal("Rail_AddDocketActivity", run.Screen);
+            Assert.Equal(new[] { "Packet 1", "Packet 2", "Packet 3" }, run.Rows("lstpacket"));
+
+            run.Device.Tap("lstpacket", 1);
+            run.Device.Tap("Button#1");
+            run.Device.Barcode("d12 705");
+            run.Device.Type("txtlogcount", "18");
+            run.Device.Type("txtcrew", "CREW7");
+            run.Device.Tap("btnFellDate");
+            run.Device.Date(new DateTime(2024, 6, 3));
+            run.Device.Tap("btnLogspec");
+            PickSpec(run);
+            Assert.Contains("txtavgpcsize EditText \"0.9\"", run.Show());
+            run.Device.Type("txtavgpcsize", "1.4");
+            run.Device.Tap("btnimage");
+            Assert.Equal(new[] { "Data saved" }, run.Device.Toasts);
+            run.Device.Camera(Jpeg(run));
+            var screen = run.Show();
+            Assert.Contains("btnimage ImageButton image 80x80", screen);
+            Assert.Contains("txtdocket EditText \"D12705\"", screen);
+            Assert.Contains("btnFellDate Button \"03/06/2024\"", screen);
+
+            var docket = run.Store.GetDocket(run.Store.GetPacket(702).LoadLocationDocketID);
+            Assert.Equal(("D12705", 3, false, 2, 1, 18), (docket.DocketNumber, docket.LocationID, docket.IsDelivery, docket.TransportModeId, docket.LogSpecificationID, docket.LogCount));
+            Assert.Equal(("CREW7", 50, new DateTime(2024, 6, 3), 1.4f), (docket.LoggingCrew, docket.ForestOwnerID, docket.FellDate, docket.AvgPieceSize));
+            Assert.Contains($"lblOpid TextView \"{docket.OpID}\"", screen);
+            Assert.Single(run.Store.ItemImages, i => i.ItemType == 1 && i.ItemID == docket.ID);
+
+            run.Device.Back();
+            Assert.Equal("UK1201 | 2 | 2", run.Rows("lstRakeWagon")[1]);
+            run.Device.Tap("lstRakeWagon", 1);
+            run.Device.Tap("lstpacket", 1);
+            Assert.Contains("btnimage ImageButton image 80x80", run.Show());
+            Assert.Contains("txtlogcount EditText \"18\"", run.Show());
+        }
+
+        [Fact]
+        public void DocketingAPacketRefusesEachMissingFieldAndATakenNumber()
+        {
+            using var run = Rail(2, 1);
+            run.Device.Tap("lstRakeWagon", 2);
+            run.Device.Tap("Button#4");
+            Assert.Equal(new[] { "Submit not selected" }, run.Device.Toasts);
+            run.Device.Tap("lstpacket", 0);
+            run.Device.Tap("Button#4");
+            Assert.Equal(new[] { "Docket can't be empty" }, run.Device.Toasts);
+            run.Device.Type("txtdocket", "D12706");
+            run.Device.Tap("Button#4");
+            Assert.Equal(new[] { "Log spec can't be empty" }, run.Device.Toasts);
+            run.Device.Tap("btnLogspec");
+            PickSpec(run);
+            run.Device.Type("txtavgpcsize", "6");
+            run.Device.Tap("Button#4");
+            Assert.Equal(new[] { "Average piece size can't be empty" }, run.Device.Toasts);
+            run.Device.Type("txtavgpcsize", "1");
+            run.Device.Type("txtdocket", "D12701");
+            run.Device.Tap("Button#4");
+            Assert.Equal(new[] { "2001" }, run.Device.Toasts);
+            Assert.Null(run.Store.GetPacket(704).LoadLocationDocketID);
+        }
+    }
+}
