@@ -94,6 +94,65 @@ namespace LMSMobile.Tests
         }
 
         [Fact]
+        public void DocketAndLoadAPacketAtTheDepot()
+        {
+            using var run = Rail(0, 1, "depot", "depot2024");
+            Assert.Equal("Rail_DepotWagonActivity", run.Screen);
+            Assert.Equal("UK1102 | Packet 1 | Packet 2 | Packet 3 | Packet 4", run.Rows("lstRakeWagon")[1]);
+            run.Device.Tap("lstRakeWagon", 1, "recyclerview", 0);
+            Assert.Equal("Rail_AddDepotDocketActivity", run.Screen);
+            Assert.Contains("lblwagon TextView \"UK1102 - 1\"", run.Show());
+
+            run.Device.Type("txtdocket", "D12710");
+            run.Device.Type("txtlogcount", "3");
+            run.Device.Tap("btnlogspec");
+            PickSpec(run);
+            run.Device.Tap("btnAddDocket");
+            Assert.Equal(new[] { "Docket saved" }, run.Device.Toasts);
+            var docket = run.Store.GetDocket(run.Store.GetPacket(605).LoadLocationDocketID);
+            Assert.Equal(("D12710", 2, false, 1, 3), (docket.DocketNumber, docket.LocationID, docket.IsDelivery, docket.LogSpecificationID, docket.LogCount));
+            Assert.Contains($"lblopid TextView \"{docket.OpID}\"", run.Show());
+            run.Device.Tap("btnimage");
+            run.Device.Camera(Jpeg(run));
+            Assert.Equal(new[] { "Image save success" }, run.Device.Toasts);
+            Assert.Single(run.Store.ItemImages, i => i.ItemType == 1 && i.ItemID == docket.ID);
+
+            run.Device.Scan("txtscaninput", "1200101");
+            run.Device.Scan("txtscaninput", "1200102");
+            var screen = run.Show();
+            Assert.Contains("lblscanned TextView \"2\"", screen);
+            Assert.Contains("lbltogo TextView \"1\"", screen);
+            Assert.Equal(new[] { "1200102 | Update", "1200101 | Update" }, run.Rows("lstshownoloaded"));
+            Assert.Equal(new[] { "1200101", "1200102" }, run.Store.LoadedLogs(docket.ID).Select(l => l.Barcode));
+
+            run.Device.Back();
+            Assert.Equal(6, docket.StatusID);
+            Assert.Equal("Rail_DepotWagonActivity", run.Screen);
+        }
+
+        [Fact]
+        public void LoadingAtTheDepotRefusesLogsNotThereOfAnotherSpecOrOnAnotherPacket()
+        {
+            using var run = Rail(0, 1, "depot", "depot2024");
+            run.Device.Tap("lstRakeWagon", 0, "recyclerview", 0);
+            Assert.Contains("btnlogspec Button \"Radiata A 12.1 UT\"", run.Show());
+            run.Device.Scan("txtscaninput", "1200108");
+            Assert.Equal(new[] { "1200108 not found" }, run.Device.Toasts);
+            run.Device.Scan("txtscaninput", "1200107");
+            Assert.Equal(new[] { "1200107 logspec mismatch with the docket" }, run.Device.Toasts);
+            run.Device.Back();
+            run.Device.Tap("lstRakeWagon", 1, "recyclerview", 1);
+            run.Device.Type("txtdocket", "D12711");
+            run.Device.Type("txtlogcount", "2");
+            run.Device.Tap("btnlogspec");
+            PickSpec(run);
+            run.Device.Tap("btnAddDocket");
+            run.Device.Scan("txtscaninput", "1200106");
+            Assert.Equal(new[] { "1200106 already loaded on UK1101" }, run.Device.Toasts);
+            Assert.Equal(601, run.Store.GetLog("1200106").OutDocketID);
+        }
+
+        [Fact]
         public void DocketingAPacketRefusesEachMissingFieldAndATakenNumber()
         {
             using var run = Rail(2, 1);
