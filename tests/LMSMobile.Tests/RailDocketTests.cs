@@ -153,6 +153,72 @@ namespace LMSMobile.Tests
         }
 
         [Fact]
+        public void ManifestARakeOnATrain()
+        {
+            using var run = Rail(2, 2);
+            Assert.Equal("Rail_ManifestActivity", run.Screen);
+            run.Device.Pick("cmbiNrakes", "KAW-701");
+            Assert.Equal(new[] { "Wagons | 2", "Packed packets | 1", "Unscaled | 1", "Empty packets | 1" }, run.Rows("lstRakeinfo"));
+            Assert.Contains("inTxtManifestMsg TextView \"Manifest: marshaller Port Marshalling Services, destination MTM, recipient TFP\"", run.Show());
+            run.Device.Pick("cmbTrainiN", "T1102 KAWERAU - MOUNT MAUNGANUI");
+            run.Device.Tap("btnManifest");
+            run.Device.DialogButton("positive");
+            run.Device.DialogButton("positive");
+            Assert.Contains("-- dialog: Manifest", run.Show());
+            run.Device.DialogButton("positive");
+            Assert.Equal(new[] { "Successfully marshalled" }, run.Device.Toasts);
+            Assert.Equal("Rail_RailMenuActivity", run.Screen);
+
+            var rake = run.Store.GetRake(701);
+            Assert.Equal((602, true), (rake.TrainID, rake.Manifested));
+            var manifest = run.Store.Manifests.Single();
+            Assert.Equal((701, "edi@railfreight.example", false), (manifest.RakeID, manifest.EmailTo, manifest.AtDestination));
+            var docket = run.Store.GetDocket(701);
+            Assert.Equal((7, 1, true), (docket.StatusID, docket.DestinationID, docket.InTransit));
+            run.Device.Tap("lstRaillmenuitem", 2);
+            Assert.Equal("cmbiNrakes Spinner = \"Select\" (0 of 2)", run.Show().Split('\n').Single(l => l.StartsWith("cmbiNrakes")));
+        }
+
+        [Fact]
+        public void ManifestRefusesARakeAlreadyOnATrainAndARakeWithNothingLoaded()
+        {
+            using var run = Rail(2, 2);
+            run.Device.Pick("cmbiNrakes", "KAW-701");
+            run.Device.Pick("cmbTrainiN", "T1102 KAWERAU - MOUNT MAUNGANUI");
+            lock (run.Store) run.Store.GetRake(701).TrainID = 602;
+            run.Device.Tap("btnManifest");
+            run.Device.DialogButton("positive");
+            run.Device.DialogButton("positive");
+            run.Device.DialogButton("positive");
+            Assert.Equal(new[] { "Reached, already marshalled" }, run.Device.Toasts);
+
+            run.Device.Pick("cmbiNrakes", "KAW-603");
+            Assert.Equal(new[] { "Wagons | 1", "Packed packets | 0", "Unscaled | 0", "Empty packets | 1" }, run.Rows("lstRakeinfo"));
+            run.Device.Pick("cmbTrainiN", "Select");
+            run.Device.Pick("cmbTrainiN", "T1102 KAWERAU - MOUNT MAUNGANUI");
+            run.Device.Tap("btnManifest");
+            run.Device.DialogButton("positive");
+            Assert.Equal(new[] { "Rack empty" }, run.Device.Toasts);
+            Assert.Equal("Rail_ManifestActivity", run.Screen);
+            Assert.Null(run.Store.GetRake(603).TrainID);
+            Assert.Empty(run.Store.Manifests);
+        }
+
+        [Fact]
+        public void ManifestAtTheDepotOpensTheWagonsStillToLoad()
+        {
+            using var run = Rail(1, 2);
+            run.Device.Pick("cmbiNrakes", "ROT-601");
+            Assert.Equal(new[] { "Wagons | 3", "Packed packets | 1", "Unscaled | 1", "Empty packets | 2" }, run.Rows("lstRakeinfo"));
+            run.Device.Tap("lstRakeinfo", 2);
+            Assert.Equal("Rail_DepotWagonActivity", run.Screen);
+            Assert.Equal(new[] { "UK1101", "UK1102", "UK1104" }, run.Rows("lstRakeWagon").Select(r => r.Split(" | ")[0]).Take(3));
+            run.Device.Tap("lstRakeWagon", 0, "recyclerview", 1);
+            Assert.Equal("Rail_AddDepotDocketActivity", run.Screen);
+            Assert.Contains("lblwagon TextView \"UK1101 - 2\"", run.Show());
+        }
+
+        [Fact]
         public void DocketingAPacketRefusesEachMissingFieldAndATakenNumber()
         {
             using var run = Rail(2, 1);
