@@ -219,6 +219,83 @@ namespace LMSMobile.Tests
         }
 
         [Fact]
+        public void DocketAnEmptyPacketAtTheDestination()
+        {
+            using var run = Rail(0, 0);
+            Assert.Equal("Rail_DocketToEmptyPktActivity", run.Screen);
+            run.Device.Pick("cmbTrain", "T1102 Kawerau - Mount Maunganui");
+            run.Device.Pick("cmbRakes", "KAW-702");
+            Assert.Equal(new[] { "UK1203 | 2 | 0" }, run.Rows("lstRakeWagon"));
+            run.Device.Tap("lstRakeWagon", 0);
+            Assert.Equal("Rail_AddDocketActivity", run.Screen);
+            Assert.Equal(new[] { "Packet 2", "Packet 3" }, run.Rows("lstpacket"));
+
+            run.Device.Tap("lstpacket", 0);
+            run.Device.Type("txtdocket", "D12720");
+            run.Device.Type("txtlogcount", "9");
+            run.Device.Tap("btnLogspec");
+            PickSpec(run, "Kaingaroa Timberlands", "A", "8.1/8");
+            run.Device.Tap("Button#4");
+            Assert.Equal(new[] { "FMO can't be empty" }, run.Device.Toasts);
+            run.Device.Tap("btnLogspec");
+            PickSpec(run);
+            run.Device.Tap("Button#4");
+            Assert.Equal(new[] { "Data saved" }, run.Device.Toasts);
+
+            var packet = run.Store.GetPacket(707);
+            Assert.Null(packet.LoadLocationDocketID);
+            var docket = run.Store.GetDocket(packet.DestinationLocationDocketID);
+            Assert.Equal(("D12720", 1, true, 2, 1, 9, 50), (docket.DocketNumber, docket.LocationID, docket.IsDelivery, docket.TransportModeId, docket.LogSpecificationID, docket.LogCount, docket.ForestOwnerID));
+            Assert.Contains($"lblOpid TextView \"{docket.OpID}\"", run.Show());
+
+            run.Device.Back();
+            run.Device.Pick("cmbTrain", "T1102 Kawerau - Mount Maunganui");
+            run.Device.Pick("cmbRakes", "KAW-702");
+            Assert.Equal(new[] { "UK1203 | 2 | 1" }, run.Rows("lstRakeWagon"));
+        }
+
+        [Fact]
+        public void CollectATrainAtTheDestination()
+        {
+            using var run = Rail(0, 1);
+            Assert.Equal("Rail_ManifestActivity", run.Screen);
+            run.Device.Pick("cmbTrainiN", "T1102 KAWERAU - MOUNT MAUNGANUI");
+            run.Device.Tap("btnManifest");
+            Assert.Equal(new[] { "Successfully marshalled" }, run.Device.Toasts);
+            Assert.Equal("Rail_RailMenuActivity", run.Screen);
+            Assert.False(run.Store.GetRake(702).Active);
+            var manifest = run.Store.Manifests.Single();
+            Assert.Equal((602, 1, true), (manifest.TrainID, manifest.LocationID, manifest.AtDestination));
+
+            run.Device.Tap("lstRaillmenuitem", 0);
+            Assert.Equal("cmbTrain Spinner = \"Select train\" (0 of 1)", run.Show().Split('\n').Single(l => l.StartsWith("cmbTrain")));
+        }
+
+        [Fact]
+        public void ReceiveAWagonByManifestOrDocketNumber()
+        {
+            using var run = Rail(0, 2);
+            Assert.Equal("Rail_ReceiveActivity", run.Screen);
+            run.Device.Scan("txtRailScan", "1270201");
+            Assert.Equal(new[] { "D12702 In stock" }, run.Device.Toasts);
+            Assert.Equal(new[]
+            {
+                "Docket number: D12702", "Status: In stock", "Region: 1270201", "Product: Radiata:A:UT:12.1/12", "Customer: Tasman Forest Products",
+                "Destination: Mount Maunganui Port", "Carrier: Rail Freight NZ", "Truck: UK1203", "Trailer:", "Pieces: 14", "Volumes: Regular(14) Filler(0)",
+            }, run.Rows("lstRailScan"));
+            Assert.False(run.Store.GetDocket(702).InTransit);
+
+            run.Device.Scan("txtRailScan", "D12702");
+            Assert.Equal(new[] { "Docket number not found" }, run.Device.Toasts);
+            Assert.Empty(run.Rows("lstRailScan"));
+            run.Device.Pick("cmbScanMode", "Docket number");
+            run.Device.Scan("txtRailScan", "d12702");
+            Assert.Equal(new[] { "D12702 In stock" }, run.Device.Toasts);
+            run.Device.Scan("txtRailScan", "D12701");
+            Assert.Equal(new[] { "Docket number not found" }, run.Device.Toasts);
+        }
+
+        [Fact]
         public void DocketingAPacketRefusesEachMissingFieldAndATakenNumber()
         {
             using var run = Rail(2, 1);
