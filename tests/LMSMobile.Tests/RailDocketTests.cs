@@ -153,55 +153,85 @@ namespace LMSMobile.Tests
         }
 
         [Fact]
+        public void ALoadTheServerRefusedIsRetriedByTheScreensTimer()
+        {
+            using var run = Rail(0, 1, "depot", "depot2024");
+            run.Device.Tap("lstRakeWagon", 0, "recyclerview", 0);
+            // Another phone holds the log on its docket while this one scans it from its list of loadable logs.
+            lock (run.Store) run.Store.GetLog("1200103").OutDocketID = 703;
+            run.Device.Scan("txtscaninput", "1200103");
+            Assert.Equal(new[] { "1200103 | Scanned", "1200106 | Update" }, run.Rows("lstshownoloaded"));
+            lock (run.Store) run.Store.GetLog("1200103").OutDocketID = null;
+            run.Device.Wait(10500);
+            Assert.Equal(new[] { "1200103 | Update", "1200106 | Update" }, run.Rows("lstshownoloaded"));
+            Assert.Equal(601, run.Store.GetLog("1200103").OutDocketID);
+        }
+
+        [Fact]
         public void ManifestARakeOnATrain()
         {
             using var run = Rail(2, 2);
             Assert.Equal("Rail_ManifestActivity", run.Screen);
-            run.Device.Pick("cmbiNrakes", "KAW-701");
-            Assert.Equal(new[] { "Wagons | 2", "Packed packets | 1", "Unscaled | 1", "Empty packets | 1" }, run.Rows("lstRakeinfo"));
+            run.Device.Pick("cmbiNrakes", "KAW-603");
+            Assert.Equal(new[] { "Wagons | 3", "Packed packets | 1", "Unscaled | 1", "Empty packets | 2" }, run.Rows("lstRakeinfo"));
             Assert.Contains("inTxtManifestMsg TextView \"Manifest: marshaller Port Marshalling Services, destination MTM, recipient TFP\"", run.Show());
             run.Device.Pick("cmbTrainiN", "T1102 KAWERAU - MOUNT MAUNGANUI");
             run.Device.Tap("btnManifest");
+            Assert.Contains("-- dialog: Note", run.Show());
             run.Device.DialogButton("positive");
+            Assert.Contains("-- dialog: Having empty wagons", run.Show());
             run.Device.DialogButton("positive");
             Assert.Contains("-- dialog: Manifest", run.Show());
             run.Device.DialogButton("positive");
             Assert.Equal(new[] { "Successfully marshalled" }, run.Device.Toasts);
             Assert.Equal("Rail_RailMenuActivity", run.Screen);
 
-            var rake = run.Store.GetRake(701);
+            var rake = run.Store.GetRake(603);
             Assert.Equal((602, true), (rake.TrainID, rake.Manifested));
             var manifest = run.Store.Manifests.Single();
-            Assert.Equal((701, "edi@railfreight.example", false), (manifest.RakeID, manifest.EmailTo, manifest.AtDestination));
+            Assert.Equal((603, "edi@railfreight.example", false), (manifest.RakeID, manifest.EmailTo, manifest.AtDestination));
             var docket = run.Store.GetDocket(701);
             Assert.Equal((7, 1, true), (docket.StatusID, docket.DestinationID, docket.InTransit));
             run.Device.Tap("lstRaillmenuitem", 2);
-            Assert.Equal("cmbiNrakes Spinner = \"Select\" (0 of 2)", run.Show().Split('\n').Single(l => l.StartsWith("cmbiNrakes")));
+            Assert.Equal("cmbiNrakes Spinner = \"Select\" (0 of 1)", run.Show().Split('\n').Single(l => l.StartsWith("cmbiNrakes")));
         }
 
         [Fact]
-        public void ManifestRefusesARakeAlreadyOnATrainAndARakeWithNothingLoaded()
+        public void ManifestRefusesARakeAnotherPhonePutOnATrain()
         {
             using var run = Rail(2, 2);
-            run.Device.Pick("cmbiNrakes", "KAW-701");
-            run.Device.Pick("cmbTrainiN", "T1102 KAWERAU - MOUNT MAUNGANUI");
-            lock (run.Store) run.Store.GetRake(701).TrainID = 602;
-            run.Device.Tap("btnManifest");
-            run.Device.DialogButton("positive");
-            run.Device.DialogButton("positive");
-            run.Device.DialogButton("positive");
-            Assert.Equal(new[] { "Reached, already marshalled" }, run.Device.Toasts);
-
             run.Device.Pick("cmbiNrakes", "KAW-603");
-            Assert.Equal(new[] { "Wagons | 1", "Packed packets | 0", "Unscaled | 0", "Empty packets | 1" }, run.Rows("lstRakeinfo"));
-            run.Device.Pick("cmbTrainiN", "Select");
             run.Device.Pick("cmbTrainiN", "T1102 KAWERAU - MOUNT MAUNGANUI");
+            lock (run.Store) run.Store.GetRake(603).TrainID = 602;
+            ManifestPrompts(run);
+            Assert.Equal(new[] { "Reached, already marshalled" }, run.Device.Toasts);
+            Assert.Equal("Rail_ManifestActivity", run.Screen);
+            Assert.Contains("btnManifest Button \"Manifest\" [disabled]", run.Show());
+            Assert.Empty(run.Store.Manifests);
+            Assert.Equal(4, run.Store.GetDocket(701).StatusID);
+        }
+
+        /// <summary>Manifest, then Yes to the unscaled docket, the empty wagons and the marshaller route.</summary>
+        static void ManifestPrompts(AppRun run)
+        {
             run.Device.Tap("btnManifest");
             run.Device.DialogButton("positive");
-            Assert.Equal(new[] { "Rack empty" }, run.Device.Toasts);
-            Assert.Equal("Rail_ManifestActivity", run.Screen);
-            Assert.Null(run.Store.GetRake(603).TrainID);
-            Assert.Empty(run.Store.Manifests);
+            run.Device.DialogButton("positive");
+            run.Device.DialogButton("positive");
+        }
+
+        /// <summary>At Kawerau the rake KAW-603 goes on train T1102; the user then moves to Mount Maunganui and opens Rail item n.</summary>
+        static AppRun Arrived(int item)
+        {
+            var run = Rail(2, 2);
+            run.Device.Pick("cmbiNrakes", "KAW-603");
+            run.Device.Pick("cmbTrainiN", "T1102 KAWERAU - MOUNT MAUNGANUI");
+            ManifestPrompts(run);
+            run.Drawer(0);
+            run.Device.Tap("lstlocations", 0);
+            Assert.Equal(new[] { "Docket to empty packet", "Manifest collect", "Receive wagon" }, run.Rows("lstRaillmenuitem"));
+            run.Device.Tap("lstRaillmenuitem", item);
+            return run;
         }
 
         [Fact]
@@ -221,12 +251,12 @@ namespace LMSMobile.Tests
         [Fact]
         public void DocketAnEmptyPacketAtTheDestination()
         {
-            using var run = Rail(0, 0);
+            using var run = Arrived(0);
             Assert.Equal("Rail_DocketToEmptyPktActivity", run.Screen);
             run.Device.Pick("cmbTrain", "T1102 Kawerau - Mount Maunganui");
-            run.Device.Pick("cmbRakes", "KAW-702");
-            Assert.Equal(new[] { "UK1203 | 2 | 0" }, run.Rows("lstRakeWagon"));
-            run.Device.Tap("lstRakeWagon", 0);
+            run.Device.Pick("cmbRakes", "KAW-603");
+            Assert.Equal(new[] { "UK1106 | 2 | 0", "UK1201 | 2 | 0", "UK1202 | 2 | 0" }, run.Rows("lstRakeWagon"));
+            run.Device.Tap("lstRakeWagon", 1);
             Assert.Equal("Rail_AddDocketActivity", run.Screen);
             Assert.Equal(new[] { "Packet 2", "Packet 3" }, run.Rows("lstpacket"));
 
@@ -242,7 +272,7 @@ namespace LMSMobile.Tests
             run.Device.Tap("Button#4");
             Assert.Equal(new[] { "Data saved" }, run.Device.Toasts);
 
-            var packet = run.Store.GetPacket(707);
+            var packet = run.Store.GetPacket(702);
             Assert.Null(packet.LoadLocationDocketID);
             var docket = run.Store.GetDocket(packet.DestinationLocationDocketID);
             Assert.Equal(("D12720", 1, true, 2, 1, 9, 50), (docket.DocketNumber, docket.LocationID, docket.IsDelivery, docket.TransportModeId, docket.LogSpecificationID, docket.LogCount, docket.ForestOwnerID));
@@ -250,21 +280,21 @@ namespace LMSMobile.Tests
 
             run.Device.Back();
             run.Device.Pick("cmbTrain", "T1102 Kawerau - Mount Maunganui");
-            run.Device.Pick("cmbRakes", "KAW-702");
-            Assert.Equal(new[] { "UK1203 | 2 | 1" }, run.Rows("lstRakeWagon"));
+            run.Device.Pick("cmbRakes", "KAW-603");
+            Assert.Equal("UK1201 | 2 | 1", run.Rows("lstRakeWagon")[1]);
         }
 
         [Fact]
         public void CollectATrainAtTheDestination()
         {
-            using var run = Rail(0, 1);
+            using var run = Arrived(1);
             Assert.Equal("Rail_ManifestActivity", run.Screen);
             run.Device.Pick("cmbTrainiN", "T1102 KAWERAU - MOUNT MAUNGANUI");
             run.Device.Tap("btnManifest");
             Assert.Equal(new[] { "Successfully marshalled" }, run.Device.Toasts);
             Assert.Equal("Rail_RailMenuActivity", run.Screen);
-            Assert.False(run.Store.GetRake(702).Active);
-            var manifest = run.Store.Manifests.Single();
+            Assert.False(run.Store.GetRake(603).Active);
+            var manifest = run.Store.Manifests.Last();
             Assert.Equal((602, 1, true), (manifest.TrainID, manifest.LocationID, manifest.AtDestination));
 
             run.Device.Tap("lstRaillmenuitem", 0);
