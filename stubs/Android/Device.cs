@@ -403,8 +403,10 @@ namespace Phone
 
         static string Name(View v) => v.Id != 0 ? AppResources.NameOf("Id", v.Id) ?? Kind(v) : Kind(v);
 
-        /// <summary>The texts a view shows, joined: what a user reads on a row.</summary>
-        public static string TextOf(View v) => string.Join(" | ", Shown(v, true).OfType<TextView>().Select(t => t.Text).Where(t => !string.IsNullOrEmpty(t)));
+        /// <summary>The texts a view shows (a spinner: its chosen item), joined: what a user reads on a row.</summary>
+        public static string TextOf(View v) => string.Join(" | ", Shown(v, true)
+            .Select(x => x is Spinner s ? (s.SelectedItemPosition >= 0 ? TextOf(s.Rows[s.SelectedItemPosition]) : null) : (x as TextView)?.Text)
+            .Where(t => !string.IsNullOrEmpty(t)));
         }
 
     /// <summary>A user action that cannot be done: the view is not shown, no dialog is open ...</summary>

@@ -75,15 +75,20 @@ namespace Phone
         });
 
         /// <summary>Chooses a spinner item by its row number or by the text it shows.</summary>
-        public void Pick(string view, string rowOrText) => Act(() =>
+        public void Pick(string view, string rowOrText) => Act(() => Choose(Find<Spinner>(view), view, rowOrText));
+
+        /// <summary>Chooses an item of a spinner inside row n of a list.</summary>
+        public void Pick(string list, int row, string view, string rowOrText) => Act(() =>
+            Choose(Find(view, Row(Find(list), row)) as Spinner ?? throw new ActionException($"{view} is not a Spinner"), view, rowOrText));
+
+        void Choose(Spinner spinner, string view, string rowOrText)
         {
-            var spinner = Find<Spinner>(view);
             if (!spinner.Enabled) throw new ActionException($"{view} is disabled");
             int row = int.TryParse(rowOrText, out var n) ? n
                 : spinner.Rows.Select((r, i) => (r, i)).FirstOrDefault(x => TextOf(x.r) == rowOrText || TextOf(x.r).Split(" | ").Contains(rowOrText), (null, -1)).i;
             if (row < 0 || row >= spinner.Count) throw new ActionException($"{view} has no item {rowOrText}");
             spinner.SetSelection(row);
-        });
+        }
 
         /// <summary>Drags row from of a recycler view to row to: its ItemTouchHelper hears each step past a neighbour.</summary>
         public void Drag(string list, int from, int to) => Act(() =>
@@ -200,6 +205,7 @@ namespace Phone
                 case "tap" when w.Length == 2: Tap(w[1]); break;
                 case "tap": Tap(w[1], int.Parse(w[2]), w.Length > 3 ? w[3] : null); break;
                 case "longtap": LongTap(w[1], int.Parse(w[2])); break;
+                case "pick" when w.Length > 4 && int.TryParse(w[2], out var row): Pick(w[1], row, w[3], Rest(4)); break;
                 case "pick": Pick(w[1], Rest(2)); break;
                 case "drag": Drag(w[1], int.Parse(w[2]), int.Parse(w[3])); break;
                 case "check": Check(w[1], w[2] == "on"); break;

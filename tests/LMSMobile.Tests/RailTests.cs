@@ -34,10 +34,12 @@ namespace LMSMobile.Tests
             Assert.Equal(new[] { "ROT-601     3/3", "ROT-602     0/1" }, run.Rows("lvExpandable"));
 
             run.Device.Tap("lvExpandable", 1);
+            run.Device.Pick("lvExpandable", 2, "cmbPrinciples", "Kaingaroa Timberlands");
+            Assert.Equal("Mount Maunganui Port | Kaingaroa Timberlands | Port Marshalling Services | Save", run.Rows("lvExpandable")[2]);
             run.Device.Tap("lvExpandable", 2, "btnSave");
             Assert.Equal(new[] { "ROT-601     3/3", "ROT-602     1/1" }, run.Rows("lvExpandable"));
             var rake = run.Store.GetRake(602);
-            Assert.Equal((1, 10, 20), (rake.DestinationLocationID, rake.PrincipalID, rake.RecipientMarshallerID));
+            Assert.Equal((1, 11, 20), (rake.DestinationLocationID, rake.PrincipalID, rake.RecipientMarshallerID));
             Assert.Equal(1, run.Store.GetWagonLoad(604).DestinationLocationID);
 
             run.Device.Tap("lvExpandable", 0);
