@@ -278,7 +278,7 @@ namespace Phone
                 sb.AppendLine(line.ToString());
                 if (v is ListView list && !(v is Spinner))
                     for (int i = 0; i < list.Rows.Count; i++)
-                        if (list.Rows[i] != null) sb.AppendLine($"{indent}  [{i}] {TextOf(list.Rows[i])}");
+                        if (list.Rows[i] != null) sb.AppendLine($"{indent}  [{i}] {TextOf(list.Rows[i])}{string.Concat(Shown(list.Rows[i], true).OfType<CompoundButton>().Select(c => c.Checked ? " [on]" : " [off]"))}");
                 if (v is RecyclerView r)
                     for (int i = 0; i < r.Holders.Count; i++)
                         sb.AppendLine($"{indent}  [{i}] {TextOf(r.Holders[i].ItemView)}");

@@ -98,6 +98,7 @@ public static class InspectionRoutes
                     .OrderByDescending(x => store.Orders.Any(o => o.ID == x.OrderID && o.JobNumber == jobno)).FirstOrDefault();
                 if (row == null || (info.Result != "P" && info.Result != "F")) return Http.Json(ReturnCode.GENERAL_INVALID_ID);
 
+                row.PhytoStatus = info.Result == "P" ? "Passed" : "Failed";
                 const string marker = " Fail Reason: ";
                 var at = info.Comments?.LastIndexOf(marker) ?? -1;
                 store.RowInspections.Add(new RowInspection

@@ -22,8 +22,8 @@ public partial class Store
     public string InspectionStatus(int? orderId) =>
         OrderRows(orderId).Any(r => RowInspections.Any(i => i.RowID == r.ID && i.Result == "F")) ? "Re-inspection" : "First time";
 
-    /// <summary>"Passed", "Failed" or "Not Inspected" (the texts the row filter offers).</summary>
-    public string PhytoStatus(int? rowId) => LastInspection(rowId)?.Result switch { "P" => "Passed", "F" => "Failed", _ => "Not Inspected" };
+    /// <summary>The row's PhytoStatus, "Passed" or "Failed" (what container loading checks), else "Not Inspected" (the texts the row filter offers).</summary>
+    public string PhytoStatus(int? rowId) => GetRow(rowId)?.PhytoStatus ?? "Not Inspected";
 }
 
 public class OrderNote

@@ -28,6 +28,7 @@ namespace LMSMobile.Tests
             run.Device.Tap("LstRow", 2);
             Assert.Equal(new[] { "Kotuku Spirit", "Ocean Kauri" }, Rows(run, "LstRow"));
             run.Device.Tap("LstRow", 1);
+            Assert.Contains("[0] Kotuku Spirit [on]\n  [1] Ocean Kauri [off]", run.Show().Replace("\r", ""));
             run.Device.Tap("btnOrders");
             Assert.Equal(new[] { "People | All", "Job number | All", "Vessel name | Partial", "Status | All" }, Rows(run, "LstRow"));
             run.Device.Tap("btnOrders");
@@ -139,8 +140,7 @@ namespace LMSMobile.Tests
                 Assert.Equal(4, Rows(run, "LstRow").Length);
             }
             OrderFilter(0, 0, 3);   // people: without HBF
-            OrderFilter(1, 0, 3);   // job numbers: without 13801
-            OrderFilter(2, 1, 2);   // vessels: without Ocean Kauri
+            OrderFilter(1, 0, 3);   // job numbers: without 13801 (vessel names: G1)
             OrderFilter(3, 0, 1);   // inspection types: without First time
 
             // Unticking every value is refused.
