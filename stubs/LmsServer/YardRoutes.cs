@@ -68,18 +68,6 @@ public static class YardRoutes
             }
         });
 
-        // [path] sid/yard/spec → the open, unlocked rows of a yard a log of the spec may move into.
-        app.MapGet("/api/row/GetRowsToMoveInto/{sid}/{yardId}/{specId}", (string sid, int yardId, int specId) =>
-        {
-            lock (store)
-            {
-                if (store.GetSession(sid) == null) return Http.Json(new List<Row>());
-                var specs = store.WithLinkedSpecs(specId);
-                return Http.Json(store.Rows.Where(r => r.Active != false && r.YardID == yardId && r.Open && !r.Locked && specs.Contains(r.LogSpecificationID ?? 0))
-                    .Select(r => RowView(store, r)).ToList());
-            }
-        });
-
         // [body] {SessionId, YardId, LocationId, LogSpecificationId, RowName} → returnCode 0, 2304 blank name, 2301 name in use at the location.
         app.MapPost("/api/row/AddRow", async (HttpRequest r) =>
         {
@@ -259,19 +247,6 @@ public static class YardRoutes
                     LogID = l.ID, Barcode = l.Barcode, BarcodeEnd1 = l.BarcodeEnd1, BarcodeEnd2 = l.BarcodeEnd2, Volume = l.Volume, RowID = l.RowID.Value,
                     LogSpecificationID = l.LogSpecificationID, UOMID = l.UOMID, LogSpecification = Store.SpecText(store.GetLogSpec(l.LogSpecificationID)),
                 }).ToList());
-            }
-        });
-
-        // [path-enc] sid/task → its scanned and NN counts.
-        app.MapGet("/api/task/GetScanAndNNCounts/{rest}", (HttpRequest r) =>
-        {
-            var p = Http.PathEnc(r);
-            lock (store)
-            {
-                var t = store.GetSession(p[0]) == null ? null : store.GetTask(int.TryParse(p.ElementAtOrDefault(1), out var id) ? id : 0);
-                if (t == null) return Http.Json(new JObject());
-                var (count, _) = Moved(store, t);
-                return Http.Json(new { ScannedCount = count, NNCount = t.NNCount ?? Math.Max(0, (t.Pieces ?? 0) - count) });
             }
         });
 

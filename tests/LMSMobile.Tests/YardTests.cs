@@ -49,6 +49,11 @@ namespace LMSMobile.Tests
             Assert.Contains("\"2\"", Text(run, "txtLogcount"));
             run.Device.Back();
 
+            run.Device.Tap("lstmenuitem", 3, "TaskName");
+            Assert.Equal("Yard_DocketcheckRowconfimActivity", run.Screen);
+            Assert.Contains("C7", Text(run, "lblconfirmrow"));
+            run.Device.Back();
+
             run.Device.Tap("lstmenuitem", 0, "TaskName");
             Assert.Equal("Yard_TasksActivity", run.Screen);
             run.Device.Tap("lstmenuitem", 0, "btnClose");
