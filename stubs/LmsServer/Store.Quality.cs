@@ -1,4 +1,4 @@
-// Part of the stand-in backend replacing the LMS REST/SignalR server: the quality and checking data (QC logs, conditions, reject codes, check scales, audits, docket checks, yard tasks).
+// Part of the stand-in backend replacing the LMS REST/SignalR server: the quality and checking data (QC logs, conditions, reject codes, check scales, audits, docket checks).
 using LMSShared.Model;
 
 namespace LmsServer;

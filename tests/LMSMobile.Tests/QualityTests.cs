@@ -234,27 +234,27 @@ namespace LMSMobile.Tests
         }
 
         [Fact]
-        public void DocketCheckCountersFollowAnotherDeviceOnTheTask()
+        public void ADocketCheckTaskFromTheTaskListFollowsAnotherDevice()
         {
-            using var run = Yard(6);
-            run.Device.Type("txtFilter", "q1");
-            run.Device.Tap("lstRows", 0);
-            run.Device.Scan("txtscan", "9000101");
-            Assert.Equal(("0", "2"), (Text(run, "lblFound"), Text(run, "lblmissing")));
-            int task = int.Parse(Text(run, "lblTask"));
+            using var run = Yard(0);
+            run.Device.Tap("lstmenuitem", Array.IndexOf(run.Rows("lstmenuitem"), "300 DC-C7 | X"), "TaskName");
+            Assert.Equal("Yard_DocketcheckRowconfimActivity", run.Screen);
+            run.Device.Scan("txtscan", "9000109");
+            Assert.Equal(("300", "C7"), (Text(run, "lblTask"), Text(run, "lblRow")));
+            Assert.Equal(("1", "0", "1"), (Text(run, "lblExpected"), Text(run, "lblFound"), Text(run, "lblmissing")));
 
-            // Another phone on the same task finds docket 9402 in the row.
+            // Another phone on the same task finds docket 9405 in the row.
             using var phone = new HttpClient { BaseAddress = new Uri(run.Server.Urls.First() + "/api/") };
             var login = JObject.FromObject(new { username = "scaler", password = "scaler2024" }).ToString();
             var sid = (string)JObject.Parse(phone.GetStringAsync("user/LoginUserMobileEight?jsondatastring=" + HttpUtility.UrlEncode(login)).Result)["SessionID"];
-            var found = JsonConvert.SerializeObject(new { sessionId = sid, targetrowid = 401, searchrowid = 401, locationID = 1, taskId = task, deliverydocketId = 402, logbarcode = "9000103", checkLogspecId = 1, multiplerows = false, scanned = true });
+            var found = JsonConvert.SerializeObject(new { sessionId = sid, targetrowid = 307, searchrowid = 307, locationID = 1, taskId = 300, deliverydocketId = 405, logbarcode = "9000109", checkLogspecId = 1, multiplerows = false, scanned = true });
             // The app joins the task's SignalR group once its connection is up; until then a push is lost, so the phone tries again.
             for (int i = 0; i < 20 && Text(run, "lblFound") == "0"; i++)
             {
                 phone.PostAsync("docket/AddDocketChecks", new StringContent(found, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
                 run.Device.Wait(250);
             }
-            Assert.Equal(("1", "1"), (Text(run, "lblFound"), Text(run, "lblmissing")));
+            Assert.Equal(("1", "0"), (Text(run, "lblFound"), Text(run, "lblmissing")));
         }
 
         [Fact]
