@@ -239,15 +239,15 @@ namespace LMSMobile.Tests
             using var run = Yard(0);
             run.Device.Tap("lstmenuitem", Array.IndexOf(run.Rows("lstmenuitem"), "300 DC-C7 | X"), "TaskName");
             Assert.Equal("Yard_DocketcheckRowconfimActivity", run.Screen);
-            run.Device.Scan("txtscan", "9000109");
+            run.Device.Scan("txtscan", "8000112");
             Assert.Equal(("300", "C7"), (Text(run, "lblTask"), Text(run, "lblRow")));
             Assert.Equal(("1", "0", "1"), (Text(run, "lblExpected"), Text(run, "lblFound"), Text(run, "lblmissing")));
 
-            // Another phone on the same task finds docket 9405 in the row.
+            // Another phone on the same task finds docket 8300 in the row.
             using var phone = new HttpClient { BaseAddress = new Uri(run.Server.Urls.First() + "/api/") };
             var login = JObject.FromObject(new { username = "scaler", password = "scaler2024" }).ToString();
             var sid = (string)JObject.Parse(phone.GetStringAsync("user/LoginUserMobileEight?jsondatastring=" + HttpUtility.UrlEncode(login)).Result)["SessionID"];
-            var found = JsonConvert.SerializeObject(new { sessionId = sid, targetrowid = 307, searchrowid = 307, locationID = 1, taskId = 300, deliverydocketId = 405, logbarcode = "9000109", checkLogspecId = 1, multiplerows = false, scanned = true });
+            var found = JsonConvert.SerializeObject(new { sessionId = sid, targetrowid = 307, searchrowid = 307, locationID = 1, taskId = 300, deliverydocketId = 300, logbarcode = "8000112", checkLogspecId = 1, multiplerows = false, scanned = true });
             // The app joins the task's SignalR group once its connection is up; until then a push is lost, so the phone tries again.
             for (int i = 0; i < 20 && Text(run, "lblFound") == "0"; i++)
             {
