@@ -197,7 +197,7 @@ namespace LMSMobile.Tests
         }
 
         [Fact]
-        public void ManifestRefusesARakeAnotherPhonePutOnATrain()
+        public void ManifestRefusesARakeAnotherPhonePutOnATrainOrOneWithNothingLoaded()
         {
             using var run = Rail(2, 2);
             run.Device.Pick("cmbiNrakes", "KAW-603");
@@ -209,6 +209,19 @@ namespace LMSMobile.Tests
             Assert.Contains("btnManifest Button \"Manifest\" [disabled]", run.Show());
             Assert.Empty(run.Store.Manifests);
             Assert.Equal(4, run.Store.GetDocket(701).StatusID);
+
+            // At Rotorua, ROT-602 got its route on another phone but nothing is docketed on its wagon.
+            lock (run.Store) (run.Store.GetRake(602).DestinationLocationID, run.Store.GetRake(602).PrincipalID) = (1, 10);
+            run.Device.Back();
+            run.Drawer(0);
+            run.Device.Tap("lstlocations", 1);
+            run.Device.Tap("lstRaillmenuitem", 2);
+            run.Device.Pick("cmbiNrakes", "ROT-602");
+            run.Device.Pick("cmbTrainiN", "T1101 ROTORUA - MOUNT MAUNGANUI");
+            run.Device.Tap("btnManifest");
+            Assert.Equal(new[] { "Rack empty" }, run.Device.Toasts);
+            Assert.Contains("btnManifest Button \"Manifest\" [disabled]", run.Show());
+            Assert.Null(run.Store.GetRake(602).TrainID);
         }
 
         /// <summary>Manifest, then Yes to the unscaled docket, the empty wagons and the marshaller route.</summary>
