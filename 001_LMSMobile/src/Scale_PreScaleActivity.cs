@@ -88,7 +88,7 @@ namespace LMSMobile
 		{
 			if (this.cmbScanMode != null)
 			{
-				// The adapter's item id becomes the scan mode. validateScannedData treats 1 as a
+				// The adapter's item id becomes the scan mode. validateScannedData treats 2 as a
 				// barcode and any other value as a PO number.
 				scanMode = (int)this.cmbScanMode.SelectedItemId;
 			}

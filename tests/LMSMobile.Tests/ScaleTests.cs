@@ -192,8 +192,8 @@ namespace LMSMobile.Tests
             Assert.Contains("textview_barcode TextView \"6000011\"", run.Show());
 
             run.Device.Scan("txtScanTicket", "6999999");
+            Assert.Equal(new[] { "6999999 no data found" }, run.Device.Toasts);
             Assert.Equal(new[] { "error" }, run.Device.Sounds);
-            Assert.Equal("Docket", run.Rows("lstlogLookup")[0]);
         }
     }
 }
