@@ -233,20 +233,6 @@ namespace LMSMobile.Tests
             run.Device.DialogButton("positive");
         }
 
-        /// <summary>At Kawerau the rake KAW-603 goes on train T1102; the user then moves to Mount Maunganui and opens Rail item n.</summary>
-        static AppRun Arrived(int item)
-        {
-            var run = Rail(2, 2);
-            run.Device.Pick("cmbiNrakes", "KAW-603");
-            run.Device.Pick("cmbTrainiN", "T1102 KAWERAU - MOUNT MAUNGANUI");
-            ManifestPrompts(run);
-            run.Drawer(0);
-            run.Device.Tap("lstlocations", 0);
-            Assert.Equal(new[] { "Docket to empty packet", "Manifest collect", "Receive wagon" }, run.Rows("lstRaillmenuitem"));
-            run.Device.Tap("lstRaillmenuitem", item);
-            return run;
-        }
-
         [Fact]
         public void ManifestAtTheDepotOpensTheWagonsStillToLoad()
         {
@@ -264,14 +250,14 @@ namespace LMSMobile.Tests
         [Fact]
         public void DocketAnEmptyPacketAtTheDestination()
         {
-            using var run = Arrived(0);
+            using var run = Rail(0, 0);
             Assert.Equal("Rail_DocketToEmptyPktActivity", run.Screen);
             run.Device.Pick("cmbTrain", "T1102 Kawerau - Mount Maunganui");
-            run.Device.Pick("cmbRakes", "KAW-603");
-            Assert.Equal(new[] { "UK1106 | 2 | 0", "UK1201 | 2 | 0", "UK1202 | 2 | 0" }, run.Rows("lstRakeWagon"));
-            run.Device.Tap("lstRakeWagon", 1);
+            run.Device.Pick("cmbRakes", "KAW-701");
+            Assert.Equal(new[] { "UK1203 | 1 | 0" }, run.Rows("lstRakeWagon"));
+            run.Device.Tap("lstRakeWagon", 0);
             Assert.Equal("Rail_AddDocketActivity", run.Screen);
-            Assert.Equal(new[] { "Packet 2", "Packet 3" }, run.Rows("lstpacket"));
+            Assert.Equal(new[] { "Packet 2" }, run.Rows("lstpacket"));
 
             run.Device.Tap("lstpacket", 0);
             run.Device.Type("txtdocket", "D12720");
@@ -285,7 +271,7 @@ namespace LMSMobile.Tests
             run.Device.Tap("Button#4");
             Assert.Equal(new[] { "Data saved" }, run.Device.Toasts);
 
-            var packet = run.Store.GetPacket(702);
+            var packet = run.Store.GetPacket(707);
             Assert.Null(packet.LoadLocationDocketID);
             var docket = run.Store.GetDocket(packet.DestinationLocationDocketID);
             Assert.Equal(("D12720", 1, true, 2, 1, 9, 50), (docket.DocketNumber, docket.LocationID, docket.IsDelivery, docket.TransportModeId, docket.LogSpecificationID, docket.LogCount, docket.ForestOwnerID));
@@ -293,21 +279,21 @@ namespace LMSMobile.Tests
 
             run.Device.Back();
             run.Device.Pick("cmbTrain", "T1102 Kawerau - Mount Maunganui");
-            run.Device.Pick("cmbRakes", "KAW-603");
-            Assert.Equal("UK1201 | 2 | 1", run.Rows("lstRakeWagon")[1]);
+            run.Device.Pick("cmbRakes", "KAW-701");
+            Assert.Equal(new[] { "UK1203 | 1 | 1" }, run.Rows("lstRakeWagon"));
         }
 
         [Fact]
         public void CollectATrainAtTheDestination()
         {
-            using var run = Arrived(1);
+            using var run = Rail(0, 1);
             Assert.Equal("Rail_ManifestActivity", run.Screen);
             run.Device.Pick("cmbTrainiN", "T1102 KAWERAU - MOUNT MAUNGANUI");
             run.Device.Tap("btnManifest");
             Assert.Equal(new[] { "Successfully marshalled" }, run.Device.Toasts);
             Assert.Equal("Rail_RailMenuActivity", run.Screen);
-            Assert.False(run.Store.GetRake(603).Active);
-            var manifest = run.Store.Manifests.Last();
+            Assert.False(run.Store.GetRake(701).Active);
+            var manifest = run.Store.Manifests.Single();
             Assert.Equal((602, 1, true), (manifest.TrainID, manifest.LocationID, manifest.AtDestination));
 
             run.Device.Tap("lstRaillmenuitem", 0);

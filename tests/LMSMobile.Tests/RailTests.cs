@@ -49,11 +49,12 @@ namespace LMSMobile.Tests
 
             run.Device.Tap("Button#1");
             run.Device.Pick("cmbDestination", "Mount Maunganui Port");
+            var id = Store.NextId(run.Store.Rakes, k => k.ID);
             run.Device.Tap("btnSaverake");
-            Assert.Contains("lblRakeName TextView \"ROT-604\"", run.Show());
-            Assert.Equal((2, 20), (run.Store.GetRake(604).LocationID, run.Store.GetRake(604).RecipientMarshallerID));
+            Assert.Contains($"lblRakeName TextView \"ROT-{id}\"", run.Show());
+            Assert.Equal((2, 20), (run.Store.GetRake(id).LocationID, run.Store.GetRake(id).RecipientMarshallerID));
             run.Device.Back();
-            Assert.Equal("ROT-604     0/0", run.Rows("lvExpandable").Last());
+            Assert.Equal($"ROT-{id}     0/0", run.Rows("lvExpandable").Last());
         }
 
         [Fact]
@@ -112,11 +113,12 @@ namespace LMSMobile.Tests
             Assert.Equal(5, run.Store.PacketsOf(601).Count);
 
             run.Device.Tap("RecyclerViewlist", 1, "btnEdit");
+            var id = Store.NextId(run.Store.Rakes, k => k.ID);
             run.Device.Pick("cmbRake", "0");
             run.Device.DialogButton("positive");
             Assert.Equal(new[] { "UK1102 | 4 | Move | Edit | Delete" }, run.Rows("RecyclerViewlist"));
             var moved = run.Store.GetWagonLoad(601);
-            Assert.Equal(("ROT-604", 10, 1), (run.Store.GetRake(moved.RakeID).RakeName, run.Store.GetRake(moved.RakeID).PrincipalID, moved.DestinationLocationID));
+            Assert.Equal(($"ROT-{id}", 10, 1), (run.Store.GetRake(moved.RakeID).RakeName, run.Store.GetRake(moved.RakeID).PrincipalID, moved.DestinationLocationID));
         }
 
         [Fact]
