@@ -136,7 +136,7 @@ public static class ShipRoutes
                     LogID = l.ID, Barcode = l.Barcode, LotID = l.LotID, LotNumber = store.GetShipLot(l.LotID)?.LotNumber,
                     LogSpecificationID = l.LogSpecificationID, LogSpecification = Store.SpecText(store.GetLogSpec(l.LogSpecificationID)),
                     VesselLiftID = l.VesselLiftID, LogVolume = l.Volume, AdjustedWeight = l.Weight, StatusID = l.StatusID, RowID = l.RowID,
-                    PhytoPassed = !store.PhytoFailedLogIds.Contains(l.ID),
+                    PhytoPassed = store.GetRow(l.RowID)?.PhytoStatus != "Failed",
                     ReturnCode = l.LotID == null ? ReturnCode.LOG_NOT_ALLOCATED_TO_ORDER : l.LotID != lotId ? ReturnCode.LOG_ALLOCATED_TO_DIFFERENT_LOT : ReturnCode.OK,
                 }).ToList());
             }
@@ -373,7 +373,7 @@ public static class ShipRoutes
                 : log.LotID == null ? ReturnCode.LOG_NOT_ALLOCATED_TO_ORDER
                 : log.LotID != lift.LotID ? ReturnCode.LOG_ALLOCATED_TO_DIFFERENT_LOT
                 : log.StatusID != 2 ? ReturnCode.LOG_ALREADY_DISPATCHED
-                : store.PhytoFailedLogIds.Contains(log.ID) ? ReturnCode.LOG_FAILED_PHYTO_VALIDATION
+                : store.GetRow(log.RowID)?.PhytoStatus == "Failed" ? ReturnCode.LOG_FAILED_PHYTO_VALIDATION
                 : lift.LogSpecificationID > 0 && log.LogSpecificationID != lift.LogSpecificationID ? ReturnCode.LOTPARTIAL_LOGSPEC_MISMATCH
                 : ReturnCode.OK;
             if (code > 0 && rc == ReturnCode.OK) rc = code;

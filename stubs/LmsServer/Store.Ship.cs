@@ -22,8 +22,6 @@ public partial class Store
     public List<ScanError> ScanErrors = new();
     /// <summary>The lift summaries sent when a scan screen is left (to the location's e-mail for unloading).</summary>
     public List<LiftSummary> LiftSummaries = new();
-    /// <summary>Logs whose phytosanitary treatment failed: they may not be loaded.</summary>
-    public List<int> PhytoFailedLogIds = new();
 
     public OrderSummary GetShipOrder(int? id) => Orders.FirstOrDefault(o => o.ID == id);
     public ShipLot GetShipLot(int? id) => Lots.FirstOrDefault(l => l.ID == id);
