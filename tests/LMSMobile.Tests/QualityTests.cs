@@ -159,7 +159,7 @@ namespace LMSMobile.Tests
             run.Device.Tap("lstmenuitem", 3);
             run.Device.Tap("lstmenuitem", 3);
             Refused("9000107", "Barcode 9000107 cannot hold");
-            Assert.Empty(run.Store.QCLogs.Where(q => q.LogID == 4007));
+            Assert.DoesNotContain(run.Store.QCLogs, q => q.LogID == 4007);
         }
 
         [Fact]
