@@ -5,6 +5,7 @@ using LmsServer;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Phone;
+using SkiaSharp;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -36,6 +37,17 @@ namespace LMSMobile.Tests
         {
             Device?.Dispose();
             Device = Device.Start(typeof(MainActivity).Assembly, DataFolder);
+        }
+
+        /// <summary>A photo for the camera to take: a small JPEG in the data folder.</summary>
+        public string Jpeg()
+        {
+            var path = Path.Combine(DataFolder, "photo.jpg");
+            using var bitmap = new SKBitmap(64, 48);
+            bitmap.Erase(SKColors.SaddleBrown);
+            using var data = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90);
+            File.WriteAllBytes(path, data.ToArray());
+            return path;
         }
 
         public string Screen => Device.Top?.GetType().Name;

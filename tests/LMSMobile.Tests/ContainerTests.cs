@@ -33,15 +33,6 @@ namespace LMSMobile.Tests
             Assert.True(shown(), run.Show());
         }
 
-        static string Jpeg(AppRun run)
-        {
-            var path = Path.Combine(run.DataFolder, "face.jpg");
-            using var bmp = new SkiaSharp.SKBitmap(64, 48);
-            bmp.Erase(SkiaSharp.SKColors.SaddleBrown);
-            File.WriteAllBytes(path, bmp.Encode(SkiaSharp.SKEncodedImageFormat.Jpeg, 80).ToArray());
-            return path;
-        }
-
         [Fact]
         public void ReceiveSavesTheContainerWithItsRejectReason()
         {
@@ -205,7 +196,7 @@ namespace LMSMobile.Tests
             Assert.Equal((3, 504, 1), (run.Store.GetLog("1000107").StatusID, run.Store.GetLog("1000107").ContainerID, run.Store.GetLog("1000107").Facenumber));
 
             run.Device.Tap("btnimage");
-            run.Device.Camera(Jpeg(run));
+            run.Device.Camera(run.Jpeg());
             WaitFor(run, () => run.Show().Contains("btnimage ImageButton image 64x48"));
             Assert.NotEmpty(run.Store.ContainerFaces.Single(f => f.ContainerID == 504 && f.FaceNumber == 1).Photo);
 
@@ -282,7 +273,7 @@ namespace LMSMobile.Tests
             Assert.Equal(5, run.Store.ContainerLogs(506).Count(l => l.Facenumber == 1 && l.LogSpecificationID == 1));
 
             run.Device.Tap("Cnt_Btn_limg");
-            run.Device.Camera(Jpeg(run));
+            run.Device.Camera(run.Jpeg());
             Assert.Equal(new[] { "Face lift Success" }, run.Device.Toasts);
             Assert.Contains("Cnt_Btn_limg ImageButton image 64x48", run.Show());
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using LmsServer;
-using SkiaSharp;
 using Xunit;
 
 namespace LMSMobile.Tests
@@ -19,17 +18,6 @@ namespace LMSMobile.Tests
             run.Device.Tap("lstmainitem", 1);
             Assert.Equal("Docket_DocketMenuActivity", run.Screen);
             return run;
-        }
-
-        /// <summary>A photo for the camera to take.</summary>
-        static string Jpeg(AppRun run)
-        {
-            var path = Path.Combine(run.DataFolder, "packet.jpg");
-            using var bitmap = new SKBitmap(64, 48);
-            bitmap.Erase(SKColors.SaddleBrown);
-            using var data = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90);
-            File.WriteAllBytes(path, data.ToArray());
-            return path;
         }
 
         /// <summary>Chooses species, grade, length, treatment and unit in the open log-spec dialog, then Select.</summary>
@@ -96,13 +84,13 @@ namespace LMSMobile.Tests
 
             run.Device.Tap("RecyclerView#1", 0);
             Assert.Contains("camera: waiting for a photo", run.Show());
-            run.Device.Camera(Jpeg(run));
+            run.Device.Camera(run.Jpeg());
             var image = run.Store.ItemImages.Single();
             Assert.Equal((202, 1), (image.ItemID, image.PacketNumber));
             run.Device.Tap("RecyclerView#1", 0);
             Assert.Equal(new[] { "", "+" }, run.Rows("RecyclerView#2"));
             run.Device.Tap("RecyclerView#2", 1);
-            run.Device.Camera(Jpeg(run));
+            run.Device.Camera(run.Jpeg());
             Assert.Equal(new int?[] { 1, 1 }, run.Store.ItemImages.Select(i => i.PacketNumber).ToArray());
             run.Device.Tap("RecyclerView#2", 0);
             var preview = run.Show();
@@ -252,7 +240,7 @@ namespace LMSMobile.Tests
             run.Device.Type("txtlogcount", "3");
             run.Device.Tap("imgbtn");
             Assert.Equal(new[] { "Out docket added successfully" }, run.Device.Toasts);
-            run.Device.Camera(Jpeg(run));
+            run.Device.Camera(run.Jpeg());
             Assert.Contains("imgbtn ImageButton image 70x70", run.Show());
             var docket = run.Store.Dockets.Single(d => d.DocketNumber == "D7200");
             Assert.Equal((false, 2, "TRK72", 30, 1, 3), (docket.IsDelivery, docket.LocationID, docket.Truck, docket.CarrierID, docket.LogSpecificationID, docket.LogCount));

@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using Android.Widget;
 using Phone;
-using SkiaSharp;
 using Xunit;
 
 namespace LMSMobile.Tests
@@ -70,7 +69,7 @@ namespace LMSMobile.Tests
             Assert.Contains("lblRowName TextView \"13A-EAST\"", run.Show());
             Assert.Contains("lblDesc TextView \"Order: Radiata:A:11:11.1\"", run.Show());
             run.Device.Tap("RecyclerView#1", 0);
-            run.Device.Camera(Jpeg(run));
+            run.Device.Camera(run.Jpeg());
             Assert.Matches("RecyclerView#1 RecyclerView\n *\\[0\\] \n *\\[1\\] \\+", run.Show().Replace("\r", ""));
             run.Device.Type("txtComment", "Clean, no bark");
             run.Device.Tap("btnFinishComment");
@@ -202,15 +201,5 @@ namespace LMSMobile.Tests
         /// <summary>The texts of each row of a list, a row's lines joined with " ".</summary>
         static string[] Rows(AppRun run, string list) =>
             ((ListView)run.Device.Find(list)).Rows.Select(r => Device.TextOf(r).Replace("\r", "").Replace("\n | ", " | ").Replace("\n", " | ")).ToArray();
-
-        static string Jpeg(AppRun run)
-        {
-            var path = Path.Combine(run.DataFolder, "row.jpg");
-            using var bitmap = new SKBitmap(64, 48);
-            bitmap.Erase(SKColors.SaddleBrown);
-            using var data = SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, 90);
-            File.WriteAllBytes(path, data.ToArray());
-            return path;
-        }
     }
 }

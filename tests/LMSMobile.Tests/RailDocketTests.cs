@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using LmsServer;
-using SkiaSharp;
 using Xunit;
 
 namespace LMSMobile.Tests
@@ -25,17 +24,6 @@ namespace LMSMobile.Tests
             Assert.Equal("Rail_RailMenuActivity", run.Screen);
             run.Device.Tap("lstRaillmenuitem", item);
             return run;
-        }
-
-        /// <summary>A photo for the camera to take.</summary>
-        static string Jpeg(AppRun run)
-        {
-            var path = Path.Combine(run.DataFolder, "packet.jpg");
-            using var bitmap = new SKBitmap(64, 48);
-            bitmap.Erase(SKColors.SaddleBrown);
-            using var data = bitmap.Encode(SKEncodedImageFormat.Jpeg, 90);
-            File.WriteAllBytes(path, data.ToArray());
-            return path;
         }
 
         /// <summary>In the open log-spec dialog: principal, then Radiata A 12.1/12 UT JAS, then its positive button.</summary>
@@ -73,7 +61,7 @@ namespace LMSMobile.Tests
             run.Device.Type("txtavgpcsize", "1.4");
             run.Device.Tap("btnimage");
             Assert.Equal(new[] { "Data saved" }, run.Device.Toasts);
-            run.Device.Camera(Jpeg(run));
+            run.Device.Camera(run.Jpeg());
             var screen = run.Show();
             Assert.Contains("btnimage ImageButton image 80x80", screen);
             Assert.Contains("txtdocket EditText \"D12705\"", screen);
@@ -113,7 +101,7 @@ namespace LMSMobile.Tests
             Assert.Equal(("D12710", 2, false, 1, 3), (docket.DocketNumber, docket.LocationID, docket.IsDelivery, docket.LogSpecificationID, docket.LogCount));
             Assert.Contains($"lblopid TextView \"{docket.OpID}\"", run.Show());
             run.Device.Tap("btnimage");
-            run.Device.Camera(Jpeg(run));
+            run.Device.Camera(run.Jpeg());
             Assert.Equal(new[] { "Image save success" }, run.Device.Toasts);
             Assert.Single(run.Store.ItemImages, i => i.ItemType == 1 && i.ItemID == docket.ID);
 

@@ -19,15 +19,6 @@ namespace LMSMobile.Tests
             return b > a ? line.Substring(a + 1, b - a - 1) : "";
         }
 
-        static string Jpeg(AppRun run)
-        {
-            var path = Path.Combine(run.DataFolder, "lift.jpg");
-            using var bitmap = new SkiaSharp.SKBitmap(64, 48);
-            bitmap.Erase(SkiaSharp.SKColors.SaddleBrown);
-            using (var file = File.Create(path)) bitmap.Encode(file, SkiaSharp.SKEncodedImageFormat.Jpeg, 80);
-            return path;
-        }
-
         /// <summary>Main menu item → vessel, principal, job → Start.</summary>
         static void StartJob(AppRun run, int menuItem, string vessel, string principal, string job)
         {
@@ -121,7 +112,7 @@ namespace LMSMobile.Tests
             run.Device.Enter("txtcount");
             Assert.Equal(4, lift.ImageLogCount);
             run.Device.Tap("btnimage");
-            run.Device.Camera(Jpeg(run));
+            run.Device.Camera(run.Jpeg());
             Assert.Equal(new[] { "Loading image" }, run.Device.Toasts);
             Assert.Equal("2", Text(run, "txttogo"));
             run.Device.Tap("Button#1");
@@ -238,7 +229,7 @@ namespace LMSMobile.Tests
             run.Device.Type("txtcount", "2");
             run.Device.Enter("txtcount");
             run.Device.Tap("btnimage");
-            run.Device.Camera(Jpeg(run));
+            run.Device.Camera(run.Jpeg());
             run.Device.Tap("Button#1");
             Assert.Equal("Stol_LiftActivity", run.Screen);
             Assert.Equal(2, lift.StatusID);
