@@ -34,12 +34,16 @@ public static class QualityRoutes
             {
                 var loc = store.SessionLocation(q.Get<string>("SessionId"));
                 if (loc == null) return Http.Json(new List<LogsForMobileWorker>());
-                var now = DateTime.UtcNow;
                 return Http.Json(store.Logs.Where(l => l.LocationID == loc
                         && (docketId == null || l.DocketID == docketId)
                         && (string.IsNullOrEmpty(barcode) || Is(l.Barcode, barcode) || Is(l.BarcodeEnd1, barcode) || Is(l.BarcodeEnd2, barcode))
                         && (from == null || l.ChangedUtc > from))
-                    .Select(l => Worker(store, l, now)).ToList());
+                    .Select(l =>
+                    {
+                        var v = store.MobileLog(l);
+                        v.AvgSED = EffSed(l) / 100;
+                        return v;
+                    }).ToList());
             }
         });
 
@@ -423,21 +427,6 @@ public static class QualityRoutes
     static float? EffSed(StoredLog l) => l.SED1 == null || l.SED2 == null ? l.SED1 ?? l.SED2 : Math.Min(l.SED1.Value, l.SED2.Value);
 
     static string StatusText(int? status) => status switch { 1 => "Received", 2 => "Scaled", 3 => "Loaded", 4 => "Rejected", 7 => "Set aside", _ => "" };
-
-    static LogsForMobileWorker Worker(Store store, StoredLog l, DateTime now)
-    {
-        var docket = store.GetDocket(l.DocketID);
-        var spec = store.GetLogSpec(l.LogSpecificationID);
-        return new LogsForMobileWorker
-        {
-            ID = l.ID, DeliveryDocketID = l.DocketID, DocketNumber = docket?.DocketNumber, OpID = l.OpID, Barcode = l.Barcode,
-            BarcodeEnd1 = l.BarcodeEnd1 ?? "", BarcodeEnd2 = l.BarcodeEnd2 ?? "", ED1 = l.SED1, ED2 = l.SED2, ED3 = l.BarcodeEnd2ED1, ED4 = l.BarcodeEnd2ED2,
-            Volume = l.Volume, Condition = l.Condition, RowID = l.RowID, ScaleUser = l.ScaleUser, ScaleDate = l.ScaleDate, UOMID = spec?.UOMID,
-            LogSpecificationID = l.LogSpecificationID, StatusID = l.StatusID, Active = l.Active, LogSpecification = Store.SpecText(spec),
-            Principal = store.GetCompany(l.PrincipalID)?.ShortName, PrincipalID = l.PrincipalID, SaleLength = spec?.SaleLength, RejectCodeID = l.RejectCodeID,
-            FetchedDate = now, DocketStatusID = docket?.StatusID ?? 0, AvgSED = EffSed(l) / 100, LocationID = l.LocationID, FlaggedORMarked = l.FlaggedORMarked,
-        };
-    }
 
     static LogSearchResult Search(Store store, StoredLog l)
     {
