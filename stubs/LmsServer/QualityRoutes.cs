@@ -433,6 +433,7 @@ public static class QualityRoutes
         var docket = store.GetDocket(l.DocketID);
         var spec = store.GetLogSpec(l.LogSpecificationID);
         var row = store.GetRow(l.RowID);
+        var lot = store.GetShipLot(store.GetShipLift(l.VesselLiftID)?.LotID ?? l.LotID);
         return new LogSearchResult
         {
             ID = l.ID, Status = StatusText(l.StatusID), StatusID = l.StatusID ?? 0, Barcode = l.Barcode, BarcodeEnd1 = l.BarcodeEnd1, BarcodeEnd2 = l.BarcodeEnd2,
@@ -444,6 +445,7 @@ public static class QualityRoutes
             SED1inCM = l.SED1, SED2inCM = l.SED2, AvgSEDinCM = EffSed(l), LED1inCM = l.BarcodeEnd2ED1, LED2inCM = l.BarcodeEnd2ED2,
             Volume = l.Volume, Weight = l.Weight, Condition = l.Condition, RejectCodeID = l.RejectCodeID, RejectCode = store.RejectCodes.FirstOrDefault(c => c.ID == l.RejectCodeID)?.FullName,
             ScaleUser = l.ScaleUser, ScaleDate = l.ScaleDate, LocationID = l.LocationID, Truck = docket?.Truck, Carrier = docket?.Carrier,
+            CurrentPhytoStatus = row == null ? null : store.PhytoStatus(row.ID), LotNumber = lot?.LotNumber, VesselName = store.GetShipOrder(lot?.OrderID)?.VesselName,
         };
     }
 

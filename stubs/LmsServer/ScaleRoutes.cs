@@ -61,8 +61,9 @@ public static class ScaleRoutes
 
     /// <summary>
     /// Saves one log's ends: 102005 when its docket is already complete (UOM 1), 2100 for an unknown log.
-    /// The volume comes from the spec's sale length (JAS for UOM 1, both ends for UOM 2 and 4); the
-    /// docket is Processing, and Complete once none of its logs is left unscaled.
+    /// The volume comes from the spec's sale length (JAS for UOM 1, both ends for UOM 2 and 4). A UOM 2
+    /// or 4 log is scaled once both its ends have their diameters; the docket is Processing, and
+    /// Complete once none of its logs is left unscaled.
     /// </summary>
     static int Scale(Store store, Session session, LogsForMobileWorker sent)
     {
@@ -74,7 +75,8 @@ public static class ScaleRoutes
         if (docket.StatusID >= 6 && spec.UOMID == 1) return ReturnCode.DELIVERYDOCKET_ALREADY_COMPLETE;
         log.SED1 = sent.ED1; log.SED2 = sent.ED2; log.BarcodeEnd2ED1 = sent.ED3; log.BarcodeEnd2ED2 = sent.ED4;
         log.Condition = sent.Condition; log.FlaggedORMarked = sent.FlaggedORMarked;
-        log.ScaleUser = session.UserName; log.ScaleDate = DateTime.Now; log.StatusID = 2; log.ChangedUtc = DateTime.UtcNow;
+        log.ScaleUser = session.UserName; log.ScaleDate = DateTime.Now; log.ChangedUtc = DateTime.UtcNow;
+        log.StatusID = spec.UOMID == 1 || new[] { sent.ED1, sent.ED2, sent.ED3, sent.ED4 }.All(e => e > 0) ? 2 : 1;
         if (spec.UOMID == 1)
             log.Volume = Log.GetJasVolume(spec.SaleLength, (sent.ED1 ?? 0) / 100, (sent.ED2 ?? 0) / 100);
         else

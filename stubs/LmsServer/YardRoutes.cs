@@ -377,9 +377,9 @@ public static class YardRoutes
         int type = b.Get<int>("TaskType"), spec = b.Get<int>("LogspecificationId");
         int? source = b.Get<int?>("RowId"), targetId = b.Get<int?>("NewRowId"), yard = b.Get<int?>("YardId");
         var name = b.Get<string>("NewRowName")?.Trim();
+        bool Named(TaskModel t) => string.Equals(store.GetRow(t.TargetRowID)?.RowName, name, StringComparison.OrdinalIgnoreCase);
         var open = store.Tasks.FirstOrDefault(t => t.TaskTypeID == type && t.CloseDate == null && t.LocationID == loc && t.TargetLogSpecId == spec
-            && (source != null ? t.RowID == source && (type == 3 || t.TargetRowID == targetId || targetId is null or 0)
-                : string.Equals(store.GetRow(t.TargetRowID)?.RowName, name, StringComparison.OrdinalIgnoreCase)));
+            && (source != null ? t.RowID == source && (type == 3 || t.TargetRowID == targetId || targetId is null or 0 && Named(t)) : Named(t)));
         if (open != null)
             return new { Result = ReturnCode.TASK_ALREADY_OPEN, ID = open.ID, TargetRowID = open.TargetRowID, NewRowName = store.GetRow(open.TargetRowID)?.RowName };
 

@@ -85,6 +85,18 @@ namespace LMSMobile.Tests
         }
 
         [Fact]
+        public void ATwoEndLogIsScaledAndItsDocketCompleteOnlyOnceBothEndsAreIn()
+        {
+            using var run = Scaling("6000022");
+            Key(run, "6000022-1", "30", "32");
+            run.Device.Wait(7000);
+            Assert.Equal((1, 5), (run.Store.Logs.First(l => l.ID == 1022).StatusID.Value, run.Store.GetDocket(102).StatusID));
+            Key(run, "6000022-2", "28", "30");
+            run.Device.Wait(7000);
+            Assert.Equal((2, 6), (run.Store.Logs.First(l => l.ID == 1022).StatusID.Value, run.Store.GetDocket(102).StatusID));
+        }
+
+        [Fact]
         public void EachRefusalOfTheScaleScreenShowsItsMessage()
         {
             using var run = Scaling("6000011");
@@ -190,6 +202,11 @@ namespace LMSMobile.Tests
             run.Device.Scan("txtScanTicket", "6000011");
             Assert.Equal("Scale_LoglookupActivity", run.Screen);
             Assert.Contains("textview_barcode TextView \"6000011\"", run.Show());
+            run.Device.Scan("txtScanTicket", "1400110");
+            Assert.Contains("PS status | Failed", run.Rows("lstlogLookup"));
+            run.Device.Scan("txtScanTicket", "1400115");
+            Assert.Contains("Vessel name | Pacific Star", run.Rows("lstlogLookup"));
+            Assert.Contains("Lot | L901", run.Rows("lstlogLookup"));
 
             run.Device.Scan("txtScanTicket", "6999999");
             Assert.Equal(new[] { "6999999 no data found" }, run.Device.Toasts);

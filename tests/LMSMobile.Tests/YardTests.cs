@@ -117,7 +117,12 @@ namespace LMSMobile.Tests
             run.Device.Pick("cmbtorow", "C2");
             run.Device.Tap("btnAddTask");
             Assert.Equal("Task 305 already created", run.Device.Toasts.Single());
-            Assert.Single(run.Store.Tasks, t => t.TaskTypeID == 2 && t.RowID == 300 && t.CloseDate == null);
+            Scan("8000103");
+            run.Device.Pick("cmbtoyard", "South Yard");
+            run.Device.Pick("cmbtorow", "Create new row");
+            run.Device.Tap("btnAddTask");
+            Assert.Equal("Task 306 created", run.Device.Toasts.Single());
+            Assert.Equal(2, run.Store.Tasks.Count(t => t.TaskTypeID == 2 && t.RowID == 300 && t.CloseDate == null));
         }
 
         [Fact]
