@@ -214,6 +214,7 @@ namespace LMSMobile
                 adapter.NotifyDataSetChanged();
                 SelectedPacket = PacketsList.Where(d => d.ID == pkt.ID).FirstOrDefault();
                 txtdocket.Text = SelectedPacket.DocketNumber;
+                SelectedFelldate = SelectedPacket.FellDate ?? DateTime.Now;
                 btnFellDate.Text = SelectedPacket.FellDate == null ?
                     DateTime.Now.ToString("dd/MM/yyyy") :
                     SelectedPacket.FellDate.Value.ToString("dd/MM/yyyy");

@@ -143,9 +143,7 @@ namespace LMSMobile
                     {
                         lstDocketInfo.Adapter = null;
                         sound.PlayCustomSound(Sound.Type.Error);
-                        // Only scanMode 0 is named Manifest here, so an explicit manifest
-                        // selection (1) is reported as a docket.
-                        string DataType = scanMode == 0 ? GetString(Resource.String.Manifest) : GetString(Resource.String.DocketNo);
+                        string DataType = scanMode == 1 ? GetString(Resource.String.Manifest) : GetString(Resource.String.DocketNo);
                         customToast.DispatchNotification(this, DataType + " " + GetString(Resource.String.NotFound), Sound.Type.Error);
                     }
                     _Scanned = false;

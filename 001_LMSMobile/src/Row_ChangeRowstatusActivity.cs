@@ -157,7 +157,10 @@ namespace LMSMobile
                             case 0:
                                 // On success the flag of the mode is flipped: Empty when setting
                                 // empty, Open when opening or closing.
-                                if (settope) clickedrow.Empty = !clickedrow.Empty; else clickedrow.Open = !clickedrow.Open;
+                                if (settope)
+                                    clickedrow.Empty = !clickedrow.Empty;
+                                else
+                                    clickedrow.Open = !clickedrow.Open;
                                 if (clickedrow.Empty)
                                     clickedrow.Status = "Empty";
                                 else if (clickedrow.Open)

@@ -247,7 +247,7 @@ namespace LMSMobile.Tests
 
             // The other device loads log 1000103 into the same face of the same task.
             using var http = new HttpClient { BaseAddress = new Uri(run.Server.Urls.First() + "/api/") };
-            var body = $"{{\"SessionID\":\"{MainActivity.CurrentUser.SessionID}\",\"LocationID\":1,\"logs\":[{{\"LogID\":5002,\"Barcode\":\"1000103\",\"ContainerID\":504,\"Facenumber\":1,\"StatusID\":3}}]}}";
+            var body = $"{{\"SessionID\":\"{MainActivity.CurrentUser.SessionID}\",\"LocationID\":5,\"logs\":[{{\"LogID\":5002,\"Barcode\":\"1000103\",\"ContainerID\":504,\"Facenumber\":1,\"StatusID\":3}}]}}";
             var answer = http.PostAsync("container/DispatchLogstoContainerWorkerNew", new StringContent(body, Encoding.UTF8, "application/json")).Result;
             Assert.True(answer.IsSuccessStatusCode);
 

@@ -112,11 +112,12 @@ namespace LMSMobile.Tests
             run.Device.Type("txtLogCount", "2");
             run.Device.Tap("Button#1");
             Assert.Equal("Docket_AllocateTicketsActivity", run.Screen);
+            Assert.Equal(new[] { "Docket created. Allocate its tickets." }, run.Device.Toasts);
             Assert.Contains("lblreqticket TextView \"Required: 2\"", run.Show());
 
             var docket = run.Store.Dockets.Last();
             Assert.Matches("^\\d{14}$", docket.DocketNumber);
-            Assert.Equal((1, 3, 1), (docket.LocationID, docket.TransportModeId, docket.RowID));
+            Assert.Equal((5, 3, 1), (docket.LocationID, docket.TransportModeId, docket.RowID));
         }
 
         /// <summary>Depot user: Docket → Edit → in-depot → the docket picked.</summary>
@@ -209,7 +210,7 @@ namespace LMSMobile.Tests
             run.Device.Tap("btnCreateDocket");
             Assert.Equal(new[] { "Docket created" }, run.Device.Toasts);
             var docket = run.Store.Dockets.Single(d => d.DocketNumber == "Q7001");
-            Assert.Equal((1, 10, 12, 1, 30, "QRT701"), (docket.LocationID, docket.PrincipalID, docket.LogCount, docket.RowID, docket.CarrierID, docket.Truck));
+            Assert.Equal((5, 10, 12, 1, 30, "QRT701"), (docket.LocationID, docket.PrincipalID, docket.LogCount, docket.RowID, docket.CarrierID, docket.Truck));
 
             run.Device.Tap("Button#1");
             run.Device.Barcode(QR);
@@ -234,6 +235,8 @@ namespace LMSMobile.Tests
             run.Device.Type("txtdocket", "D7200");
             Key(run, "txtTruck", "TRK72");
             run.Device.Pick("spnCarrier", "BTC");
+            run.Device.Tap("imgbtn");
+            Assert.Equal(new[] { "Select a log spec" }, run.Device.Toasts);
             run.Device.Tap("btnLogspec");
             run.Device.Pick("Spinner#1", "Tasman Forest Products");
             PickSpec(run, "A", "12.1/12");
@@ -258,9 +261,9 @@ namespace LMSMobile.Tests
             run.Device.DialogButton("positive");
             Assert.Equal("Docket_DocketMenuActivity", run.Screen);
 
-            Assert.Equal((7, 1, 21), (docket.StatusID, docket.DestinationID, docket.MarshallerId));
+            Assert.Equal((7, 5, 21), (docket.StatusID, docket.DestinationID, docket.MarshallerId));
             Assert.All(run.Store.LoadedLogs(docket.ID), l => Assert.Equal(3, l.StatusID));
-            var inbound = run.Store.Dockets.Single(d => d.DocketNumber == "D7200" && d.LocationID == 1);
+            var inbound = run.Store.Dockets.Single(d => d.DocketNumber == "D7200" && d.LocationID == 5);
             Assert.Equal((true, true, 2), (inbound.IsDelivery, inbound.InTransit, inbound.LogCount));
             Assert.Equal(new[] { "7000301", "7000302" }, run.Store.DocketLogs(inbound.ID).Select(l => l.StatusID == 1 ? l.Barcode : "?").ToArray());
         }

@@ -79,6 +79,10 @@ namespace LMSMobile.Tests
             run.Device.Tap("lstpacket", 1);
             Assert.Contains("btnimage ImageButton image 80x80", run.Show());
             Assert.Contains("txtlogcount EditText \"18\"", run.Show());
+            run.Device.Tap("lstpacket", 0);
+            run.Device.Type("txtlogcount", "21");
+            run.Device.Tap("Button#4");
+            Assert.Equal((21, new DateTime(2024, 5, 2)), (run.Store.GetDocket(701).LogCount, run.Store.GetDocket(701).FellDate));
         }
 
         [Fact]
@@ -179,7 +183,7 @@ namespace LMSMobile.Tests
             var manifest = run.Store.Manifests.Single();
             Assert.Equal((603, "edi@railfreight.example", false), (manifest.RakeID, manifest.EmailTo, manifest.AtDestination));
             var docket = run.Store.GetDocket(701);
-            Assert.Equal((7, 1, true), (docket.StatusID, docket.DestinationID, docket.InTransit));
+            Assert.Equal((7, 5, true), (docket.StatusID, docket.DestinationID, docket.InTransit));
             run.Device.Tap("lstRaillmenuitem", 2);
             Assert.Equal("cmbiNrakes Spinner = \"Select\" (0 of 1)", run.Show().Split('\n').Single(l => l.StartsWith("cmbiNrakes")));
         }
@@ -199,7 +203,7 @@ namespace LMSMobile.Tests
             Assert.Equal(4, run.Store.GetDocket(701).StatusID);
 
             // At Rotorua, ROT-602 got its route on another phone but nothing is docketed on its wagon.
-            lock (run.Store) (run.Store.GetRake(602).DestinationLocationID, run.Store.GetRake(602).PrincipalID) = (1, 10);
+            lock (run.Store) (run.Store.GetRake(602).DestinationLocationID, run.Store.GetRake(602).PrincipalID) = (5, 10);
             run.Device.Back();
             run.Drawer(0);
             run.Device.Tap("lstlocations", 1);
@@ -262,7 +266,7 @@ namespace LMSMobile.Tests
             var packet = run.Store.GetPacket(707);
             Assert.Null(packet.LoadLocationDocketID);
             var docket = run.Store.GetDocket(packet.DestinationLocationDocketID);
-            Assert.Equal(("D12720", 1, true, 2, 1, 9, 50), (docket.DocketNumber, docket.LocationID, docket.IsDelivery, docket.TransportModeId, docket.LogSpecificationID, docket.LogCount, docket.ForestOwnerID));
+            Assert.Equal(("D12720", 5, true, 2, 1, 9, 50), (docket.DocketNumber, docket.LocationID, docket.IsDelivery, docket.TransportModeId, docket.LogSpecificationID, docket.LogCount, docket.ForestOwnerID));
             Assert.Contains($"lblOpid TextView \"{docket.OpID}\"", run.Show());
 
             run.Device.Back();
@@ -282,7 +286,7 @@ namespace LMSMobile.Tests
             Assert.Equal("Rail_RailMenuActivity", run.Screen);
             Assert.False(run.Store.GetRake(701).Active);
             var manifest = run.Store.Manifests.Single();
-            Assert.Equal((602, 1, true), (manifest.TrainID, manifest.LocationID, manifest.AtDestination));
+            Assert.Equal((602, 5, true), (manifest.TrainID, manifest.LocationID, manifest.AtDestination));
 
             run.Device.Tap("lstRaillmenuitem", 0);
             Assert.Equal("cmbTrain Spinner = \"Select train\" (0 of 1)", run.Show().Split('\n').Single(l => l.StartsWith("cmbTrain")));
@@ -303,7 +307,7 @@ namespace LMSMobile.Tests
             Assert.False(run.Store.GetDocket(702).InTransit);
 
             run.Device.Scan("txtRailScan", "D12702");
-            Assert.Equal(new[] { "Docket number not found" }, run.Device.Toasts);
+            Assert.Equal(new[] { "Manifest not found" }, run.Device.Toasts);
             Assert.Empty(run.Rows("lstRailScan"));
             run.Device.Pick("cmbScanMode", "Docket number");
             run.Device.Scan("txtRailScan", "d12702");

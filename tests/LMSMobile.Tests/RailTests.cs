@@ -39,8 +39,8 @@ namespace LMSMobile.Tests
             run.Device.Tap("lvExpandable", 2, "btnSave");
             Assert.Equal(new[] { "ROT-601     3/3", "ROT-602     1/1" }, run.Rows("lvExpandable"));
             var rake = run.Store.GetRake(602);
-            Assert.Equal((1, 11, 20), (rake.DestinationLocationID, rake.PrincipalID, rake.RecipientMarshallerID));
-            Assert.Equal(1, run.Store.GetWagonLoad(604).DestinationLocationID);
+            Assert.Equal((5, 11, 20), (rake.DestinationLocationID, rake.PrincipalID, rake.RecipientMarshallerID));
+            Assert.Equal(5, run.Store.GetWagonLoad(604).DestinationLocationID);
 
             run.Device.Tap("lvExpandable", 0);
             Assert.Equal("Rail_AddWagonActivity", run.Screen);
@@ -118,7 +118,7 @@ namespace LMSMobile.Tests
             run.Device.DialogButton("positive");
             Assert.Equal(new[] { "UK1102 | 4 | Move | Edit | Delete" }, run.Rows("RecyclerViewlist"));
             var moved = run.Store.GetWagonLoad(601);
-            Assert.Equal(($"ROT-{id}", 10, 1), (run.Store.GetRake(moved.RakeID).RakeName, run.Store.GetRake(moved.RakeID).PrincipalID, moved.DestinationLocationID));
+            Assert.Equal(($"ROT-{id}", 10, 5), (run.Store.GetRake(moved.RakeID).RakeName, run.Store.GetRake(moved.RakeID).PrincipalID, moved.DestinationLocationID));
         }
 
         [Fact]

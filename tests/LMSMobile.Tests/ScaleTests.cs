@@ -73,7 +73,7 @@ namespace LMSMobile.Tests
             Assert.Equal(5, run.Store.GetDocket(101).StatusID);
 
             // Another scaler scales a log of the same docket: the push moves the counters.
-            var body = "{\"sessionId\":\"seed-session-scaler\",\"locationId\":1,\"scaleinrow\":false,\"logs\":[{\"ID\":1012,\"DeliveryDocketID\":101,\"ED1\":40,\"ED2\":44,\"StatusID\":2}]}";
+            var body = "{\"sessionId\":\"seed-session-scaler\",\"locationId\":5,\"scaleinrow\":false,\"logs\":[{\"ID\":1012,\"DeliveryDocketID\":101,\"ED1\":40,\"ED2\":44,\"StatusID\":2}]}";
             using var http = new HttpClient();
             http.PostAsync(run.Server.Urls.First() + "/api/log/ScaleLogs", new StringContent(body, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
             run.Device.Wait(500);

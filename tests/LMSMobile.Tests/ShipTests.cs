@@ -145,7 +145,7 @@ namespace LMSMobile.Tests
 
             // No photo yet: the lift stays open.
             run.Device.Tap("Button#1");
-            Assert.Equal(new[] { "No holding price" }, run.Device.Toasts);
+            Assert.Equal(new[] { "Take the lift photo first" }, run.Device.Toasts);
             Assert.Equal("Stos_ScanLiftActivity", run.Screen);
 
             // The trailer still carries an open lift; lot L902 has no gang.
@@ -165,7 +165,7 @@ namespace LMSMobile.Tests
         public void H2_AnotherDeviceLoadingTheLotMovesTheFiguresAndTheLiftList()
         {
             using var run = LoadingL901();
-            var lift = Post(run, "lot/AddVesselLift", new { SessionID = "seed-session-scaler", Vessellift = new { LotID = 901, LotPartialID = 901, LogSpecificationID = 1, JobID = 1, Conveyance = "TR1496", LocationID = 1, GangShiftID = 901 } });
+            var lift = Post(run, "lot/AddVesselLift", new { SessionID = "seed-session-scaler", Vessellift = new { LotID = 901, LotPartialID = 901, LogSpecificationID = 1, JobID = 1, Conveyance = "TR1496", LocationID = 5, GangShiftID = 901 } });
             var rc = Post(run, "order/DispatchLogsInLiftToVesselNew", new { sessionId = "seed-session-scaler", logs = new[] { new { LogID = 9003 }, new { LogID = 9008 }, new { LogID = 9004 } }, _data = new { ID = (int)lift["ID"], VesselSpaceID = 901, OrderID = 1 } });
             Assert.Equal(ReturnCode.LOG_ALLOCATED_TO_DIFFERENT_LOT, (int)rc);
             WaitFor(run, "lblSCANNEDVALUE TextView \"7\"");

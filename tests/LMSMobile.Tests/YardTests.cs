@@ -296,7 +296,7 @@ namespace LMSMobile.Tests
             Assert.Equal("Row name r8 success", Add());
             Assert.Equal("Row_RowMenuActivity", run.Screen);
             var row = run.Store.Rows.Single(r => r.RowName == "R8");
-            Assert.Equal((2, 3, 1, true), (row.YardID, row.LogSpecificationID, row.LocationID, row.Open));
+            Assert.Equal((2, 3, 5, true), (row.YardID, row.LogSpecificationID, row.LocationID, row.Open));
 
             run.Device.Tap("lstmenuitem", 1);
             run.Device.Type("txtFilter", "R8");

@@ -203,8 +203,8 @@ namespace LMSMobile.Classes
                                     {
                                         x = cmbDestination.SelectedItem;
                                         var dest = x as CustomList;
-                                        // An ID below 1 counts as no destination chosen.
-                                        if ((dest != null) && (dest.ID > 0))
+                                        // An ID of 1 or less counts as no destination chosen.
+                                        if ((dest != null) && (dest.ID > 1))
                                         {
                                             Spinner cmbMarshaller = v.FindViewById<Spinner>(Resource.Id.cmbRecipientMarshaller);
                                             // The marshaller is optional, so null is sent when
@@ -238,7 +238,7 @@ namespace LMSMobile.Classes
                                     }
 
                                     // Reached when the principal is valid but the destination is
-                                    // missing or not above 0.
+                                    // missing or not above 1.
                                     custToast.DispatchNotification(context, $"{context.GetString(Resource.String.Required)} {context.GetString(Resource.String.Destination)}", Sound.Type.Error);
                                     return;
                                 }
