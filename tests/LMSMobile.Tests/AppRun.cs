@@ -50,6 +50,18 @@ namespace LMSMobile.Tests
             return path;
         }
 
+        /// <summary>In the open log-spec dialog: the principal (null keeps the one the screen chose), then Radiata, grade, length, UT, JAS, then its positive button.</summary>
+        public void PickSpec(string principal = "Tasman Forest Products", string grade = "A", string length = "12.1/12")
+        {
+            if (principal != null) Device.Pick("Spinner#1", principal);
+            Device.Pick("Spinner#2", "Radiata");
+            Device.Pick("Spinner#3", grade);
+            Device.Pick("Spinner#4", length);
+            Device.Pick("Spinner#5", "UT");
+            Device.Pick("Spinner#6", "JAS");
+            Device.DialogButton("positive");
+        }
+
         public string Screen => Device.Top?.GetType().Name;
         public string Show() => Device.Show();
 

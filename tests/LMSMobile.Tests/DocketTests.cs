@@ -20,23 +20,12 @@ namespace LMSMobile.Tests
             return run;
         }
 
-        /// <summary>Chooses species, grade, length, treatment and unit in the open log-spec dialog, then Select.</summary>
-        static void PickSpec(AppRun run, string grade, string length)
-        {
-            run.Device.Pick("Spinner#2", "Radiata");
-            run.Device.Pick("Spinner#3", grade);
-            run.Device.Pick("Spinner#4", length);
-            run.Device.Pick("Spinner#5", "UT");
-            run.Device.Pick("Spinner#6", "JAS");
-            run.Device.DialogButton("positive");
-        }
-
         /// <summary>Fills the add-docket form: number, principal and its spec, yard, row, count (rate from the spec).</summary>
         static void FillDocket(AppRun run, string number, string yard, string row, string count)
         {
             run.Device.Type("txtDocketnumber", number);
             run.Device.Pick("cmbPrincipal", "Tasman Forest Products");
-            PickSpec(run, "A", "12.1/12");
+            run.PickSpec(null);
             run.Device.Pick("cmbYard", yard);
             run.Device.Pick("cmbRow", row);
             run.Device.Type("txtLogCount", count);
@@ -106,7 +95,7 @@ namespace LMSMobile.Tests
             Assert.Equal("Docket_AddRowDocketActivity", run.Screen);
             Assert.Matches("txtDocketnumber EditText \"\\d{8}-\\d{6}\"", run.Show());
             run.Device.Pick("cmbPrincipal", "Tasman Forest Products");
-            PickSpec(run, "A", "12.1/12");
+            run.PickSpec(null);
             run.Device.Pick("cmbYard", "North Yard");
             run.Device.Pick("cmbRow", "A1");
             run.Device.Type("txtLogCount", "2");
@@ -185,8 +174,7 @@ namespace LMSMobile.Tests
             run.Device.Scan("txtScan", "7000201");
             Assert.Contains("Docket number: | D7020", run.Rows("lstLogInfo"));
             run.Device.Tap("btnRegrade");
-            run.Device.Pick("Spinner#1", "Tasman Forest Products");
-            PickSpec(run, "K", "4.1/4");
+            run.PickSpec("Tasman Forest Products", "K", "4.1/4");
             Assert.Contains("btnRegrade Button \"Confirm\"", run.Show());
             run.Device.Tap("btnRegrade");
             Assert.Equal(new[] { "Regraded" }, run.Device.Toasts);
@@ -238,8 +226,7 @@ namespace LMSMobile.Tests
             run.Device.Tap("imgbtn");
             Assert.Equal(new[] { "Select a log spec" }, run.Device.Toasts);
             run.Device.Tap("btnLogspec");
-            run.Device.Pick("Spinner#1", "Tasman Forest Products");
-            PickSpec(run, "A", "12.1/12");
+            run.PickSpec();
             run.Device.Type("txtlogcount", "3");
             run.Device.Tap("imgbtn");
             Assert.Equal(new[] { "Out docket added successfully" }, run.Device.Toasts);
@@ -305,7 +292,7 @@ namespace LMSMobile.Tests
             run.Device.DialogButton("negative");
             Expect("Please select a principal first");
             run.Device.Pick("cmbPrincipal", "Tasman Forest Products");
-            PickSpec(run, "A", "12.1/12");
+            run.PickSpec(null);
             run.Device.Type("txtScaleRate", "");
             Expect("Valid scale rate must be a valid integer");
             run.Device.Type("txtScaleRate", "101");

@@ -26,18 +26,6 @@ namespace LMSMobile.Tests
             return run;
         }
 
-        /// <summary>In the open log-spec dialog: principal, then Radiata A 12.1/12 UT JAS, then its positive button.</summary>
-        static void PickSpec(AppRun run, string principal = "Tasman Forest Products", string grade = "A", string length = "12.1/12")
-        {
-            run.Device.Pick("Spinner#1", principal);
-            run.Device.Pick("Spinner#2", "Radiata");
-            run.Device.Pick("Spinner#3", grade);
-            run.Device.Pick("Spinner#4", length);
-            run.Device.Pick("Spinner#5", "UT");
-            run.Device.Pick("Spinner#6", "JAS");
-            run.Device.DialogButton("positive");
-        }
-
         [Fact]
         public void DocketAWagonPacketAtTheSiding()
         {
@@ -56,7 +44,7 @@ namespace LMSMobile.Tests
             run.Device.Tap("btnFellDate");
             run.Device.Date(new DateTime(2024, 6, 3));
             run.Device.Tap("btnLogspec");
-            PickSpec(run);
+            run.PickSpec();
             Assert.Contains("txtavgpcsize EditText \"0.9\"", run.Show());
             run.Device.Type("txtavgpcsize", "1.4");
             run.Device.Tap("btnimage");
@@ -98,7 +86,7 @@ namespace LMSMobile.Tests
             run.Device.Type("txtdocket", "D12710");
             run.Device.Type("txtlogcount", "3");
             run.Device.Tap("btnlogspec");
-            PickSpec(run);
+            run.PickSpec();
             run.Device.Tap("btnAddDocket");
             Assert.Equal(new[] { "Docket saved" }, run.Device.Toasts);
             var docket = run.Store.GetDocket(run.Store.GetPacket(605).LoadLocationDocketID);
@@ -137,7 +125,7 @@ namespace LMSMobile.Tests
             run.Device.Type("txtdocket", "D12711");
             run.Device.Type("txtlogcount", "2");
             run.Device.Tap("btnlogspec");
-            PickSpec(run);
+            run.PickSpec();
             run.Device.Tap("btnAddDocket");
             run.Device.Scan("txtscaninput", "1200106");
             Assert.Equal(new[] { "1200106 already loaded on UK1101" }, run.Device.Toasts);
@@ -255,11 +243,11 @@ namespace LMSMobile.Tests
             run.Device.Type("txtdocket", "D12720");
             run.Device.Type("txtlogcount", "9");
             run.Device.Tap("btnLogspec");
-            PickSpec(run, "Kaingaroa Timberlands", "A", "8.1/8");
+            run.PickSpec("Kaingaroa Timberlands", "A", "8.1/8");
             run.Device.Tap("Button#4");
             Assert.Equal(new[] { "FMO can't be empty" }, run.Device.Toasts);
             run.Device.Tap("btnLogspec");
-            PickSpec(run);
+            run.PickSpec();
             run.Device.Tap("Button#4");
             Assert.Equal(new[] { "Data saved" }, run.Device.Toasts);
 
@@ -330,7 +318,7 @@ namespace LMSMobile.Tests
             run.Device.Tap("Button#4");
             Assert.Equal(new[] { "Log spec can't be empty" }, run.Device.Toasts);
             run.Device.Tap("btnLogspec");
-            PickSpec(run);
+            run.PickSpec();
             run.Device.Type("txtavgpcsize", "6");
             run.Device.Tap("Button#4");
             Assert.Equal(new[] { "Average piece size can't be empty" }, run.Device.Toasts);
