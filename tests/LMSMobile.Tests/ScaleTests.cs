@@ -88,12 +88,21 @@ namespace LMSMobile.Tests
         public void ATwoEndLogIsScaledAndItsDocketCompleteOnlyOnceBothEndsAreIn()
         {
             using var run = Scaling("6000022");
+            Assert.Contains("ScaledCount TextView \"2\"", run.Show());
+            Assert.Contains("ToGoCount TextView \"2\"", run.Show());
             Key(run, "6000022-1", "30", "32");
             run.Device.Wait(7000);
             Assert.Equal((1, 5), (run.Store.Logs.First(l => l.ID == 1022).StatusID.Value, run.Store.GetDocket(102).StatusID));
+            Assert.Contains("ScaledCount TextView \"3\"", run.Show());
+            Assert.Contains("ToGoCount TextView \"1\"", run.Show());
+            run.Device.Tap("ToGoCount");
+            Assert.Equal(new[] { "6000022-2" }, run.Rows("barcodelist"));
+            run.Device.Back();
             Key(run, "6000022-2", "28", "30");
             run.Device.Wait(7000);
             Assert.Equal((2, 6), (run.Store.Logs.First(l => l.ID == 1022).StatusID.Value, run.Store.GetDocket(102).StatusID));
+            Assert.Contains("ScaledCount TextView \"4\"", run.Show());
+            Assert.Contains("ToGoCount TextView \"0\"", run.Show());
         }
 
         [Fact]
@@ -194,7 +203,8 @@ namespace LMSMobile.Tests
             run.Device.Tap("lstmainitem", 5);
             run.Device.Scan("txtScanTicket", "6000021");
             Assert.Contains("textview_open TextView \"Open\"", run.Show());
-            Assert.Contains("Scale volume | 0.481", run.Rows("lstlogLookup"));
+            Assert.Contains("Scale volume | 0.508", run.Rows("lstlogLookup"));
+            Assert.Contains("Status | Scaled", run.Rows("lstlogLookup"));
             Assert.Equal(new[] { "success" }, run.Device.Sounds);
             run.Device.Tap("btnDocket");
             Assert.Equal("Scale_DocketDetailActivity", run.Screen);
