@@ -73,6 +73,16 @@ namespace LMSMobile.Tests
             Device.Tap("Button#1");
         }
 
+        /// <summary>Logs in and opens item menuItem of the menu under main-menu item mainItem.</summary>
+        public static AppRun Menu(int mainItem, int menuItem, string user = "scaler", string password = "scaler2024")
+        {
+            var run = new AppRun();
+            run.Login(user, password);
+            run.Device.Tap("lstmainitem", mainItem);
+            run.Device.Tap("lstmenuitem", menuItem);
+            return run;
+        }
+
         /// <summary>Opens the side drawer and taps its item n (0 Change location, 1 Change password, 2 Settings, 3 Logout).</summary>
         public void Drawer(int item)
         {

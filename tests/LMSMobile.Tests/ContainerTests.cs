@@ -15,14 +15,7 @@ namespace LMSMobile.Tests
     public class ContainerTests
     {
         /// <summary>Logs in as the yard user and opens item n of the container menu (0 Receive … 4 Tasks).</summary>
-        static AppRun Open(int item)
-        {
-            var run = new AppRun();
-            run.Login("scaler", "scaler2024");
-            run.Device.Tap("lstmainitem", 3);
-            run.Device.Tap("lstmenuitem", item);
-            return run;
-        }
+        static AppRun Open(int item) => AppRun.Menu(3, item);
 
         static string Text(AppRun run, string view) => ((TextView)run.Device.Find(view)).Text;
 

@@ -16,14 +16,7 @@ namespace LMSMobile.Tests
     public class QualityTests
     {
         /// <summary>Logs in as the yard user and opens item n of the Package (yard) menu.</summary>
-        static AppRun Yard(int item)
-        {
-            var run = new AppRun();
-            run.Login("scaler", "scaler2024");
-            run.Device.Tap("lstmainitem", 2);
-            run.Device.Tap("lstmenuitem", item);
-            return run;
-        }
+        static AppRun Yard(int item) => AppRun.Menu(2, item);
 
         /// <summary>Opens item n of the Quality menu.</summary>
         static AppRun Quality(int item)

@@ -10,14 +10,7 @@ namespace LMSMobile.Tests
     public class YardTests
     {
         /// <summary>Logs in and opens Package → See tasks (item 0) or the Row menu (item 1).</summary>
-        static AppRun Open(int yardMenuItem, string user = "scaler", string password = "scaler2024")
-        {
-            var run = new AppRun();
-            run.Login(user, password);
-            run.Device.Tap("lstmainitem", 2);
-            run.Device.Tap("lstmenuitem", yardMenuItem);
-            return run;
-        }
+        static AppRun Open(int yardMenuItem, string user = "scaler", string password = "scaler2024") => AppRun.Menu(2, yardMenuItem, user, password);
 
         static string Text(AppRun run, string view) =>
             run.Show().Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith(view + " ")) ?? "";
