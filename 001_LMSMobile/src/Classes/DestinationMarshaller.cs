@@ -45,9 +45,9 @@ namespace LMSMobile.Classes
             Rail_RailMenuActivity.SoureAndDestinationList = await WebService.GetDispatchAndSourceLocations();
 
             var customdata = new List<CustomList>();
-            // Only truck routes from the user's last location; Value throws if no last location is
-            // set.
-            var existing = Rail_RailMenuActivity.SoureAndDestinationList.Where(d => d.LocationID == MainActivity.CurrentUser.LastLocationId.Value && d.Truck == true);
+            // Only truck routes from the user's last location; nothing matches if no last location
+            // is set.
+            var existing = Rail_RailMenuActivity.SoureAndDestinationList.Where(d => d.LocationID == MainActivity.CurrentUser.LastLocationId && d.Truck == true);
             foreach (var item in existing)
             {
                 // Several marshallers share one destination, so each destination is listed once.
