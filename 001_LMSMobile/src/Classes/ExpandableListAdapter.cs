@@ -117,6 +117,7 @@ namespace LMSMobile.Classes
             // The rake ID goes on the button so the click handler can find the rake again with
             // Convert.ToInt32.
             btnSave.Tag = listDataHeader[groupPosition].ID;
+            btnSave.Click -= BtnSave_Click;
             btnSave.Click += BtnSave_Click;
             return v;
         }
