@@ -55,8 +55,16 @@ public class PullOutBTListManager : IDisposable
 
         // Return codes 0 and 2100 count as done; only the rest are resent, then done ones are
         // dropped.
-        await MoveLogsPulloutBackTally(FailedLogs.Where(l => l.WSReturnCode != 0 && l.WSReturnCode != 2100).ToList());
-        FailedLogs.RemoveAll(l => l.WSReturnCode == 0 || l.WSReturnCode == 2100);
+        List<LogsForPulloutBTWorker> pending;
+        lock (FailedLogs)
+        {
+            pending = FailedLogs.Where(l => l.WSReturnCode != 0 && l.WSReturnCode != 2100).ToList();
+        }
+        await MoveLogsPulloutBackTally(pending);
+        lock (FailedLogs)
+        {
+            FailedLogs.RemoveAll(l => l.WSReturnCode == 0 || l.WSReturnCode == 2100);
+        }
     }
 
     private async void Worker(object state)
@@ -72,6 +80,7 @@ public class PullOutBTListManager : IDisposable
                 {
                     lock (LogList)
                     {
+                        LogList.RemoveAll(l => LogList2.Any(n => n.LogID == l.LogID));
                         LogList.AddRange(LogList2);
                     }
                 }
@@ -79,7 +88,8 @@ public class PullOutBTListManager : IDisposable
 
             // Stamps the current local time as UTC and backs off one second so the next delta
             // fetch overlaps and doesn't miss edits at the boundary.
-            LastUpdated = (new DateTime(DateTime.Now.Ticks, DateTimeKind.Utc)).AddSeconds(-1);
+            if (LogList2 != null)
+                LastUpdated = (new DateTime(DateTime.Now.Ticks, DateTimeKind.Utc)).AddSeconds(-1);
             
             Working = false;
         }
@@ -89,7 +99,11 @@ public class PullOutBTListManager : IDisposable
     public async Task<LogsForPulloutBTWorker> GetLog(string _ScannedBarcode)
     {
         // Looks up the barcode or either end barcode locally first, then asks the service.
-        LogsForPulloutBTWorker log = LogList.Where(l => l.Barcode == _ScannedBarcode || l.BarcodeEnd1 == _ScannedBarcode || l.BarcodeEnd2 == _ScannedBarcode).FirstOrDefault();
+        LogsForPulloutBTWorker log;
+        lock (LogList)
+        {
+            log = LogList.Where(l => l.Barcode == _ScannedBarcode || l.BarcodeEnd1 == _ScannedBarcode || l.BarcodeEnd2 == _ScannedBarcode).FirstOrDefault();
+        }
 
         if (log == null)
         {

@@ -2682,7 +2682,7 @@ namespace LMSMobile.Classes
 
         public async static System.Threading.Tasks.Task<List<LogsForPulloutBTWorker>> GetLogsForPulloutBTWorker(string RowIDs, string barcode, DateTime? LastUpdated, int _targetlogspecId)
         {
-            List<LogsForPulloutBTWorker> logs = new List<LogsForPulloutBTWorker>();
+            List<LogsForPulloutBTWorker> logs = null;
             try
             {
                 JObject _data1 = JObject.FromObject(new
