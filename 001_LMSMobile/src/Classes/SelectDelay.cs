@@ -185,6 +185,7 @@ namespace LMSMobile.Classes
         }
         private void CmbDetail_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
+            DelayID = 0;
             var selectsource = cmbSource.SelectedItem as CustomList;
             if (selectsource != null && selectsource.ID > 0)
             {
@@ -197,10 +198,9 @@ namespace LMSMobile.Classes
                         var selectdetail = cmbDetail.SelectedItem as CustomList;
                         if (selectdetail != null && selectdetail.ID > 0)
                         {
-                            // DelayID is only written when all four selections are real entries;
-                            // clearing an earlier spinner leaves the previous DelayID in place. If
-                            // no definition matches the four IDs, FirstOrDefault yields null and
-                            // GetValueOrDefault turns it into 0.
+                            // DelayID is only set to a definition when all four selections are real
+                            // entries; otherwise it stays 0. If no definition matches the four IDs,
+                            // FirstOrDefault yields null and GetValueOrDefault turns it into 0.
                             DelayID = delayelements.Where(d => d.SourceID == selectsource.ID && d.LocationID == selectlocation.ID && d.TypeID == selecttype.ID && d.DetailID == selectdetail.ID).Select(d => d.ID).FirstOrDefault().GetValueOrDefault();
                         }
                     }
