@@ -250,9 +250,8 @@ namespace LMSMobile.Classes
                         item.PrincipalID = MainActivity.CurrentUser.UserCompanyList.Where(p => p.ShortName == item.Principal).Select(p => p.ID).FirstOrDefault();
                     }
                     // One entry is kept per principal ID, so specs that share a principal produce
-                    // a single row. This assumes PrincipalID was resolved, because .Value throws
-                    // on null.
-                    if (!principalList.Any(p => p.ID == item.PrincipalID))
+                    // a single row. Specs whose PrincipalID could not be resolved are not listed.
+                    if (item.PrincipalID != null && !principalList.Any(p => p.ID == item.PrincipalID))
                         principalList.Add(new CustomList()
                         {
                             ID = item.PrincipalID.Value,
@@ -369,9 +368,11 @@ namespace LMSMobile.Classes
                         //Populate the Grade drop down based on the selected Species value.
                         if (_LogSpecs != null && _LogSpecs.Count > 0)
                         {
-                            // Grades are drawn from all specs of the species. Distinct on the
-                            // anonymous type keeps one row per GradeID and ShortCode pair.
-                            var tmp = _LogSpecs.Where(ls => ls.Species.SpeciesID == species.ID).Select(ls => new { GradeID = ls.Grade.GradeID, ShortCode = ls.Grade.ShortCode }).Distinct();
+                            // Grades are drawn from the selected principal's specs of the species.
+                            // Distinct on the anonymous type keeps one row per GradeID and
+                            // ShortCode pair.
+                            int principalID = (cmbPrincipal.SelectedItem as CustomList)?.ID ?? 0;
+                            var tmp = _LogSpecs.Where(ls => ls.PrincipalID == principalID && ls.Species.SpeciesID == species.ID).Select(ls => new { GradeID = ls.Grade.GradeID, ShortCode = ls.Grade.ShortCode }).Distinct();
                             List<CustomList> gradeList = new List<CustomList>
                             {
                                 new CustomList()
@@ -452,7 +453,8 @@ namespace LMSMobile.Classes
                             // row is kept per SaleCutLength, CutLength and SaleLength combination.
                             // Two specs that share a length but differ in treatment or unit show
                             // as a single entry.
-                            var tmp = _LogSpecs.Where(ls => ls.Species.SpeciesID == species.ID && ls.Grade.GradeID == grade.ID).Select(c => new { SaleCutLength = c.SCLengths.SaleCutLength, CutLength = c.SCLengths.CutLength, SaleLength = c.SaleLength }).Distinct();
+                            int principalID = (cmbPrincipal.SelectedItem as CustomList)?.ID ?? 0;
+                            var tmp = _LogSpecs.Where(ls => ls.PrincipalID == principalID && ls.Species.SpeciesID == species.ID && ls.Grade.GradeID == grade.ID).Select(c => new { SaleCutLength = c.SCLengths.SaleCutLength, CutLength = c.SCLengths.CutLength, SaleLength = c.SaleLength }).Distinct();
                             List<CustomList> lengthList = new List<CustomList>
                             {
                                 new CustomList()
@@ -544,7 +546,8 @@ namespace LMSMobile.Classes
                                 // exact float equality after parsing the display string. The
                                 // string round-trip has to give back the same float for the match
                                 // to succeed.
-                                var tmp = _LogSpecs.Where(ls => ls.Species.SpeciesID == species.ID && ls.Grade.GradeID == grade.ID && ls.SCLengths.CutLength == float.Parse(lngth.Displaydata[1])).Select(c => new { TreatmentID = c.Treatment.TreatmentID, ShortCode = c.Treatment.ShortCode }).Distinct();
+                                int principalID = (cmbPrincipal.SelectedItem as CustomList)?.ID ?? 0;
+                                var tmp = _LogSpecs.Where(ls => ls.PrincipalID == principalID && ls.Species.SpeciesID == species.ID && ls.Grade.GradeID == grade.ID && ls.SCLengths.CutLength == float.Parse(lngth.Displaydata[1])).Select(c => new { TreatmentID = c.Treatment.TreatmentID, ShortCode = c.Treatment.ShortCode }).Distinct();
                                 List<CustomList> treatmentList = new List<CustomList>
                                 {
                                     new CustomList()
@@ -633,7 +636,8 @@ namespace LMSMobile.Classes
                                 //Populate the UOM drop down based on the selected items.
                                 if (_LogSpecs != null && _LogSpecs.Count > 0)
                                 {
-                                    var tmp = _LogSpecs.Where(ls => ls.Species.SpeciesID == species.ID
+                                    int principalID = (cmbPrincipal.SelectedItem as CustomList)?.ID ?? 0;
+                                    var tmp = _LogSpecs.Where(ls => ls.PrincipalID == principalID && ls.Species.SpeciesID == species.ID
                                                                 && ls.Grade.GradeID == grade.ID
                                                                 && ls.SCLengths.CutLength == float.Parse(lngth.Displaydata[1])
                                                                 && ls.Treatment.TreatmentID == treatment.ID).Select(c => new { UOMID = c.UOM.UOMID, ShortCode = c.UOM.ShortCode }).Distinct();
@@ -738,10 +742,11 @@ namespace LMSMobile.Classes
                                     //Find the log specification matching the selected items.
                                     if (_LogSpecs != null && _LogSpecs.Count > 0)
                                     {
-                                        // The final match keeps the first spec whose five chosen
-                                        // keys all agree. If nothing matches, FirstOrDefault
+                                        // The final match keeps the first spec whose principal and
+                                        // five chosen keys all agree. If nothing matches, FirstOrDefault
                                         // leaves lspec null rather than an empty spec.
-                                        lspec = _LogSpecs.Where(ls => ls.Species.SpeciesID == species.ID
+                                        int principalID = (cmbPrincipal.SelectedItem as CustomList)?.ID ?? 0;
+                                        lspec = _LogSpecs.Where(ls => ls.PrincipalID == principalID && ls.Species.SpeciesID == species.ID
                                                                     && ls.Grade.GradeID == grade.ID
                                                                     && ls.SCLengths.CutLength == float.Parse(lngth.Displaydata[1])
                                                                     && ls.Treatment.TreatmentID == treatment.ID
