@@ -49,35 +49,35 @@ namespace LMSMobile.Classes
 
         public void UpdateTask(string data)
         {
-            // Raised without a null check, so a message arriving before any listener subscribes
-            // throws a NullReferenceException on the SignalR receive thread. The same applies to
+            // Raised only when a listener has subscribed, so a message arriving before any listener
+            // subscribes is dropped. The same applies to
             // every handler below.
-            this.RowTaskEvent(data);
+            this.RowTaskEvent?.Invoke(data);
         }
 
         public void UpdateContainerTask(string data)
         {
-            this.ContainerTaskEvent(data);
+            this.ContainerTaskEvent?.Invoke(data);
         }
 
         public void ContainerFaceLift(string data)
         {
-            this.ContainerFaceLiftEvent(data);
+            this.ContainerFaceLiftEvent?.Invoke(data);
         }
 
         public void UpdateLift(string data)
         {
-            this.LiftEvent(data);
+            this.LiftEvent?.Invoke(data);
         }
 
         public void LogDispatched(string data)
         {
-            this.LogDispatchEvent(data);
+            this.LogDispatchEvent?.Invoke(data);
         }
 
         public void UpdateLot(string data)
         {
-            this.LotEvent(data);
+            this.LotEvent?.Invoke(data);
         }
     }
 }
