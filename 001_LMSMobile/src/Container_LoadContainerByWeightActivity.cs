@@ -46,7 +46,7 @@ namespace LMSMobile
 
         int TskId, OrderId;
         /// <summary>
-        /// Face number (1 to 6) last shown by createfacedata, or 0 before any face is picked. It
+        /// Face number (1 to 6) last shown by createfacedata, or 0 while no face is picked. It
         /// also doubles as the spinner position, because the face adapter puts the placeholder at 0
         /// and face n at position n.
         /// </summary>
@@ -257,6 +257,7 @@ namespace LMSMobile
                 }
                 else
                 {
+                    facenumberbeforechange = 0;
                     txtLogcount.Text = "0";
                     lblfaceWeight.Text = "0";
                     lblfacePieces.Text = "0";
@@ -366,6 +367,8 @@ namespace LMSMobile
 
                         RunOnUiThread(() =>
                         {
+                            var _faceitem = cmbFace.SelectedItem as CustomList;
+                            if (_faceitem == null || _faceitem.ID != newimg.facenumber) return;
                             // A new photo redraws the whole face, including the count. Otherwise
                             // only the count is refreshed, and entry locks once a count above 0
                             // exists.
