@@ -378,10 +378,10 @@ namespace LMSMobile.DocketManagement
             {
                 QRCodeDocket newdocket = new QRCodeDocket();
                 pgbar.Visibility = ViewStates.Visible;
-                // Stays -1 if the reply has no "rc", and is then reported through the default
-                // branch.
+                // Stays -1 if there is no reply or it has no "rc", and is then reported through the
+                // default branch.
                 int rc = -1;
-                foreach (KeyValuePair<string, JToken> reply in await WebService.AddDocketfromjsondata(docket))
+                foreach (KeyValuePair<string, JToken> reply in await WebService.AddDocketfromjsondata(docket) ?? new JObject())
                 {
                     switch (reply.Key)
                     {
