@@ -190,9 +190,9 @@ namespace LMSMobile
                     lspecstring.AddRange(item.LinkedLogspecs.Split(','));
                 }
 
-                // A yard is listed once, and only when some cached yard's spec is this spec or one
-                // of the listing yard's linked specs.
-                if (!yardsList.Any(p => p.ID == item.ID) && yards.Any(y => lspecstring.Any(lss => int.Parse(lss) == y.LogSpecificationID)))
+                // A yard is listed once, and only when its own spec is this spec or its linked
+                // specs include this spec.
+                if (!yardsList.Any(p => p.ID == item.ID) && (item.LogSpecificationID == lspec.ID || lspecstring.Skip(1).Any(lss => int.Parse(lss) == lspec.ID)))
                 {
                     yardsList.Add(new CustomList { ID = item.ID.Value, Displaydata = new string[] { item.YardName }, ItemType = CustomList.ListType.ScanMode });
                 }
