@@ -212,7 +212,7 @@ namespace LMSMobile
 
                 // Yards are de-duplicated by ID because the same yard can be appended by more than
                 // one fetch.
-                if (!lstyard.Any(p => p.ID == y.ID) && yards.Any(y => lspecstring.Any(lss => int.Parse(lss) == y.LogSpecificationID)))
+                if (!lstyard.Any(p => p.ID == y.ID) && (y.LogSpecificationID == lspec.ID || lspecstring.Skip(1).Any(lss => int.Parse(lss) == lspec.ID)))
                 {
                     lstyard.Add(new LMSMobile.Classes.CustomList() { ID = y.ID.Value, Displaydata = new string[] { y.YardName }, ItemType = Classes.CustomList.ListType.ScanMode });
                 }
