@@ -148,7 +148,7 @@ namespace LMSMobile
             {
                 // Starts retrying failed loads 10 seconds after resume, then every 15 seconds;
                 // only one timer exists at a time.
-                failedLogsTimer = new Timer(MoveFailedLogs, null, 10000, 15000);
+                failedLogsTimer = new Timer(s => RunOnUiThread(() => MoveFailedLogs(s)), null, 10000, 15000);
             }
 
         }
@@ -298,12 +298,12 @@ namespace LMSMobile
         {
             if (adddocket)
             {
-                // A jump of more than two characters in one change is taken as a scanner burst
+                // A growth of more than two characters in one change is taken as a scanner burst
                 // rather than typing. A nine-character result is used whole; otherwise only the
                 // appended part is used, e.g. old "AB" and new "AB123456" gives "123456". The
                 // field is then restored to the old text, so a scanned barcode never stays in the
                 // docket box.
-                if (_txtdocketOld.Length != 0 && Math.Abs(txtdocket.Text.Length - _txtdocketOld.Length) > 2)
+                if (_txtdocketOld.Length != 0 && txtdocket.Text.Length - _txtdocketOld.Length > 2)
                 {
                     string txtnew = "";
                     if (txtdocket.Text.Length == 9)
@@ -312,14 +312,15 @@ namespace LMSMobile
                     }
                     else
                     {
-                        // Assumes the new text ends with the old text as a prefix; a burst that
-                        // shortens the text would give a negative length here.
+                        // Assumes the new text starts with the old text; only reached when the text
+                        // grew.
                         txtnew = txtdocket.Text.Substring(_txtdocketOld.Length, txtdocket.Text.Length - _txtdocketOld.Length);
                     }
                     // Scans are only handed on once the docket has an ID, and not while a previous
                     // scan is still being processed.
                     if (!ticketscanned && _docket != null && _docket.ID > 0 && !string.IsNullOrWhiteSpace(txtnew))
                     {
+                        txtscaninput.Text = txtnew;
                         TicketScanned(txtnew);
                         txtscaninput.Text = "";
                     }
@@ -339,10 +340,10 @@ namespace LMSMobile
         {
             if (adddocket)
             {
-                // Same burst rule as the docket box: a change of more than two characters is a
+                // Same burst rule as the docket box: a growth of more than two characters is a
                 // scan, so it is moved to txtscaninput and the truck field reverts. Unlike the
                 // docket box, the first burst is caught even when the field was empty.
-                if (Math.Abs(txtTruck.Text.Length - _txtTruckOld.Length) > 2)
+                if (txtTruck.Text.Length - _txtTruckOld.Length > 2)
                 {
                     if (txtTruck.Text.Length == 9)
                     {
@@ -366,7 +367,7 @@ namespace LMSMobile
             if (adddocket)
             {
                 // Same burst rule as the truck box, for the trailer field.
-                if (Math.Abs(txtTrailer.Text.Length - _txtTrailerOld.Length) > 2)
+                if (txtTrailer.Text.Length - _txtTrailerOld.Length > 2)
                 {
                     if (txtTrailer.Text.Length == 9)
                     {
@@ -434,6 +435,7 @@ namespace LMSMobile
         [Export("Scan")]
         public void Scan(View v)
         {
+            _CameraButtonClicked = true;
             Intent i = new Intent(this, typeof(Scale_ScannerActivity));
             StartActivityForResult(i, 0);
         }
@@ -524,6 +526,7 @@ namespace LMSMobile
             });
 
             var dialog = builder.Create();
+            dialog.CancelEvent += (s, e) => btnDispatchDocket.Enabled = true;
 
             dialog.Show();
         }
@@ -655,14 +658,21 @@ namespace LMSMobile
                             if (!string.IsNullOrWhiteSpace(txtTrailer.Text))
                             {
                                 newSmu1 = txtTrailer.Text.Trim().ToUpper();
-                                // When both truck and trailer are filled, only the trailer
-                                // comparison decides this flag.
-                                carriernotequal = newSmu1 != _docket.Trailer;
+                                // When both truck and trailer are filled, either comparison
+                                // can set this flag.
+                                carriernotequal = carriernotequal || newSmu1 != _docket.Trailer;
                             }
 
+                            int newLogCount;
+                            if (!int.TryParse(txtlogcount.Text, out newLogCount))
+                            {
+                                sound.PlayCustomSound(Sound.Type.Error);
+                                customToast.DispatchNotification(this, GetString(Resource.String.INVALID), Sound.Type.Error);
+                                return false;
+                            }
                             // The server is called only when something differs from the saved
                             // docket; otherwise the docket counts as saved with no call.
-                            if (int.Parse(txtlogcount.Text) != _docket.LogCount ||
+                            if (newLogCount != _docket.LogCount ||
                                 !(_docket.DocketNumber.ToUpper() == txtdocket.Text.Trim().ToUpper())
                                 || !(newlspecId == _docket.LogSpecificationID) || carriernotequal
                                 || _docket.CarrierID != newCarrierId)
@@ -942,7 +952,7 @@ namespace LMSMobile
         }
         private async void MoveFailedLogs(object sender)
         {
-            // Runs on a timer thread every 15 seconds after a 10-second delay, and does nothing
+            // Posted to the UI thread by the timer every 15 seconds after a 10-second delay, and does nothing
             // until the docket is saved and has a log specification.
             if (_docket.LogSpecificationID > 0 && _docket.ID > 0)
             {

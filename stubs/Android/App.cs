@@ -125,6 +125,7 @@ namespace Android.App
         public bool IsShowing { get; private set; }
         public string Title { get; private set; }
         public IDialogInterfaceOnCancelListener CancelListener { get; set; }
+        public event EventHandler CancelEvent;
 
         public void SetCancelable(bool flag) { Cancelable = flag; }
         public virtual void SetTitle(string title) { Title = title; }
@@ -146,6 +147,7 @@ namespace Android.App
         public void Cancel()
         {
             CancelListener?.OnCancel(this);
+            CancelEvent?.Invoke(this, EventArgs.Empty);
             Dismiss();
         }
     }
