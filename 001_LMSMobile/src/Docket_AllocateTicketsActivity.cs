@@ -454,11 +454,11 @@ namespace LMSMobile
                         {
                             //We need to know if we are going to run out of logs
                             // reallogs are the logs we need
-                            bool RemainingLogsNeeded = totalBarcodeCount > this.reallogs;
+                            bool RemainingLogsNeeded = totalBarcodeCount >= this.reallogs;
                             // If we have more logs than we need, reduce the total count
                             totalBarcodeCount = (RemainingLogsNeeded ? this.reallogs - 1 : totalBarcodeCount);
                             // How many characters do we have in the barcode...
-                            var barcodeLength = txtfirstticket.Text.Length - this.FirstPrefix.Length;
+                            var barcodeLength = firstrangefirstnumber.Length;
 
                             for (int lastBarcode = 0; lastBarcode <= totalBarcodeCount; lastBarcode++)
                             {
@@ -532,7 +532,7 @@ namespace LMSMobile
                         if (finalLogsNeeded > 0)
                         {
                             // How many characters do we have in the barcode...
-                            var barcodeLength = txtthirdticket.Text.Length - this.SecondPrefix.Length;
+                            var barcodeLength = secondrangefirstnumber.Length;
 
                             for (int lastBarcode = 0; lastBarcode < finalLogsNeeded; lastBarcode++)
                             {
