@@ -129,7 +129,12 @@ namespace LMSMobile
 
                         if (barcodelog != null)
                         {
-                            if (barcodelog.StatusID == 1)
+                            if (barcodelog.StatusID == 1 && ScannedBarcodes.Count >= reallogs)
+                            {
+                                sound.PlayCustomSound(Sound.Type.Error);
+                                customToast.DispatchNotification(this, txtScanTicket.Text.Trim() + ": " + lblreqticket.Text, Sound.Type.Error);
+                            }
+                            else if (barcodelog.StatusID == 1)
                             {
                                 ScannedBarcodes.Add(scannedval);
 
@@ -138,9 +143,8 @@ namespace LMSMobile
                                 ArrayAdapter barcodearrayadapter = new ArrayAdapter(this, Resource.Layout.barcodes_listlayout, ScannedBarcodes);
                                 lstbarcode.Adapter = barcodearrayadapter;
 
-                                // Save is shown only on an exact match. Because duplicates are
-                                // rejected, the count cannot step past reallogs one scan at a
-                                // time.
+                                // Save is shown only on an exact match. Because scans past
+                                // reallogs are rejected, the count cannot step past reallogs.
                                 if (ScannedBarcodes.Count == reallogs)
                                 {
                                     btnSave.Visibility = ViewStates.Visible;
