@@ -200,6 +200,7 @@ namespace LMSMobile
                                 // sent with the regrade.
                                 if (Docket.IsDelivery)
                                 {
+                                    btnRegrade.Visibility = ViewStates.Gone;
                                     List<Row> rows = await WebService.GetRowsByDocket(Docket.ID.Value);
                                     if (rows != null)
                                     {
