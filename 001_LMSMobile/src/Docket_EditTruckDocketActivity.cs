@@ -175,7 +175,7 @@ namespace LMSMobile
                     txtLogCount.Text = docket.LogCount + "";
                     // ScaleRate is held as a fraction and shown as a percent, so 0.3 shows as 30.
                     // Save parses this field back as a whole number.
-                    txtScaleRate.Text = (docket.ScaleRate * 100) + "";
+                    txtScaleRate.Text = (int)Math.Round(docket.ScaleRate * 100) + "";
 
                     await getyards();
 
@@ -302,7 +302,7 @@ namespace LMSMobile
         private async Task getyards()
         {
             // Yards are only listed for delivery dockets with a chosen spec. Otherwise the yard
-            // list keeps what it had.
+            // and row lists are cleared.
             if (docket != null && docket.IsDelivery && lspec != null && lspec.ID > 0)
             {
                 // Yards are cached across specs. A fetch is skipped when the spec has already been
@@ -345,9 +345,9 @@ namespace LMSMobile
                         lspecstring.AddRange(y.LinkedLogspecs.Split(','));
                     }
 
-                    // The inner y shadows the loop variable. This tests whether any cached yard
-                    // matches the spec or this yard's linked specs, not whether this yard does.
-                    if (!yardList.Any(p => p.ID == y.ID) && yards.Any(y => lspecstring.Any(lss => int.Parse(lss) == y.LogSpecificationID)))
+                    // This tests whether this yard's own spec is the spec, or its linked specs include
+                    // the spec.
+                    if (!yardList.Any(p => p.ID == y.ID) && (y.LogSpecificationID == lspec.ID || lspecstring.Skip(1).Any(lss => int.Parse(lss) == lspec.ID)))
                     {
                         yardList.Add(
                             new CustomList()
@@ -363,6 +363,11 @@ namespace LMSMobile
                 }
                 LstAdapter yard_adapter = new LstAdapter(this, yardList);
                 cmbYard.Adapter = yard_adapter;
+            }
+            else
+            {
+                cmbYard.Adapter = null;
+                cmbRow.Adapter = null;
             }
             // This hides the spinner shown by the callers, even when no yards were loaded.
             pb_lookup.Visibility = ViewStates.Gone;
@@ -633,6 +638,11 @@ namespace LMSMobile
                             // against the old values.
                             docket.LogCount = newdockdet.LogCount;
                             docket.ScaleRate = newdockdet.ScaleRate;
+                        }
+                        else
+                        {
+                            sound.PlayCustomSound(Sound.Type.Error);
+                            CustomToast.DispatchNotification(this, GetString(Resource.String.Error_Message) + " " + response, Sound.Type.Error);
                         }
                     }
                 }
