@@ -285,6 +285,8 @@ namespace LMSMobile
                 string tmpImg = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryPictures) + "/tmp.jpg";
                 var options = new BitmapFactory.Options { InPurgeable = true };
                 var imgBitmap = BitmapFactory.DecodeFile(tmpImg, options);
+                if (imgBitmap == null)
+                    return;
                 byte[] bitmapData;
                 using (var stream = new MemoryStream())
                 {
