@@ -54,8 +54,8 @@ namespace LMSMobile
                 var btnloadunknown = (Button)this.FindViewById(Resource.Id.buttonFilter);
                 if (btnloadunknown.Text != "Select")
                     btnloadunknown.Text = "Select";
-                // Rebuilding on each resume clears the ticks in the list, but Filters keeps its
-                // earlier entries, so what is shown can differ from what is saved.
+                // Rebuilding on each resume restores the ticks from Filters, so what is shown
+                // matches what is saved.
                 binddata();
             }
         }
@@ -67,6 +67,8 @@ namespace LMSMobile
             lstdata.Add(new CustomList { ID = 3, Displaydata = new string[] { "Fungi" }, ItemType = CustomList.ListType.Filter });
             lstdata.Add(new CustomList { ID = 4, Displaydata = new string[] { "Insects" }, ItemType = CustomList.ListType.Filter });
             lstdata.Add(new CustomList { ID = 5, Displaydata = new string[] { "Smoke damage" }, ItemType = CustomList.ListType.Filter });
+            foreach (var item in lstdata)
+                item.Selected = Filters.Contains(item.Displaydata.FirstOrDefault());
             var adapter = new LstAdapter(this, lstdata);
             lstfail.Adapter = adapter;
             // Removing the handler before adding it stops repeat resumes from attaching it more
@@ -88,7 +90,7 @@ namespace LMSMobile
                     if (data != null)
                     {
                         // A reason is removed only when it is both stored and ticked; otherwise it
-                        // is added, so one string can end up in Filters twice.
+                        // is added.
                         if (Filters.Contains(data.Displaydata.FirstOrDefault()) && data.Selected)
                             Filters.Remove(data.Displaydata.FirstOrDefault());
                         else
