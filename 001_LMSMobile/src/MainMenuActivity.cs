@@ -130,11 +130,11 @@ namespace LMSMobile
                     }
                 };
 
-                if (SoureAndDestinationList != null)
+                if (SoureAndDestinationList != null && MainActivity.CurrentUser.LastLocationId.HasValue)
                 {
                     // Rail is offered only when the user's last location is either a dispatch
-                    // location or a source location in the list. LastLocationId.Value throws if no
-                    // last location is set.
+                    // location or a source location in the list; without a last location it is not
+                    // offered.
                     if (SoureAndDestinationList.Any(s => s.DispatchLocationID == MainActivity.CurrentUser.LastLocationId.Value || s.LocationID == MainActivity.CurrentUser.LastLocationId.Value))
                     {
                         Lst.Add(new CustomList
@@ -262,7 +262,7 @@ namespace LMSMobile
         /// </summary>
         public override void OnBackPressed()
         {
-            if (drawerLayout.IsDrawerOpen(AndroidX.Core.View.GravityCompat.Start))
+            if (drawerLayout != null && drawerLayout.IsDrawerOpen(AndroidX.Core.View.GravityCompat.Start))
             {
                 drawerLayout.CloseDrawer(AndroidX.Core.View.GravityCompat.Start);
             }
