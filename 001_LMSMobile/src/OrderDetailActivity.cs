@@ -116,7 +116,7 @@ namespace LMSMobile
 
         public override void OnBackPressed()
         {
-            if (drawerLayout.IsDrawerOpen(AndroidX.Core.View.GravityCompat.Start))
+            if (drawerLayout != null && drawerLayout.IsDrawerOpen(AndroidX.Core.View.GravityCompat.Start))
             {
                 drawerLayout.CloseDrawer(AndroidX.Core.View.GravityCompat.Start);
             }
