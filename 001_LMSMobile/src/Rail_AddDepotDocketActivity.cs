@@ -590,6 +590,12 @@ namespace LMSMobile
                     // as already loaded.
                     if (log.Loaded == false || log.LoadStatus == GetString(Resource.String.scanned))
                     {
+                        if (_docket.LoadLocationDocketID == null)
+                        {
+                            sound.PlayCustomSound(LMSMobile.Classes.Sound.Type.Error);
+                            customToast.DispatchNotification(this, GetString(Resource.String.errordocket) ?? "", Sound.Type.Error);
+                            return;
+                        }
                         // The log is marked as scanned before the server call, so the list and
                         // counts update at once.
                         log.Loaded = true;
@@ -667,8 +673,11 @@ namespace LMSMobile
                     // Replaces any cached entry that has the same barcode as a fetched one.
                     // LoadableLogs then holds one entry per barcode, with the server's latest
                     // state.
-                    LoadableLogs.RemoveAll(l => data.Any(d => d.Barcode == l.Barcode));
-                    LoadableLogs.AddRange(data);
+                    lock (LoadableLogs)
+                    {
+                        LoadableLogs.RemoveAll(l => data.Any(d => d.Barcode == l.Barcode));
+                        LoadableLogs.AddRange(data);
+                    }
                 }
 
                 //to check if scanned barcode is inside or not
@@ -759,8 +768,12 @@ namespace LMSMobile
           
             // Lists loaded logs with a load date on this docket. Within that set, the newest load
             // comes first.
-            var llogs = LoadableLogs.Where(l => l.Loaded==true & l.LoadDate != null && l.DocketId == _docket.LoadLocationDocketID)
-                .OrderBy(l => l.Loaded).ThenByDescending(l=>l.LoadDate).ToList();
+            List<LoadableLogsAtdepot> llogs;
+            lock (LoadableLogs)
+            {
+                llogs = LoadableLogs.Where(l => l.Loaded==true & l.LoadDate != null && l.DocketId == _docket.LoadLocationDocketID)
+                    .OrderBy(l => l.Loaded).ThenByDescending(l=>l.LoadDate).ToList();
+            }
 
             foreach (var log in llogs)
             {
@@ -783,7 +796,11 @@ namespace LMSMobile
                 if (int.TryParse(txtlogcount.Text, out int logcount))
                 {
 
-                    int count = LoadableLogs.Where(l => l.Loaded == true & l.LoadDate != null && l.DocketId == _docket.LoadLocationDocketID).Count();
+                    int count;
+                    lock (LoadableLogs)
+                    {
+                        count = LoadableLogs.Where(l => l.Loaded == true & l.LoadDate != null && l.DocketId == _docket.LoadLocationDocketID).Count();
+                    }
 
                     // The remaining count is clamped to zero in the same way as in OnResume.
                     int togoCount = (logcount - count < 0 ? 0 : logcount - count);
