@@ -557,6 +557,11 @@ namespace LMSMobile
                 }
                 var adapter = new LstAdapter(this, fmolst);
                 cmbFmo.Adapter = adapter;
+                if (SelectedPacket != null && SelectedPacket.ForestOwnerID > 0)
+                {
+                    var fmopos = FMOList.IndexOf(FMOList.Where(f => f.ID == SelectedPacket.ForestOwnerID).FirstOrDefault());
+                    cmbFmo.SetSelection(fmopos);
+                }
                 pgbar.Visibility = ViewStates.Gone;
             }
         }
