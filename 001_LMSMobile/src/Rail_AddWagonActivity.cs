@@ -334,11 +334,12 @@ namespace LMSMobile
                                     // Runs first so a new rake gets an ID. If no marshaller is
                                     // selected, it only shows an error, Rake stays without an ID,
                                     // and the generic error below is shown.
+                                    var selWagon = wagon;
                                     await AddUpdateRake();
                                     if (Rake != null && Rake.ID > 0)
                                     {
                                         lblRakeName.Text = Rake.RakeName;
-                                        var val = await WebService.AddWagonToRake(carrier.ID, wagon.ID, Rake.ID.Value, maxpkts, dest.ID, ppl.ID);
+                                        var val = await WebService.AddWagonToRake(carrier.ID, selWagon.ID, Rake.ID.Value, maxpkts, dest.ID, ppl.ID);
                                         if (val != null)
                                         {
                                             foreach (var item in val)
@@ -371,7 +372,7 @@ namespace LMSMobile
                                                 {
                                                     // Removed locally so the same wagon cannot be chosen
                                                     // again without reloading from the server.
-                                                    FreeWagonsList.RemoveAll(w => w.ID == wagon.ID);
+                                                    FreeWagonsList.RemoveAll(w => w.ID == selWagon.ID);
                                                     bindFreewagonlist();
                                                     sound.PlayCustomSound(Sound.Type.Success);
                                                     // Locked after the first wagon so every wagon on the
@@ -386,8 +387,8 @@ namespace LMSMobile
                                                     {
                                                         WagonLoadID = Wagonloadid.Value,
                                                         RakeID = Rake.ID.Value,
-                                                        WagonID = wagon.ID,
-                                                        WagonNumber = wagon.Displaydata[0],
+                                                        WagonID = selWagon.ID,
+                                                        WagonNumber = selWagon.Displaydata[0],
                                                         RailOperatorID = Rake.RailOperatorID,
                                                         MaxPackets = maxpkts,
                                                         PacketsLoaded = 0,
@@ -406,7 +407,7 @@ namespace LMSMobile
                                                 // Drops every wagon the server returned in
                                                 // FreeWagons, not only the one chosen here.
                                                 FreeWagonsList.RemoveAll(w => refreshedWagonlst.Any(bw => bw.ID == w.ID));
-                                                customToast.DispatchNotification(this, wagon.Displaydata[0] + " " + GetString(Resource.String.wagonAssigned), Sound.Type.Error);
+                                                customToast.DispatchNotification(this, selWagon.Displaydata[0] + " " + GetString(Resource.String.wagonAssigned), Sound.Type.Error);
                                                 sound.PlayCustomSound(Sound.Type.Error);
                                                 bindFreewagonlist();
                                                 break;
@@ -575,6 +576,7 @@ namespace LMSMobile
                     if (rtView != null)
                     {
                         FreeWagonsList = await WebService.GetFreeWagons(CarrierItem.ID);
+                        wagon = null;
                         if (cmbWagon == null)
                         {
                             cmbWagon = rtView.FindViewById<ListView>(Resource.Id.cmbWagon);
