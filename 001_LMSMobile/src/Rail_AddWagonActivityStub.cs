@@ -75,6 +75,7 @@ namespace LMSMobile
                     if (rakewagon != null && rakewagon.WagonID > 0)
                     {
                         AlertDialog.Builder Err = new AlertDialog.Builder(_context, Resource.Style.AlertDialogTheme);
+                        Err.SetOnCancelListener(new ProgressDialogCancel(_context, this));
                         if (data[0] != null && data[0].Count > 0)
                         {
                             if (data[1] != null && data[1].Count > 0)
