@@ -178,25 +178,30 @@ namespace LMSMobile
                             r => r.LocationID == MainActivity.CurrentUser.LastLocationId &&
                             r.DispatchLocationID == rake.DestinationLocationID && r.Rail && r.RecipientMarshallerID == rake.RecipientMarshallerID);
                             UserCompany recipient = MainActivity.CurrentUser.UserCompanyList.FirstOrDefault(r => r.ID == rake.PrincipalID);
-                            txtManifestMsg.Text = string.Format(GetString(Resource.String.manifestStr), soureAndDestination.Marshaller, destination.ShortName, recipient.ShortName);
+                            txtManifestMsg.Text = string.Format(GetString(Resource.String.manifestStr), soureAndDestination?.Marshaller, destination.ShortName, recipient?.ShortName);
                             cmbTrain.Enabled = true;
+                            if (cmbTrain.SelectedItemId > 0)
+                                btnmanifest.Visibility = ViewStates.Visible;
                         }
                         else
                         {
                             txtManifestMsg.Text = GetString(Resource.String.invalidManifest);
                             cmbTrain.Enabled = false;
+                            btnmanifest.Visibility = ViewStates.Gone;
                         }
                     }
                     else
                     {
                         lstRakeinfo.Visibility = ViewStates.Gone;
                         cmbTrain.Enabled = false;
+                        btnmanifest.Visibility = ViewStates.Gone;
                     }
                 }
                 else
                 {
                     lstRakeinfo.Visibility = ViewStates.Gone;
                     cmbTrain.Enabled = false;
+                    btnmanifest.Visibility = ViewStates.Gone;
                 }
             }
         }
