@@ -85,6 +85,8 @@ namespace LMSMobile
             {
                 if (((CustomList)lstprincipals.SelectedItem).ID > 0)
                 {
+                    this.lspec = null;
+                    lblLogspec.Text = "";
                     SelectLogspecification sl = new SelectLogspecification(this, new UserCompany() { ID = ((CustomList)lstprincipals.SelectedItem).ID, FullName = ((CustomList)lstprincipals.SelectedItem).Displaydata[0] });
                     Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this, Resource.Style.Theme_CustomDialogAlert);
                     alert.SetTitle(GetString(Resource.String.common_logspec_title));
