@@ -63,8 +63,8 @@ namespace LMSMobile.ScaleManagement
 
         public void SurfaceCreated(ISurfaceHolder holder)
         {
-            // Without the camera permission it only asks and returns. The camera starts again only
-            // when the surface is recreated.
+            // Without the camera permission it only asks and returns. The camera starts once the
+            // permission is granted.
             if (ContextCompat.CheckSelfPermission(ApplicationContext, Manifest.Permission.Camera) != Permission.Granted)
             {
                 ActivityCompat.RequestPermissions(this, new string[] { Manifest.Permission.Camera }, RequestCameraPermisionID);
@@ -76,6 +76,21 @@ namespace LMSMobile.ScaleManagement
             }
             catch (InvalidOperationException)
             {
+            }
+        }
+
+        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Permission[] grantResults)
+        {
+            base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            if (requestCode == RequestCameraPermisionID && grantResults.Length > 0 && grantResults[0] == Permission.Granted)
+            {
+                try
+                {
+                    cameraSource.Start(surfaceView.Holder);
+                }
+                catch (InvalidOperationException)
+                {
+                }
             }
         }
 
