@@ -132,11 +132,18 @@ namespace LMSMobile
         {
             if (ScannedBarcodes.Count > 0)
             {
-                // The count is changed locally before the call and is not restored if the server
+                // The count is changed locally before the call and is restored if the server
                 // returns an error. For example, 10 logs with 3 scanned gives 13 when adding and 7
                 // when removing.
+                int previousLogCount = _docket.LogCount;
+                btnSave.Enabled = false;
                 _docket.LogCount = RemoveTicket ? _docket.LogCount - ScannedBarcodes.Count : _docket.LogCount + ScannedBarcodes.Count;
                 int result = await WebService.MobileAllocationDeallocation(_docket, ScannedBarcodes, RemoveTicket, 0);
+                btnSave.Enabled = true;
+                if (result != 0)
+                {
+                    _docket.LogCount = previousLogCount;
+                }
                 // A result of 0 means success and closes the screen. Codes 2103 and 2101 have
                 // their own messages, and any other code is shown as a number.
                 switch (result)
