@@ -105,7 +105,7 @@ namespace LMSMobile
                     LogLookupRow(GetString(2131886359), docket.Forest),
                     LogLookupRow(GetString(2131886224), docket.Carrier),
                     LogLookupRow(GetString(2131886768) + "/" + GetString(2131886764), docket.Truck + "/" + docket.Trailer),
-                    LogLookupRow(GetString(2131886429), docket.Species + ":" + docket.Grade + ":" + docket.Treatment + ":" + docket.SaleLength.Value.ToString(culture)),
+                    LogLookupRow(GetString(2131886429), docket.Species + ":" + docket.Grade + ":" + docket.Treatment + ":" + docket.SaleLength?.ToString(culture)),
                     LogLookupRow(GetString(2131886762), docket.LogCount.ToString()),
                     LogLookupRow(GetString(2131886655), Math.Round(docket.LogVolume.GetValueOrDefault(), 3).ToString(culture)),
                     LogLookupRow(GetString(2131886654), docket.NetWeight.ToString(culture)),
