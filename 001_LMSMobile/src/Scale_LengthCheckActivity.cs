@@ -161,6 +161,10 @@ namespace LMSMobile
 
                 (this.GetSystemService(Context.InputMethodService) as Android.Views.InputMethods.InputMethodManager).HideSoftInputFromWindow(this.CurrentFocus.WindowToken, 0);
             }
+            else
+            {
+                e.Handled = false;
+            }
         }
 
         /// <summary>
@@ -464,7 +468,7 @@ namespace LMSMobile
                     // already marked as checked.
                     _docket.ForceLengthCheckDone = true;
 
-                    sound.PlayCustomSound(Sound.Type.Success);
+                    sound?.PlayCustomSound(Sound.Type.Success);
 
                     // A forced check came from the scale screen, so that screen is opened again
                     // with the updated docket. Either way this screen then closes.
@@ -487,7 +491,16 @@ namespace LMSMobile
 
                 }
                 else
-                    sound.PlayCustomSound(Sound.Type.Error);
+                {
+                    sound?.PlayCustomSound(Sound.Type.Error);
+                    _docket.ActualLength = null;
+                    btnOK.Enabled = true;
+                }
+            }
+            else
+            {
+                _docket.ActualLength = null;
+                btnOK.Enabled = true;
             }
         }
         
