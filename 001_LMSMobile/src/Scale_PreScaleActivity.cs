@@ -181,7 +181,7 @@ namespace LMSMobile
 							this.GetString(Resource.String.LogisticsCompany) 	+ ": "+ _docket.Carrier,
 							this.GetString(Resource.String.TruckRegistration) 	+ ": "+ _docket.Truck,
 							this.GetString(Resource.String.TrailerRegistration) 	+ ": "+ _docket.Trailer,
-							this.GetString(Resource.String.ProductsGrades) 		+ ": "+ _docket.Species +":"+ _docket.Grade +":"+ _docket.Treatment +":"+ _docket.CutLength.Value.ToString(ci) +"/"+ _docket.SaleLength.Value.ToString(ci),
+							this.GetString(Resource.String.ProductsGrades) 		+ ": "+ _docket.Species +":"+ _docket.Grade +":"+ _docket.Treatment +":"+ _docket.CutLength?.ToString(ci) +"/"+ _docket.SaleLength?.ToString(ci),
 							this.GetString(Resource.String.DeliveryLogs) 		+ ": "+ _docket.LogCount,
 							this.GetString(Resource.String.DeliveryStock) 		+ ": "+ _docket.StockCount
 						};
@@ -234,6 +234,7 @@ namespace LMSMobile
 					else
 					{
 						this.lstDocketInfo.Adapter = null;
+						this.btnTicket.Visibility = ViewStates.Gone;
 
 						sound.PlayCustomSound(Classes.Sound.Type.Error);
 						this.txtDocketStatus.Text = GetString(Resource.String.DocketNotFound) + " " + this.txtScan.Text;
