@@ -493,10 +493,13 @@ namespace LMSMobile
                         // later. This filter must match the one in sendscalelogtodb.
                         if (_LogTable.Where(l => l.SaveTryCount < 4 && l.WSReturnCode != 0 && !string.IsNullOrWhiteSpace(l.ScaleUser) && (l.WSReturnCode != 102005 || _UOMID == 2 || _UOMID == 4) && l.ED1 != null && l.ED2 != null && l.Volume == null && l.Active && l.StatusID == 2).Count() >= 2 || togo <= 1)
                         {
-                            // scalingnow stops the timer from starting a second send while this
-                            // one is still running.
-                            scalingnow = true;
-                            sendscalelogtodb();
+                            // scalingnow keeps a scan and the timer from running two sends at
+                            // once.
+                            if (!scalingnow)
+                            {
+                                scalingnow = true;
+                                sendscalelogtodb();
+                            }
                         }
                         action();
                     }
@@ -721,7 +724,7 @@ namespace LMSMobile
                         CustomToast.ShowHideMsg(this, lblMsg, "#" + DocketOrRowNumber + "-" + GetString(Resource.String.doesnotbelongtodocket) + " " + _brCode + "\r\n" + GetString(Resource.String.remaining), Sound.Type.Error, true);
                         txtScanTicket.Text = "";
                     }
-                    else if (log.StatusID == 2 && !(_UOMID == 4 && (log.ED3 == null || log.ED3 < 0 || log.ED4 == null || log.ED4 < 0)))
+                    else if (log.StatusID == 2 && !((_UOMID == 2 || _UOMID == 4) && (log.ED3 == null || log.ED3 <= 0 || log.ED4 == null || log.ED4 <= 0)))
                     {
                         // For UOM 1, a stack code on any log blocks rescans until the stack is
                         // fixed.
@@ -918,7 +921,10 @@ namespace LMSMobile
                     }
                     // The send still runs when the hub fails, as long as the network is up.
                     if (!scalingnow)
+                    {
+                        scalingnow = true;
                         sendscalelogtodb();
+                    }
                 }
             }
             catch (Exception) { }
