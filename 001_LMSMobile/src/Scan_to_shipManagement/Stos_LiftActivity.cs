@@ -141,9 +141,11 @@ namespace LMSMobile.Scan_to_shipManagement
         {
             try
             {
-                // Handlers are attached on every resume. dispose() in OnStop detaches the same
-                // three, so each resume/stop pair leaves one subscription per event rather than
-                // stacking duplicates.
+                // Handlers are detached first, so a resume without a stop does not attach them
+                // twice; dispose() in OnStop detaches them too.
+                Instance.hubConnection.StateChanged -= HubConnection_StateChanged;
+                Instance.LiftEvent -= Instance_LiftEvent;
+                Instance.LotEvent -= Instance_LotEvent;
                 Instance.hubConnection.StateChanged += HubConnection_StateChanged;
                 Instance.LiftEvent += Instance_LiftEvent;
                 Instance.LotEvent += Instance_LotEvent;
@@ -1180,7 +1182,8 @@ namespace LMSMobile.Scan_to_shipManagement
         {
             // Save visibility is re-evaluated from the trailer box before leaving or closing the
             // drawer.
-            btnSave.Visibility = !string.IsNullOrEmpty(txt_scaninput.Text) ? ViewStates.Visible : ViewStates.Gone;
+            if (btnSave != null && txt_scaninput != null)
+                btnSave.Visibility = !string.IsNullOrEmpty(txt_scaninput.Text) ? ViewStates.Visible : ViewStates.Gone;
             // Back first closes an open navigation drawer, and only leaves the screen when the
             // drawer is already closed.
             if (drawerLayout.IsDrawerOpen(GravityCompat.Start))
