@@ -59,6 +59,7 @@ namespace LMSMobile.Scan_to_shipManagement
         private List<RecentScan> LogstoDispatchList = new List<RecentScan>();
         private readonly object locker = new object();
         private readonly object statlocker = new object();
+        private int sendingqueue = 0;
         private CommonHeader ch = null;
         private bool lookingup = false;
         protected override void OnCreate(Bundle savedInstanceState)
@@ -154,8 +155,7 @@ namespace LMSMobile.Scan_to_shipManagement
             if (LoadLogsWorkerTimer == null)
             {
                 // Timer callbacks run on a thread-pool thread every 7 seconds after a 1 second
-                // delay; Loadlogs reads LogstoDispatchList without taking locker, while scan
-                // handling adds to it.
+                // delay; Loadlogs and scan handling take locker around LogstoDispatchList.
                 LoadLogsWorkerTimer = new System.Threading.Timer(new TimerCallback(Loadlogs), null, 1000, 7000);
             }
 
@@ -253,21 +253,24 @@ namespace LMSMobile.Scan_to_shipManagement
                             }
                         }
                         updateloadedlogs(LoadedLogsUpdate);
-                        foreach (var item in LoadedLogsUpdate)
+                        lock (locker)
                         {
-                            var logtoRemove = LogstoDispatchList.Where(l => l.LogID == item.LogID).FirstOrDefault();
-                            if (logtoRemove != null)
+                            foreach (var item in LoadedLogsUpdate)
                             {
-                                logtoRemove.uploadable = true;
-                                logtoRemove.uploaded = true;
-                                logtoRemove.ReturnCode = 0;
-                                // A hub broadcast means another device or the server already
-                                // recorded this log, so the local entry is marked done and pushed
-                                // past the retry limit of four so Loadlogs never sends it again.
-                                logtoRemove.SaveTryCount = 5;
+                                var logtoRemove = LogstoDispatchList.Where(l => l.LogID == item.LogID).FirstOrDefault();
+                                if (logtoRemove != null)
+                                {
+                                    logtoRemove.uploadable = true;
+                                    logtoRemove.uploaded = true;
+                                    logtoRemove.ReturnCode = 0;
+                                    // A hub broadcast means another device or the server already
+                                    // recorded this log, so the local entry is marked done and pushed
+                                    // past the retry limit of four so Loadlogs never sends it again.
+                                    logtoRemove.SaveTryCount = 5;
+                                }
                             }
+                            ShowScans();
                         }
-                        ShowScans();
                     }
                 }
             }
@@ -302,14 +305,17 @@ namespace LMSMobile.Scan_to_shipManagement
         private void DispatchLog(string _ScnedBarcode, bool appendedbarcodes)
         {
             string _barcode = _ScnedBarcode.Trim().ToUpper();
-            // ImageLogCount uses int.Parse on the count field, so an empty or non-numeric count
-            // throws here. A disabled count field means the count came from the lift image.
-            RecentScan _Scan = new RecentScan() { Barcode = _barcode, uploaded = false, ScannedDate = DateTime.Now, ReturnCode = 104, VesselLiftID = _vessellift.ID, LogSpecificationID = _vessellift.LogSpecificationID, ImageLogCount = int.Parse(txtcount.Text), IsLogCountFromImage = !txtcount.Enabled, LotID = _vessellift.LotID };
+            // ImageLogCount reads the count field and falls back to the last known count when it
+            // is empty or non-numeric. A disabled count field means the count came from the lift image.
+            RecentScan _Scan = new RecentScan() { Barcode = _barcode, uploaded = false, ScannedDate = DateTime.Now, ReturnCode = 104, VesselLiftID = _vessellift.ID, LogSpecificationID = _vessellift.LogSpecificationID, ImageLogCount = int.TryParse(txtcount.Text, out int scannedcount) ? scannedcount : imglogcount, IsLogCountFromImage = !txtcount.Enabled, LotID = _vessellift.LotID };
             // A barcode is queued once; a rescan reuses the existing entry, though the new _Scan
             // object still receives messages below that are never shown.
-            if (!LogstoDispatchList.Any(l => l.Barcode == _barcode))
+            lock (locker)
             {
-                LogstoDispatchList.Add(_Scan);
+                if (!LogstoDispatchList.Any(l => l.Barcode == _barcode))
+                {
+                    LogstoDispatchList.Add(_Scan);
+                }
             }
             if (string.IsNullOrWhiteSpace(startTime))
             {
@@ -432,6 +438,8 @@ namespace LMSMobile.Scan_to_shipManagement
                                 _Scan.Message = GetString(Resource.String.alreadyloadedmsg) + " " + GetString(Resource.String.tryagain);
                             // play sound
                             sound.PlayCustomSound(Sound.Type.Error);
+                            ticketscanned = false;
+                            ShowScans();
                         }
                     }
                 }
@@ -541,7 +549,7 @@ namespace LMSMobile.Scan_to_shipManagement
                 // sorts before true.
                 foreach (var item in LogstoDispatchList.Where(l => !string.IsNullOrEmpty(l.Barcode)).OrderBy(l => l.uploaded).ThenByDescending(l => l.ScannedDate))
                 {
-                    if (item.uploaded && item.LogID > 0)
+                    if (!item.uploaded && item.uploadable && item.LogID > 0 && item.SaveTryCount >= 4)
                     {
                         item.Message = GetString(Resource.String.tryagain);
                     }
@@ -716,6 +724,8 @@ namespace LMSMobile.Scan_to_shipManagement
 
         private async void Loadlogs(Object state)
         {
+            if (Interlocked.CompareExchange(ref sendingqueue, 1, 0) != 0)
+                return;
             try
             {
                 if (LogstoDispatchList == null)
@@ -726,7 +736,11 @@ namespace LMSMobile.Scan_to_shipManagement
                 // LogID and are not yet confirmed (ReturnCode 0 marks confirmed). Items stop
                 // retrying after four failed sends, since SaveTryCount reaches 4 and the filter
                 // drops them; success jumps the count to 5 so they also never resend.
-                var sendqueue = LogstoDispatchList.Where(l => l.SaveTryCount < 4 && l.ReturnCode != 0 && l.LogID > 0 && !string.IsNullOrEmpty(l.Barcode) && l.uploadable).ToList();
+                List<RecentScan> sendqueue;
+                lock (locker)
+                {
+                    sendqueue = LogstoDispatchList.Where(l => l.SaveTryCount < 4 && l.ReturnCode != 0 && l.LogID > 0 && !string.IsNullOrEmpty(l.Barcode) && l.uploadable).ToList();
+                }
                 if (sendqueue.Count > 0)
                 {
                     // The whole batch shares one result code, so a single failure counts as a
@@ -750,6 +764,10 @@ namespace LMSMobile.Scan_to_shipManagement
             }
             catch (Exception ex)
             {
+            }
+            finally
+            {
+                Interlocked.Exchange(ref sendingqueue, 0);
             }
         }
 
