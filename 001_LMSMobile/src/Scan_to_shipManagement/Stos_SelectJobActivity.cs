@@ -277,8 +277,9 @@ namespace LMSMobile.Scan_to_shipManagement
         [Java.Interop.Export("btnSaveClicked")]
         public void btnSaveClicked(View v)
         {
-            // Does nothing until a job has been chosen at least once.
-            if (Order != null)
+            // Does nothing unless a job is currently chosen in the job spinner.
+            var job = cmbOrder.SelectedItem as CustomList;
+            if (Order != null && job != null && job.ID > 0 && Order.ID == job.ID)
             {
                 // Employer type 5 opens the scan-to-ship lift screen. Every other type opens the
                 // ship-to-land lift screen.
