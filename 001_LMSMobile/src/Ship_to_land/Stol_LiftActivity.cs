@@ -517,11 +517,8 @@ namespace LMSMobile.Ship_to_land
                 var lspec = cmbLogspec.SelectedItem as CustomList;
                 if (lspec != null && lspec.ID > 0)
                 {
-                    var lspecs = vessellifts.Where(vl => vl.LinkedLogSpecIds != null && !string.IsNullOrWhiteSpace(vl.LinkedLogSpecIds))
-                                        .Select(vl => vl.LinkedLogSpecIds).ToList();
-
                     List<VesselLift> vls = vessellifts.Where(vl => vl.LogSpecificationID == lspec.ID
-                            || lspecs.Any(ls => ls == lspec.ID.ToString())).ToList();
+                            || (vl.LinkedLogSpecIds != null && vl.LinkedLogSpecIds.Split(',').Any(ls => ls.Trim() == lspec.ID.ToString()))).ToList();
                     // When no lifts match, the previous adapter is left in place rather than
                     // cleared.
                     if (vls != null && vls.Count > 0)
@@ -637,19 +634,16 @@ namespace LMSMobile.Ship_to_land
 
                             txtstold.Text = loaddispatched.ToString(ci);
 
-                            // loaddet can be null when the pair is not found, and that would throw
-                            // here.
-                            txtstolr.Text = Math.Round(loaddet.AllocatedVolume - loaddispatched, 3).ToString(ci);
+                            // loaddet can be null when the pair is not found, and then this is
+                            // left blank.
+                            txtstolr.Text = loaddet == null ? "" : Math.Round(loaddet.AllocatedVolume - loaddispatched, 3).ToString(ci);
                         }
 
                         var lspec = cmbLogspec.SelectedItem as CustomList;
                         if (lspec != null && lspec.ID > 0)
                         {
-                            var lspecs = vessellifts.Where(vl => vl.LinkedLogSpecIds != null && !string.IsNullOrWhiteSpace(vl.LinkedLogSpecIds))
-                                                .Select(vl => vl.LinkedLogSpecIds).ToList();
-
                             List<VesselLift> vls = vessellifts.Where(l => l.LogSpecificationID == lspec.ID ||
-                                                                   lspecs.Any(ls => ls == lspec.ID.ToString())).ToList();
+                                                                   (l.LinkedLogSpecIds != null && l.LinkedLogSpecIds.Split(',').Any(ls => ls.Trim() == lspec.ID.ToString()))).ToList();
                             if (vls != null && vls.Count > 0)
                             {
                                 txt_scaninput.Visibility = Android.Views.ViewStates.Visible;
