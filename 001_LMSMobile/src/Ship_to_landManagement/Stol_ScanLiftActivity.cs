@@ -91,10 +91,10 @@ namespace LMSMobile.Ship_to_landManagement
             //Retry save Load every 30 sec.
             if (LoadFailedLogsWorkerTimer == null)
             {
-                // The first call runs at once and then every 30000 ms, on a thread-pool thread
-                // rather than the UI thread. It keeps running until the activity releases the
-                // timer, which nothing here does.
-                LoadFailedLogsWorkerTimer = new System.Threading.Timer(LoadFailedlogs, null, 0, 30000);
+                // The first call runs at once and then every 30000 ms. Each tick hands the work to
+                // the UI thread. It keeps running until the activity releases the timer in
+                // OnDestroy.
+                LoadFailedLogsWorkerTimer = new System.Threading.Timer(state => RunOnUiThread(() => LoadFailedlogs(state)), null, 0, 30000);
             }
         }
 
@@ -271,7 +271,7 @@ namespace LMSMobile.Ship_to_landManagement
                     ReturnCode = 104,
                     VesselLiftID = _vessellift.ID,
                     LogSpecificationID = _vessellift.LogSpecificationID,
-                    ImageLogCount = int.Parse(txtcount.Text),
+                    ImageLogCount = int.TryParse(txtcount.Text, out int logcount) ? logcount : imglogcount,
                     IsLogCountFromImage = !txtcount.Enabled,
                     LotID = _vessellift.LotID
                 });
@@ -436,7 +436,7 @@ namespace LMSMobile.Ship_to_landManagement
                     {
                         // The linked ids are a comma-separated list of integers. Convert.ToInt32
                         // throws on any entry that is not a number.
-                        if (!LogFound.LinkedLogSpecIds.Split(',').Any(ls => Convert.ToInt32(ls) == LogFound.LogSpecificationID))
+                        if (!LogFound.LinkedLogSpecIds.Split(',').Any(ls => Convert.ToInt32(ls) == _vessellift.LogSpecificationID))
                         {
                             customToast.DispatchNotification(this, _ScannedBarcode + " " + GetString(Resource.String.stol_logspecnmatch), Sound.Type.Error);
                             sound.PlayCustomSound(Sound.Type.Error);
@@ -678,7 +678,7 @@ namespace LMSMobile.Ship_to_landManagement
                 }
 
                 //get this sendlog list this way to avoid sync issues with recent scans on scan for tablets as they will be fine with less than 5 failed saves
-                var sendqueue = LogstoDispatchList.Where(l => (l.SaveTryCount < 4 && l.ReturnCode != 0) && l.LogID > 0 && !string.IsNullOrEmpty(l.Barcode) && l.uploadable).ToList();
+                var sendqueue = LogstoDispatchList.Where(l => (l.SaveTryCount > 0 && l.SaveTryCount < 4 && l.ReturnCode != 0) && l.LogID > 0 && !string.IsNullOrEmpty(l.Barcode) && l.uploadable).ToList();
                 if (sendqueue.Count > 0)
                 {
                     // The whole queue goes in one call, so every log in it gets the same return
@@ -750,6 +750,13 @@ namespace LMSMobile.Ship_to_landManagement
             // null, and OnResume creates a new one.
             SendEmail();
             dispose();
+        }
+
+        protected override void OnDestroy()
+        {
+            LoadFailedLogsWorkerTimer?.Dispose();
+            LoadFailedLogsWorkerTimer = null;
+            base.OnDestroy();
         }
 
         void dispose()
