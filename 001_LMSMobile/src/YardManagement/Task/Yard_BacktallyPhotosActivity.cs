@@ -491,8 +491,10 @@ namespace LMSMobile.YardManagement.Task
                         }
                         _context.thumbnails.Remove(img);
                         // bindImgs rebuilds thumbnails from Imgs, so the removal above must
-                        // already be reflected there.
+                        // already be reflected there. The shown order and Changed flags are kept.
+                        List<RowImageThumbNails> kept = _context.thumbnails;
                         _context.bindImgs();
+                        _context.thumbnails = kept;
                     }
                     catch (Exception ex)
                     {
