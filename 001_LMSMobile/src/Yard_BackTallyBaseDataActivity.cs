@@ -70,7 +70,7 @@ namespace LMSMobile
             var os = await LMSMobile.Classes.WebService.GetOrdersSummary(null);
             // Only orders whose StatusID is 2 or 3 are kept. A null status counts as 0, so those
             // orders are dropped.
-            orders = os.Where(o => (o.StatusID ?? 0) > 1 && (o.StatusID ?? 0) < 4).ToList();
+            orders = os?.Where(o => (o.StatusID ?? 0) > 1 && (o.StatusID ?? 0) < 4).ToList();
             List<CustomList> vessels = new List<CustomList>
             {
                  new CustomList()
@@ -448,6 +448,7 @@ namespace LMSMobile
                 // Any exception, including a failed web call, is shown as an error toast and is
                 // not rethrown.
                 CustomToast.DispatchNotification(this, e.Message, Sound.Type.Error);
+                btnSave.Enabled = true;
             }
             // This line runs on both the normal path and the exception path, so the progress bar
             // is always hidden at the end.
