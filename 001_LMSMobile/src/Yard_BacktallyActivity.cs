@@ -85,7 +85,7 @@ namespace LMSMobile
                         _targetRowName = cols.Value.ToString();
                         break;
                     case "currentrowid":
-                        if (cols.Value == null)
+                        if (cols.Value == null || cols.Value.Type == JTokenType.Null)
                             break;
                         _currentRowID = (int)cols.Value;
 
@@ -110,7 +110,7 @@ namespace LMSMobile
             // send the email again. Only the stop caused by opening the photo screen suppresses
             // it.
             takeimageclicked = false;
-            if (TaskID > 0 && TargetRowID > 0)
+            if (TaskID > 0 && TargetRowID > 0 && ScanAndNNCountTimer == null)
             {
                 DLM = new PullOutBTListManager(_currentRowID, TargetRowID, _targetLogSpecId)
                 {
@@ -137,6 +137,7 @@ namespace LMSMobile
                 await movelogsandgetcounts();
                 DLM.Dispose();
                 ScanAndNNCountTimer.Dispose();
+                ScanAndNNCountTimer = null;
 
                 // The email reads the expected count from the label, so it must run on the UI
                 // thread. A label that fails to parse sends a physical count of 0.
@@ -472,7 +473,7 @@ namespace LMSMobile
                                 Locationid = MainActivity.CurrentUser.LastLocationId,
                                 PhysicalCount = PhysicalCount,
                                 Initials = MainActivity.CurrentUser.Initials,
-                                MovedLogsCount = movedLogs.Where(l => l != "NN").Count(),
+                                MovedLogsCount = movedLogs.Where(l => l != "NN" && !l.EndsWith(" not found")).Count(),
                                 NNCount = movedLogs.Where(l => l == "NN").Count()
                             }));
                     }
