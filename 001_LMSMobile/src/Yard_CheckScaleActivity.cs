@@ -57,6 +57,7 @@ namespace LMSMobile
         int UOMID = 1, _UOMID = 1;
         int minSed, maxSed;
         System.Threading.Timer logScalerTimer;
+        int logScalerBusy;
 
         ListView lstscans;
 
@@ -518,7 +519,7 @@ namespace LMSMobile
             {
                 // Disposing and nulling lets OnResume create a fresh timer; the final logScaler
                 // call tries one last upload without waiting for it.
-                logScalerTimer.Dispose();
+                logScalerTimer?.Dispose();
                 logScalerTimer = null;
                 logScaler(null);
             }
@@ -531,6 +532,10 @@ namespace LMSMobile
 
         async void logScaler(object state)
         {
+            if (System.Threading.Interlocked.Exchange(ref logScalerBusy, 1) == 1)
+            {
+                return;
+            }
             try
             {
                 if (MainActivity.NetworkAvailable(this))
@@ -544,7 +549,7 @@ namespace LMSMobile
                         foreach (CheckedLog _Log in Logs)
                         {
                             // Each log is awaited in turn, so a slow call delays the rest; a tick
-                            // can start while an earlier one is still sending the same logs.
+                            // that starts while an earlier one is still sending returns at once.
                             _Log.ReturnCode = await WebService.AddLogCheckScale(_Log.Barcode, _Log.SED1, _Log.SED2, _Log.Condition, false);
                             _Log.SavetryCount += 1;
                             // 2100 marks the ticket unknown to the server; it is shown as the row
@@ -565,6 +570,10 @@ namespace LMSMobile
             }
             catch (Exception ex)
             {
+            }
+            finally
+            {
+                System.Threading.Interlocked.Exchange(ref logScalerBusy, 0);
             }
         }
     }
