@@ -69,11 +69,12 @@ namespace LMSMobile
                 if (roworder != null && roworder.Count > 0)
                 {
                     lblconfirmrow.Text = GetString(Resource.String.your_name_is) + " " + data[1] + " " + GetString(Resource.String.scan_dockets_inside_the_container);
-                    // FirstOrDefault gives null when the ID is not in the list, so the null check
-                    // below must come before reading RowID.
+                    // FirstOrDefault gives null when the ID is not in the list; an empty row is
+                    // then kept instead, so RowID can still be read later.
                     _Row = roworder.Where(r => r.RowID == _rwid).FirstOrDefault();
                     if (_Row == null || _Row.RowID < 1)
                     {    //check for endrow tasks
+                        _Row = _Row ?? new DocketcheckRow();
                         // Only a caller that passes a third element can close a task here; without
                         // it an unknown row just leaves the screen open with an empty row.
                         if (data.Length > 2)
