@@ -246,8 +246,12 @@ namespace LMSMobile
         {
             pgbar.Visibility = Android.Views.ViewStates.Visible;
             await WebService.AddRemoveConditionsQCLog(qclog.ID.Value, conditionid);
-            qclog = await WebService.GetQCLog(qclog.Barcode);
-            binddata();
+            var refreshed = await WebService.GetQCLog(qclog.Barcode);
+            if (refreshed != null && refreshed.ID > 0)
+            {
+                qclog = refreshed;
+                binddata();
+            }
             await GetConditionsonLog();
             pgbar.Visibility = Android.Views.ViewStates.Gone;
         }
