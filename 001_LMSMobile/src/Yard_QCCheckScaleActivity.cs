@@ -93,9 +93,9 @@ namespace LMSMobile
                         int min = minSed;
                         int max = maxSed;
 
-                        // Readings more than 900 apart are rejected, and both must then be scanned
+                        // Readings more than 9 apart are rejected, and both must then be scanned
                         // again.
-                        if (System.Math.Abs(min - max) > 900)
+                        if (System.Math.Abs(min - max) > 9)
                         {
                             customToast.DispatchNotification(this, GetString(Resource.String.esed) + "s " + lblValMinSED.Text + " " + barcode + " " + GetString(Resource.String.morethan9cmapart), Sound.Type.Error);
                             sound.PlayCustomSound(Sound.Type.Error);
@@ -149,6 +149,7 @@ namespace LMSMobile
                 if (qclog != null && qclog.ID > 0)
                 {
                     UOMID = qclog.UOM == "JAS" ? 1 : 2;
+                    _UOMID = UOMID;
                     lblscanval.Text = qclog.Barcode;
                 }
                 else
