@@ -116,6 +116,9 @@ namespace LMSMobile
                         // Only active logs count, and a tag may match either end barcode as well
                         // as the main one.
                         _log = logsForMobileWorkerList.Where(l => l.Active && (l.Barcode == _brCode || l.BarcodeEnd1 == _brCode || l.BarcodeEnd2 == _brCode)).FirstOrDefault();
+                        btnRejectUnreject.Visibility = ViewStates.Gone;
+                        lblrejectcode.Visibility = ViewStates.Gone;
+                        cmbrejectcode.Visibility = ViewStates.Gone;
                         if (_log != null)
                         {
                             // The checks run in order: missing volume, then merch not confirmed,
