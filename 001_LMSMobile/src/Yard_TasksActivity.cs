@@ -193,8 +193,10 @@ RowNameLength),
                                 _context.OverridePendingTransition(Resource.Animation.fade_in, Resource.Animation.fade_out);
                                 break;
                             case 3:
-                                // TargetLogSpecId.Value throws when the task has no log spec, so a
-                                // back-tally task needs one to open.
+                                // A back-tally task with no log spec or target row cannot open,
+                                // so the tap is ignored.
+                                if (!task.TargetLogSpecId.HasValue || !task.TargetRowID.HasValue)
+                                    break;
                                 var bt = new
                                 {
                                     CurrentRowID = task.RowID.GetValueOrDefault(),
@@ -203,8 +205,7 @@ RowNameLength),
                                     pieces = task.Pieces.GetValueOrDefault()
                                 };
                                 // The back-tally screen also gets the target row and task ID
-                                // through static fields, set before it starts; these .Value reads
-                                // throw when either is null.
+                                // through static fields, set before it starts.
                                 Yard_BacktallyActivity.TargetRowID = task.TargetRowID.Value;
                                 Yard_BacktallyActivity.TaskID = task.ID.Value;
                                 JObject objbt = JObject.FromObject(bt);
