@@ -77,8 +77,8 @@ namespace LMSShared.Model
                 {
                     // Boxes overlap, calculate overlap area
                     // Use the smallest dim since we want to know how much of a smaller box overlaps
-                    double minWidth = Math.Min(box2MaxX - box1MinX, box1MaxX - box2MinX);
-                    double minHeight = Math.Min(box2MaxY - box1MinY, box1MaxY - box2MinY);
+                    double minWidth = Math.Min(box1MaxX, box2MaxX) - Math.Max(box1MinX, box2MinX);
+                    double minHeight = Math.Min(box1MaxY, box2MaxY) - Math.Max(box1MinY, box2MinY);
                     double overlapArea = minWidth * minHeight;
 
                     // Area of the smaller of the two boxes
