@@ -78,15 +78,15 @@ namespace LMSShared.Model
             {
                 return _MHCActive;
             }
-            // Setting the flag forces SCActive to its negation and the crane type to 1, even when
-            // the value is false. Null sets both flags to null.
+            // Setting the flag forces SCActive to its negation and the crane type to 1, or to 2
+            // when the value is false. Null sets both flags to null.
             set
             {
                 if (_MHCActive != value)
                 {
                     _MHCActive = value;
                     _SCActive = !_MHCActive;
-                    _CraneTypeID = 1;
+                    _CraneTypeID = _MHCActive == false ? 2 : 1;
 
                     OnPropertyChanged("MaxJAS");
                 }
@@ -99,15 +99,15 @@ namespace LMSShared.Model
             {
                 return _SCActive;
             }
-            // Mirrors MHCActive: forces the other flag to its negation and the crane type to 2.
-            // Only MaxJAS is notified.
+            // Mirrors MHCActive: forces the other flag to its negation and the crane type to 2,
+            // or to 1 when the value is false. Only MaxJAS is notified.
             set
             {
                 if (_SCActive != value)
                 {
                     _SCActive = value;
                     _MHCActive = !_SCActive;
-                    _CraneTypeID = 2;
+                    _CraneTypeID = _SCActive == false ? 1 : 2;
 
                     OnPropertyChanged("MaxJAS");
                 }
