@@ -85,10 +85,13 @@ namespace LMSShared.Model
                 {
                     _Duration = value;
                     OnPropertyChanged("Duration");
-                    // The backing field is written, so no EndDate change notice is raised and a
-                    // bound end date keeps showing the old value.
+                    // The backing field is written so the EndDate setter does not recompute the
+                    // duration; the EndDate change notice is raised here instead.
                     if (_StartDate != null)
+                    {
                         _EndDate = ((DateTime)_StartDate).AddMinutes(_Duration);
+                        OnPropertyChanged("EndDate");
+                    }
                 }
             }
         }
