@@ -124,9 +124,9 @@ namespace LMSShared.Model
             if (UOMID == 4)
             {
                 this.Volume = GetBreretonVolume(SaleLength.GetValueOrDefault(), SED1.GetValueOrDefault(), SED2.GetValueOrDefault(), BarcodeEnd2ED1.GetValueOrDefault(), BarcodeEnd2ED2.GetValueOrDefault());
-                // Brereton volume does not depend on the docket sale length, so the log's volume
-                // is copied.
-                this.DocketSLVolume = this.Volume;
+                // The same Brereton formula, applied to the docket spec's sale length instead of
+                // the log's own.
+                this.DocketSLVolume = GetBreretonVolume(DocketLogSpecSL.GetValueOrDefault(), SED1.GetValueOrDefault(), SED2.GetValueOrDefault(), BarcodeEnd2ED1.GetValueOrDefault(), BarcodeEnd2ED2.GetValueOrDefault());
             }
         }
 
@@ -294,7 +294,7 @@ namespace LMSShared.Model
             // This reads AvgSED and AvgLED as set just above, so the two assignments must come
             // first.
             float? avg = (AvgSED + AvgLED) / 2;
-            return (float)Math.Round((.7854 * Math.Pow((float)avg, 2) * length) / 10000, 3);
+            return (float)Math.Round((.7854 * Math.Pow((float)avg * 100, 2) * length) / 10000, 3);
         }
     }
 }
