@@ -283,10 +283,12 @@ namespace LMSShared.Model
                     // not applied.
                     DateTime count = FirstReconcileDateUTC.Value.AddHours(TimeZoneInfo.Local.BaseUtcOffset.TotalHours);//start waiting
 
-                    // A start before 07:00 is moved to 07:00 the same day, and time spent
-                    // overnight does not count.
+                    // A start before 07:00 is moved to 07:00 the same day, and one after 19:00 to
+                    // 19:00, so time spent overnight does not count.
                     if (count.TimeOfDay < new TimeSpan(7, 0, 0))
                         count = new DateTime(count.Year, count.Month, count.Day, 7, 0, 0);//7PM-7AM window
+                    else if (count.TimeOfDay > new TimeSpan(19, 0, 0))
+                        count = new DateTime(count.Year, count.Month, count.Day, 19, 0, 0);
 
                     // Hours left in the current window. For example, a start at 15:00 leaves 4.
                     day = (new DateTime(count.Year, count.Month, count.Day, 19, 0, 0) - count).TotalHours;
