@@ -30,9 +30,8 @@ namespace LMSShared.Model
             get { return _Packets; }
             set
             {
-                // The test is on the current list, not the new value. Once null has been assigned,
-                // later assignments are ignored.
-                if (_Packets != null)
+                // Only a different list is stored and announced.
+                if (_Packets != value)
                 {
                     _Packets = value;
                     OnPropertyChanged("Packets");
