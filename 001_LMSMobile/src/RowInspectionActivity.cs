@@ -97,7 +97,7 @@ namespace LMSMobile
         {
             var txtFinish = FindViewById<TextView>(Resource.Id.lblLat);
 
-            if (drawerLayout.IsDrawerOpen(GravityCompat.Start))
+            if (drawerLayout != null && drawerLayout.IsDrawerOpen(GravityCompat.Start))
             {
                 drawerLayout.CloseDrawer(GravityCompat.Start);
             }

@@ -195,7 +195,7 @@ namespace LMSMobile
         public override void OnBackPressed()
         {
 
-            if (drawerLayout.IsDrawerOpen(GravityCompat.Start))
+            if (drawerLayout != null && drawerLayout.IsDrawerOpen(GravityCompat.Start))
             {
                 drawerLayout.CloseDrawer(GravityCompat.Start);
             }
