@@ -127,7 +127,7 @@ namespace LMSMobile
         public void SurfaceCreated(ISurfaceHolder holder)
         {
             // Without the camera permission the request is made and the camera is not started. It
-            // starts on a later surface creation once granted.
+            // starts once the permission is granted.
             if (ContextCompat.CheckSelfPermission(ApplicationContext, Android.Manifest.Permission.Camera) != Permission.Granted)
             {
                 ActivityCompat.RequestPermissions(this, new string[] { Android.Manifest.Permission.Camera }, RequestCameraPermisionID);
@@ -138,6 +138,19 @@ namespace LMSMobile
                 cameraSource.Start(surfaceView.Holder);
             }
             catch (InvalidOperationException) { }
+        }
+
+        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
+        {
+            base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            if (requestCode == RequestCameraPermisionID && grantResults.Length > 0 && grantResults[0] == Permission.Granted)
+            {
+                try
+                {
+                    cameraSource.Start(surfaceView.Holder);
+                }
+                catch (InvalidOperationException) { }
+            }
         }
 
         public void SurfaceDestroyed(ISurfaceHolder holder)
