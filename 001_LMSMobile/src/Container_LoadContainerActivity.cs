@@ -888,6 +888,8 @@ namespace LMSMobile
                 {
                     using (var originalBitmap = BitmapFactory.DecodeFile(u.Path))
                     {
+                        if (originalBitmap == null)
+                            return;
 
 
 

@@ -803,6 +803,8 @@ namespace LMSMobile
                     using (Bitmap bm = BitmapFactory.DecodeFile(uri.Path))
                     using (MemoryStream bos = new MemoryStream())
                     {
+                        if (bm == null)
+                            return;
                         bm.Compress(Bitmap.CompressFormat.Jpeg, 40, bos);
                         bitmapData = bos.ToArray();
                     }

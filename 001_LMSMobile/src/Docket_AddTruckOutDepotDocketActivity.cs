@@ -586,6 +586,8 @@ namespace LMSMobile
                     string tmpImg = System.IO.Path.Combine(temppath, "tmp.jpg");
                     BitmapFactory.Options options = new BitmapFactory.Options { InPurgeable = true };
                     Bitmap origbp = BitmapFactory.DecodeFile(tmpImg, options);
+                    if (origbp == null)
+                        return;
                     byte[] bitmapData;
                     using (var stream = new MemoryStream())
                     {

@@ -373,6 +373,8 @@ namespace LMSMobile
                 };
 
                 var origbp = BitmapFactory.DecodeFile(tmpImg, o);
+                if (origbp == null)
+                    return;
                 byte[] byteArray;
 
                 using (var ms = new  System.IO.MemoryStream())

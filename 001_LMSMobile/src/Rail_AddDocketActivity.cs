@@ -596,6 +596,8 @@ namespace LMSMobile
                 string tmpImg = folder?.ToString() + "/" + "tmp.jpg";
                 Android.Graphics.BitmapFactory.Options options = new Android.Graphics.BitmapFactory.Options() { InPurgeable = true };
                 Android.Graphics.Bitmap bitmap = Android.Graphics.BitmapFactory.DecodeFile(tmpImg, options);
+                if (bitmap == null)
+                    return;
                 byte[] bitmapData;
                 using (var stream = new MemoryStream())
                 {

@@ -372,6 +372,8 @@ namespace LMSMobile
                 BitOptions.InPurgeable = true;
 
                 Bitmap bitmap = BitmapFactory.DecodeFile(imagePath, BitOptions);
+                if (bitmap == null)
+                    return;
                 Matrix matrix = new Matrix();
 
                 // The camera may store the picture unrotated with an EXIF orientation tag; the

@@ -627,6 +627,8 @@ namespace LMSMobile.Scan_to_shipManagement
                     InPurgeable = true
                 };
                 Bitmap origbp = BitmapFactory.DecodeFile(tmpImg, options);
+                if (origbp == null)
+                    return;
                 byte[] imageByte;
                 using (var stream = new MemoryStream())
                 {

@@ -566,6 +566,8 @@ namespace LMSMobile.Ship_to_landManagement
                     InPurgeable = true
                 };
                 Bitmap origbp = BitmapFactory.DecodeFile(tmpImg, options);
+                if (origbp == null)
+                    return;
                 byte[] filedata;
                 using (MemoryStream stream = new MemoryStream())
                 {

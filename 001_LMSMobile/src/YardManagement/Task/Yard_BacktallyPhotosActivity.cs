@@ -202,6 +202,8 @@ namespace LMSMobile.YardManagement.Task
                 string tmpImg = (SDCard)?.ToString() + "/tmp.jpg";
                 var options = new BitmapFactory.Options();
                 Bitmap origbp = BitmapFactory.DecodeFile(tmpImg, options);
+                if (origbp == null)
+                    return;
                 byte[] bytes = null;
                 Bitmap bp = ScaleImage(origbp);
                 using (var ms = new MemoryStream())
