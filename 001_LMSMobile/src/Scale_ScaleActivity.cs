@@ -583,7 +583,7 @@ namespace LMSMobile
             try
             {
                  
-                logScalerTimer.Dispose();
+                logScalerTimer?.Dispose();
                 logScalerTimer = null;
                 sound = null;
                 // Pending scales are flushed when leaving the screen, unless every log is already

@@ -314,10 +314,9 @@ namespace LMSMobile
                     maxSed = ValidateSEDs(code, false);
                     if (maxSed > 0 && maxSed > 0)
                     {
-                        // Readings are in hundredths before ScaleLog divides them, so 900 is a gap
-                        // of 9.00 between ends; for example 20 and 950 are rejected and both
+                        // Readings more than 9 apart are rejected, for example 20 and 30, and both
                         // readings cleared.
-                        if (Math.Abs(minSed - maxSed) > 900)
+                        if (Math.Abs(minSed - maxSed) > 9)
                         {
                             customToast.DispatchNotification(this,
                                 GetString(Resource.String.label_sed) + "s " + lblValMinSED.Text + " " + code + " " +
