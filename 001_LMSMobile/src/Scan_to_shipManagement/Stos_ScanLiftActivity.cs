@@ -190,6 +190,8 @@ namespace LMSMobile.Scan_to_shipManagement
             try
             {
 
+                Instance.hubConnection.StateChanged -= HubConnection_StateChanged;
+                Instance.LogDispatchEvent -= Instance_LogDispatchEvent;
                 Instance.hubConnection.StateChanged += HubConnection_StateChanged;
                 Instance.LogDispatchEvent += Instance_LogDispatchEvent;
 

@@ -96,7 +96,10 @@ namespace LMSMobile.Ship_to_land
             {
                 // Handlers are attached before Start so that the Connected transition raised by
                 // Start reaches HubConnection_StateChanged, which subscribes to the group and
-                // loads the lots.
+                // loads the lots. They are detached first, so a resume without a stop does not
+                // attach them twice.
+                Instance.hubConnection.StateChanged -= HubConnection_StateChanged;
+                Instance.LiftEvent -= Instance_LiftEvent;
                 Instance.hubConnection.StateChanged += HubConnection_StateChanged;
                 Instance.LiftEvent += Instance_LiftEvent;
                 if (Instance.hubConnection.State == Microsoft.AspNet.SignalR.Client.ConnectionState.Disconnected)

@@ -143,7 +143,10 @@ namespace LMSMobile.Ship_to_landManagement
             try
             {
                 // The handlers are attached on every resume and detached in dispose on OnStop.
-                // This keeps each attachment matched by one detachment.
+                // They are detached first too, so a resume without a stop does not attach them
+                // twice.
+                Instance.hubConnection.StateChanged -= HubConnection_StateChanged;
+                Instance.LogDispatchEvent -= Instance_LogDispatchEvent;
                 Instance.hubConnection.StateChanged += HubConnection_StateChanged;
                 Instance.LogDispatchEvent += Instance_LogDispatchEvent;
 
