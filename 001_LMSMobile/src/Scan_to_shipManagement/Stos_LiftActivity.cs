@@ -811,11 +811,9 @@ namespace LMSMobile.Scan_to_shipManagement
                 CustomList lspec = cmbLogspec.SelectedItem as CustomList;
                 if (lspec != null && lspec.ID > 0)
                 {
-                    var _lspecs = vessellifts.Where(vl => !string.IsNullOrWhiteSpace(vl.LinkedLogSpecIds)).Select(vl => vl.LinkedLogSpecIds).ToList();
-                    // A lift matches on its own log spec ID, or when any cached LinkedLogSpecIds
-                    // string equals the selected ID as text. A list string such as "5,7" does not
-                    // equal "5".
-                    var _vessellifts = (vessellifts.Where(vl => (vl.LogSpecificationID == lspec.ID || (_lspecs.Any(ls => ls == (lspec.ID.ToString() ?? ""))))).ToList());
+                    // A lift matches on its own log spec ID, or when its LinkedLogSpecIds list holds
+                    // the selected ID.
+                    var _vessellifts = (vessellifts.Where(vl => (vl.LogSpecificationID == lspec.ID || (vl.LinkedLogSpecIds != null && vl.LinkedLogSpecIds.Split(',').Any(ls => ls.Trim() == lspec.ID.ToString())))).ToList());
 
                     // When nothing matches, the previous adapter is left in place; it is only
                     // cleared when no log spec is selected.
@@ -1023,7 +1021,7 @@ namespace LMSMobile.Scan_to_shipManagement
                         //the logspec target from lotychedule
                         int _llogspectarget = LotsVesselSpaceList.Where(ls => (ls.LotID == lot.ID && ls.LogSpecificationID == lspec.ID) || (_lspecs.Any(l => l == (lspec.ID.ToString() ?? "")))).Select(ls => ls.LogSpecTargetVolume).FirstOrDefault();
                         lbllottologspec.Text = string.Format("{0:0}", _llogspectarget);
-                        vlforlot = vlforlot.Where(vl => (vl.LogSpecificationID == lspec.ID || (_lspecs.Any(l => l == (lspec.ID.ToString() ?? ""))))).ToList();
+                        vlforlot = vlforlot.Where(vl => (vl.LogSpecificationID == lspec.ID || (vl.LinkedLogSpecIds != null && vl.LinkedLogSpecIds.Split(',').Any(l => l.Trim() == lspec.ID.ToString())))).ToList();
                         if (vlforlot != null)
                         {
 
