@@ -499,7 +499,7 @@ namespace LMSMobile.Scan_to_shipManagement
                     {
                         // Each linked id must parse as an integer or Convert.ToInt32 throws; for
                         // example "12,15" parses into 12 and 15.
-                        if (!LogFound.LinkedLogSpecIds.Split(',').Any(ls => Convert.ToInt32(ls) == LogFound.LogSpecificationID))
+                        if (!LogFound.LinkedLogSpecIds.Split(',').Any(ls => Convert.ToInt32(ls) == _vessellift.LogSpecificationID))
                         {
                             logtoupdate.Message = GetString(Resource.String.logspecmisma) ?? "";
                             sound.PlayCustomSound(Sound.Type.Error);
