@@ -81,6 +81,8 @@ namespace LMSMobile
                         targetRowId = (int)param.Value;
                         break;
                     case "currentrowid":
+                        if (param.Value.Type == JTokenType.Null)
+                            break;
                         RowId = (int)param.Value;
                         break;
                 }
