@@ -132,7 +132,7 @@ namespace LMSMobile
                             if (barcodelog.StatusID == 1 && ScannedBarcodes.Count >= reallogs)
                             {
                                 sound.PlayCustomSound(Sound.Type.Error);
-                                customToast.DispatchNotification(this, txtScanTicket.Text.Trim() + ": " + lblreqticket.Text, Sound.Type.Error);
+                                customToast.DispatchNotification(this, txtScanTicket.Text.Trim() + ": " + GetString(Resource.String.m_TooManyTickets), Sound.Type.Error);
                             }
                             else if (barcodelog.StatusID == 1)
                             {
