@@ -157,6 +157,9 @@ namespace LMSMobile.Tests
             Assert.DoesNotContain("btnSave", run.Show());
             run.Device.Scan("txtScanTicket", "7000101");
             Assert.Equal(new[] { "7000101" }, run.Rows("lstbarcode"));
+            run.Device.Scan("txtScanTicket", "7000102");
+            Assert.Equal(new[] { "7000102: Too many tickets" }, run.Device.Toasts);
+            Assert.Equal(new[] { "7000101" }, run.Rows("lstbarcode"));
             run.Device.Tap("btnSave");
             Assert.Equal(new[] { "Docket deallocated" }, run.Device.Toasts);
 
@@ -222,6 +225,9 @@ namespace LMSMobile.Tests
             Assert.Equal("Docket_AddTruckOutDepotDocketActivity", run.Screen);
             run.Device.Type("txtdocket", "D7200");
             Key(run, "txtTruck", "TRK72");
+            run.Device.Type("txtTruck", "TR");   // deleting three characters is typing, not a scan
+            Assert.Contains("txtTruck EditText \"TR\"", run.Show());
+            Key(run, "txtTruck", "TRK72");
             run.Device.Pick("spnCarrier", "BTC");
             run.Device.Tap("imgbtn");
             Assert.Equal(new[] { "Select a log spec" }, run.Device.Toasts);
@@ -243,6 +249,8 @@ namespace LMSMobile.Tests
             Assert.Contains("lbltogo TextView \"1\"", screen);
             Assert.Equal(new[] { "7000302 | Loaded", "7000301 | Loaded" }, run.Rows("ListView1"));
 
+            run.Device.Tap("btndispatch");
+            run.Device.Back();
             run.Device.Tap("btndispatch");
             run.Device.Pick("cmbRecipientMarshaller", "ISO Marshalling");
             run.Device.DialogButton("positive");

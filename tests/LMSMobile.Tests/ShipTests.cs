@@ -82,6 +82,10 @@ namespace LMSMobile.Tests
             Assert.Equal("Stevedore manager: ISO Marshalling", Text(run, "lblagent"));
             Assert.Equal("ETA: 20-12-2026 08:00", Text(run, "lbleta"));
             Assert.Equal("ETD: 23-12-2026 18:00", Text(run, "lbletd"));
+            run.Device.Pick("sp_joborder", "0");
+            run.Device.Tap("Button#1");
+            Assert.Equal("Stos_SelectJobActivity", run.Screen);
+            run.Device.Pick("sp_joborder", "J1001");
             run.Device.Tap("Button#1");
             Assert.Equal("Stos_LiftActivity", run.Screen);
             WaitFor(run, "cmblot Spinner = \"-SELECT LOT-\" (0 of 3)");
@@ -129,6 +133,7 @@ namespace LMSMobile.Tests
         {
             using var run = LoadingL901();
             NewLift(run, "TR1498");
+            run.Device.Type("txtcount", "");   // an empty count box takes the lift's own count
             foreach (var barcode in new[] { "1400107", "1400108", "1400109", "1400110", "1400115", "1499999" })
             {
                 run.Device.Scan("txt_scaninput", barcode);
