@@ -85,8 +85,8 @@ namespace LMSMobile
                     break;
 
                 case 6:
-                    Intent pgrdcokert = new Intent(this, typeof(Yard_ProgressiveDCRowlistActivity));
-                    StartActivity(pgrdcokert);
+                    Intent progressivedc = new Intent(this, typeof(Yard_ProgressiveDCRowlistActivity));
+                    StartActivity(progressivedc);
                     break;
 
                 case 7:
