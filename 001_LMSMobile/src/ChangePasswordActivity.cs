@@ -53,7 +53,7 @@ namespace LMSMobile
             CustomToast customToast = new CustomToast();
             var NewPassword = FindViewById<EditText>(Resource.Id.txtNewpassword);
             var ConfirmPassword = FindViewById<EditText>(Resource.Id.txtconfirmpassword);
-            var OldPassword = (EditText)FindViewById<EditText>(Resource.Id.txtOldpassword);
+            var OldPassword = FindViewById<EditText>(Resource.Id.txtOldpassword);
             string Newpswd = NewPassword.Text;
             string confirmpswd = ConfirmPassword.Text;
             string oldpassword = OldPassword.Text;

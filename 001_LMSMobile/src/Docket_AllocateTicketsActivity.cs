@@ -69,17 +69,17 @@ namespace LMSMobile
             CommonHeader header = new CommonHeader(this, GetString(Resource.String.m_DocketAllocation), drawerLayout, false, false);
 
 
-            txtfirstticket = (EditText)FindViewById<EditText>(Resource.Id.txtfirstticket);
+            txtfirstticket = FindViewById<EditText>(Resource.Id.txtfirstticket);
             txtfirstticket.KeyPress += Txtfirstticket_KeyPress;
 
-            txtsecondticket = (EditText)FindViewById<EditText>(Resource.Id.txtsecondticket);
+            txtsecondticket = FindViewById<EditText>(Resource.Id.txtsecondticket);
             txtsecondticket.KeyPress += Txtsecondticket_KeyPress;
             txtsecondticket.FocusChange += Txtsecondticket_FocusChange;
 
-            txtthirdticket = (EditText)FindViewById<EditText>(Resource.Id.txtthirdticket);
+            txtthirdticket = FindViewById<EditText>(Resource.Id.txtthirdticket);
             txtthirdticket.KeyPress += Txtthirdticket_KeyPress;
 
-            txtforthticket = (EditText)FindViewById<EditText>(Resource.Id.txtforthticket);
+            txtforthticket = FindViewById<EditText>(Resource.Id.txtforthticket);
             txtforthticket.FocusChange += Txtforthticket_FocusChange;
 
             lblreqticket = FindViewById<TextView>(Resource.Id.lblreqticket);

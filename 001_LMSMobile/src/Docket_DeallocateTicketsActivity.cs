@@ -59,7 +59,7 @@ namespace LMSMobile
 
             lblreqticket = FindViewById<TextView>(Resource.Id.lblreqticket);
 
-            txtScanTicket = (EditText)FindViewById<EditText>(Resource.Id.txtScanTicket);
+            txtScanTicket = FindViewById<EditText>(Resource.Id.txtScanTicket);
             txtScanTicket.KeyPress += TxtScanTicket_KeyPress;
 
             btnSave = FindViewById<Button>(Resource.Id.btnSave);

@@ -43,7 +43,7 @@ namespace LMSMobile
             base.OnResume();
             if (MainActivity.CurrentUser != null)
             {
-                TextView txtLocation = (TextView)FindViewById<TextView>(Resource.Id.txtDepotName);
+                TextView txtLocation = FindViewById<TextView>(Resource.Id.txtDepotName);
                 if (txtLocation.Text != MainActivity.CurrentUser.LocationFullName)
                 {
                     txtLocation.Text = MainActivity.CurrentUser.LocationFullName;
