@@ -881,7 +881,7 @@ namespace LMSMobile
 
             base.OnActivityResult(requestCode, resultCode, data);
             // -1 is the value of Result.Ok. A cancelled capture only hides the progress bar.
-            if ((int)resultCode == -1)
+            if (resultCode == Result.Ok)
             {
                 byte[] res = null;
                 using (Java.Net.URI u = Java.Net.URI.Create(mCurrentPhotoPath))

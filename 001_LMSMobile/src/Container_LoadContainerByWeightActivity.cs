@@ -795,7 +795,7 @@ namespace LMSMobile
         protected async override void OnActivityResult(int requestCode, [Android.Runtime.GeneratedEnum] Result resultCode, Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);
-            if ((int)resultCode == -1)
+            if (resultCode == Result.Ok)
             {
                 byte[] bitmapData;
                 using (URI uri = URI.Create(mCurrentPhotoPath))

@@ -364,7 +364,7 @@ namespace LMSMobile
             }
 
             // -1 is Result.Ok; this check ignores requestCode.
-            if ((int)resultCode == -1) // -1 == yes
+            if (resultCode == Result.Ok)
             {
                 string imagePath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryPictures) + "/tmp.jpg";
 
