@@ -60,8 +60,7 @@ namespace LMSMobile
             };
 
 
-            var customList = customlist;
-            LstAdapter lstadapter = new LstAdapter(this, customList);
+            LstAdapter lstadapter = new LstAdapter(this, customlist);
             lstmenuitem.Adapter = lstadapter;
             lstmenuitem.ItemClick += Lstmenuitem_ItemClick;
         }

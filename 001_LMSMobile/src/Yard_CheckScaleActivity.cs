@@ -166,7 +166,6 @@ namespace LMSMobile
                     LinearLayout.LayoutParams.WrapContent);
             linearLayout.Orientation = Orientation.Vertical;
 
-            LinearLayout linearLayout1 = linearLayout;
 
 
             LinearLayout.LayoutParams parms = new LinearLayout.LayoutParams(

@@ -72,8 +72,7 @@ public class MoveLog
     {
         // ID -1 marks the "-SELECT-" entry; the ID > 0 checks in the handlers rely on it being
         // non-positive.
-        List<CustomList> templist = new List<CustomList>() { new CustomList() { ID = -1, Displaydata = new string[] { "-SELECT-" }, ItemType = CustomList.ListType.ScanMode } };
-        List<CustomList> _lst = templist;
+        List<CustomList> _lst = new List<CustomList>() { new CustomList() { ID = -1, Displaydata = new string[] { "-SELECT-" }, ItemType = CustomList.ListType.ScanMode } };
         // Each returned row carries its yard, so one call fills both pickers; rows are kept for
         // filtering on yard change.
         rowList = await WebService.GetYardsForLogSpecWithClosedRows(Logspecid);
@@ -95,8 +94,7 @@ public class MoveLog
         CustomList sel = cmbYard.SelectedItem as CustomList;
         if (sel != null && sel.ID > 0)
         {
-            List<CustomList> templist = new List<CustomList>() { new CustomList() { ID = -1, Displaydata = new string[] { "-SELECT-" }, ItemType = CustomList.ListType.ScanMode } };
-            var _lst = templist;
+            var _lst = new List<CustomList>() { new CustomList() { ID = -1, Displaydata = new string[] { "-SELECT-" }, ItemType = CustomList.ListType.ScanMode } };
             // The row list is rebuilt from cached rowList on every yard change, without another
             // web call.
             foreach (var item in rowList.Where(r => r.YardID == sel.ID).OrderBy(r => r.RowName))
