@@ -28,6 +28,8 @@ namespace LMSMobile.Classes
         private Spinner cmbLength;
         private Spinner cmbTreatment;
         private Spinner cmbUOM;
+        /// <summary>The ID of the principal chosen in the principal spinner, or 0.</summary>
+        private int SelectedPrincipalID => (cmbPrincipal.SelectedItem as CustomList)?.ID ?? 0;
         /// <summary>
         /// This holds the spec matched by the last complete selection. buildblankdd and the unit
         /// handler reset it to an empty spec whenever the chain is incomplete.
@@ -371,8 +373,7 @@ namespace LMSMobile.Classes
                             // Grades are drawn from the selected principal's specs of the species.
                             // Distinct on the anonymous type keeps one row per GradeID and
                             // ShortCode pair.
-                            int principalID = (cmbPrincipal.SelectedItem as CustomList)?.ID ?? 0;
-                            var tmp = _LogSpecs.Where(ls => ls.PrincipalID == principalID && ls.Species.SpeciesID == species.ID).Select(ls => new { GradeID = ls.Grade.GradeID, ShortCode = ls.Grade.ShortCode }).Distinct();
+                            var tmp = _LogSpecs.Where(ls => ls.PrincipalID == SelectedPrincipalID && ls.Species.SpeciesID == species.ID).Select(ls => new { GradeID = ls.Grade.GradeID, ShortCode = ls.Grade.ShortCode }).Distinct();
                             List<CustomList> gradeList = new List<CustomList>
                             {
                                 new CustomList()
@@ -453,8 +454,7 @@ namespace LMSMobile.Classes
                             // row is kept per SaleCutLength, CutLength and SaleLength combination.
                             // Two specs that share a length but differ in treatment or unit show
                             // as a single entry.
-                            int principalID = (cmbPrincipal.SelectedItem as CustomList)?.ID ?? 0;
-                            var tmp = _LogSpecs.Where(ls => ls.PrincipalID == principalID && ls.Species.SpeciesID == species.ID && ls.Grade.GradeID == grade.ID).Select(c => new { SaleCutLength = c.SCLengths.SaleCutLength, CutLength = c.SCLengths.CutLength, SaleLength = c.SaleLength }).Distinct();
+                            var tmp = _LogSpecs.Where(ls => ls.PrincipalID == SelectedPrincipalID && ls.Species.SpeciesID == species.ID && ls.Grade.GradeID == grade.ID).Select(c => new { SaleCutLength = c.SCLengths.SaleCutLength, CutLength = c.SCLengths.CutLength, SaleLength = c.SaleLength }).Distinct();
                             List<CustomList> lengthList = new List<CustomList>
                             {
                                 new CustomList()
@@ -546,8 +546,7 @@ namespace LMSMobile.Classes
                                 // exact float equality after parsing the display string. The
                                 // string round-trip has to give back the same float for the match
                                 // to succeed.
-                                int principalID = (cmbPrincipal.SelectedItem as CustomList)?.ID ?? 0;
-                                var tmp = _LogSpecs.Where(ls => ls.PrincipalID == principalID && ls.Species.SpeciesID == species.ID && ls.Grade.GradeID == grade.ID && ls.SCLengths.CutLength == float.Parse(lngth.Displaydata[1])).Select(c => new { TreatmentID = c.Treatment.TreatmentID, ShortCode = c.Treatment.ShortCode }).Distinct();
+                                var tmp = _LogSpecs.Where(ls => ls.PrincipalID == SelectedPrincipalID && ls.Species.SpeciesID == species.ID && ls.Grade.GradeID == grade.ID && ls.SCLengths.CutLength == float.Parse(lngth.Displaydata[1])).Select(c => new { TreatmentID = c.Treatment.TreatmentID, ShortCode = c.Treatment.ShortCode }).Distinct();
                                 List<CustomList> treatmentList = new List<CustomList>
                                 {
                                     new CustomList()
@@ -636,8 +635,7 @@ namespace LMSMobile.Classes
                                 //Populate the UOM drop down based on the selected items.
                                 if (_LogSpecs != null && _LogSpecs.Count > 0)
                                 {
-                                    int principalID = (cmbPrincipal.SelectedItem as CustomList)?.ID ?? 0;
-                                    var tmp = _LogSpecs.Where(ls => ls.PrincipalID == principalID && ls.Species.SpeciesID == species.ID
+                                    var tmp = _LogSpecs.Where(ls => ls.PrincipalID == SelectedPrincipalID && ls.Species.SpeciesID == species.ID
                                                                 && ls.Grade.GradeID == grade.ID
                                                                 && ls.SCLengths.CutLength == float.Parse(lngth.Displaydata[1])
                                                                 && ls.Treatment.TreatmentID == treatment.ID).Select(c => new { UOMID = c.UOM.UOMID, ShortCode = c.UOM.ShortCode }).Distinct();
@@ -745,8 +743,7 @@ namespace LMSMobile.Classes
                                         // The final match keeps the first spec whose principal and
                                         // five chosen keys all agree. If nothing matches, FirstOrDefault
                                         // leaves lspec null rather than an empty spec.
-                                        int principalID = (cmbPrincipal.SelectedItem as CustomList)?.ID ?? 0;
-                                        lspec = _LogSpecs.Where(ls => ls.PrincipalID == principalID && ls.Species.SpeciesID == species.ID
+                                        lspec = _LogSpecs.Where(ls => ls.PrincipalID == SelectedPrincipalID && ls.Species.SpeciesID == species.ID
                                                                     && ls.Grade.GradeID == grade.ID
                                                                     && ls.SCLengths.CutLength == float.Parse(lngth.Displaydata[1])
                                                                     && ls.Treatment.TreatmentID == treatment.ID
