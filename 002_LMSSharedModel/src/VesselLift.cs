@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
@@ -40,6 +41,16 @@ namespace LMSShared.Model
         public string UOM { get; set; }
         public int? LogImageID { get; set; }
         public string LinkedLogSpecIds { get; set; }
+
+        /// <summary>
+        /// True when the lift is of the given spec, or its comma-separated LinkedLogSpecIds list
+        /// holds it.
+        /// </summary>
+        public bool MatchesLogSpec(int logSpecificationId)
+        {
+            return LogSpecificationID == logSpecificationId
+                || (LinkedLogSpecIds != null && LinkedLogSpecIds.Split(',').Any(ls => ls.Trim() == logSpecificationId.ToString()));
+        }
 
         public string Conveyance { get; set; }
     }

@@ -813,7 +813,7 @@ namespace LMSMobile.Scan_to_shipManagement
                 {
                     // A lift matches on its own log spec ID, or when its LinkedLogSpecIds list holds
                     // the selected ID.
-                    var _vessellifts = (vessellifts.Where(vl => (vl.LogSpecificationID == lspec.ID || (vl.LinkedLogSpecIds != null && vl.LinkedLogSpecIds.Split(',').Any(ls => ls.Trim() == lspec.ID.ToString())))).ToList());
+                    var _vessellifts = (vessellifts.Where(vl => vl.MatchesLogSpec(lspec.ID)).ToList());
 
                     // When nothing matches, the previous adapter is left in place; it is only
                     // cleared when no log spec is selected.
@@ -1021,7 +1021,7 @@ namespace LMSMobile.Scan_to_shipManagement
                         //the logspec target from lotychedule
                         int _llogspectarget = LotsVesselSpaceList.Where(ls => (ls.LotID == lot.ID && ls.LogSpecificationID == lspec.ID) || (_lspecs.Any(l => l == (lspec.ID.ToString() ?? "")))).Select(ls => ls.LogSpecTargetVolume).FirstOrDefault();
                         lbllottologspec.Text = string.Format("{0:0}", _llogspectarget);
-                        vlforlot = vlforlot.Where(vl => (vl.LogSpecificationID == lspec.ID || (vl.LinkedLogSpecIds != null && vl.LinkedLogSpecIds.Split(',').Any(l => l.Trim() == lspec.ID.ToString())))).ToList();
+                        vlforlot = vlforlot.Where(vl => vl.MatchesLogSpec(lspec.ID)).ToList();
                         if (vlforlot != null)
                         {
 

@@ -520,8 +520,7 @@ namespace LMSMobile.Ship_to_land
                 var lspec = cmbLogspec.SelectedItem as CustomList;
                 if (lspec != null && lspec.ID > 0)
                 {
-                    List<VesselLift> vls = vessellifts.Where(vl => vl.LogSpecificationID == lspec.ID
-                            || (vl.LinkedLogSpecIds != null && vl.LinkedLogSpecIds.Split(',').Any(ls => ls.Trim() == lspec.ID.ToString()))).ToList();
+                    List<VesselLift> vls = vessellifts.Where(vl => vl.MatchesLogSpec(lspec.ID)).ToList();
                     // When no lifts match, the previous adapter is left in place rather than
                     // cleared.
                     if (vls != null && vls.Count > 0)
@@ -645,8 +644,7 @@ namespace LMSMobile.Ship_to_land
                         var lspec = cmbLogspec.SelectedItem as CustomList;
                         if (lspec != null && lspec.ID > 0)
                         {
-                            List<VesselLift> vls = vessellifts.Where(l => l.LogSpecificationID == lspec.ID ||
-                                                                   (l.LinkedLogSpecIds != null && l.LinkedLogSpecIds.Split(',').Any(ls => ls.Trim() == lspec.ID.ToString()))).ToList();
+                            List<VesselLift> vls = vessellifts.Where(l => l.MatchesLogSpec(lspec.ID)).ToList();
                             if (vls != null && vls.Count > 0)
                             {
                                 txt_scaninput.Visibility = Android.Views.ViewStates.Visible;
