@@ -980,7 +980,10 @@ namespace LMSMobile
                             msg = GetString(Resource.String.msg_searchingLog);
                             CustomToast.ShowHideMsg(this, lblMsg, msg, Sound.Type.Warning);
                             var logs = await WebService.GetLogsInOrderToLoad(OrderId, _barcode);
-                            if (logs == null || logs.Count == 0)
+                            // A reply with no log of exactly this barcode is not in the queue
+                            // either.
+                            var LogFound = logs?.Where(l => l.Barcode == _barcode).FirstOrDefault();
+                            if (LogFound == null)
                             {
                                 msg = _barcode + " " + GetString(Resource.String.msg_logNotinQueueToLoad);
                                 CustomToast.ShowHideMsg(this, lblMsg, msg, Sound.Type.Error);
@@ -989,8 +992,6 @@ namespace LMSMobile
                             }
                             else
                             {
-                                var LogFound = logs.Where(l => l.Barcode == _barcode).FirstOrDefault();
-
                                 lock (LoadableLogs)
                                 {
                                     {
@@ -1166,7 +1167,7 @@ namespace LMSMobile
 
                                 // The log is marked as loaded here before the server call returns.
                                 // The reply below then overwrites StatusID with whatever the
-                                // server reports.
+                                // server reports, or with no reply sets it back to 2.
                                 LogFound.ContainerID = selectedContainer.ID.GetValueOrDefault();
                                 LogFound.StatusID = 3;
                                 List<LogsInOrderToLoad> logstoloadinContainer = new List<LogsInOrderToLoad>();
@@ -1187,6 +1188,17 @@ namespace LMSMobile
                                         {
                                             FailedLogs.Add(LogFound);
                                         }
+                                    }
+                                }
+                                else
+                                {
+                                    // No answer (the call failed): the log is loadable again and
+                                    // waits in FailedLogs for the retry timer.
+                                    LogFound.StatusID = 2;
+                                    LogFound.ReturnCode = -1;
+                                    lock (FailedLogs)
+                                    {
+                                        FailedLogs.Add(LogFound);
                                     }
                                 }
                             }

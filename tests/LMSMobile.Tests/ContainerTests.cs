@@ -221,6 +221,9 @@ namespace LMSMobile.Tests
             Expect("1000101", "Select container first");
             run.Device.Pick("cmbFace", "1");
             Expect("1000108", "1000108 log not in queue to load");
+            // The server finds 1000107 by its end tag, but the screen loads only by the log's own barcode.
+            lock (run.Store) run.Store.GetLog("1000107").BarcodeEnd2 = "1000107E";
+            Expect("1000107E", "1000107E log not in queue to load");
             Expect("1000105", "Log: 1000105 container not mixed logs");
             Expect("1000111", "Log: 1000111\r\nDuplicate log: loaded in another container");
             Expect("1000112", "Log: 1000112\r\nFirst saw class");
