@@ -251,7 +251,7 @@ namespace LMSMobile
 												};
 												lstloginfo.Adapter = new LstAdapter(this, info);
 
-												if (!yards.Any(y => y.LogSpecificationID != _log.LogSpecificationID))
+												if (!yards.Any(y => y.LogSpecificationID == _log.LogSpecificationID))
 												{
 													var linkedSpecs = new List<string>();
 													foreach (Yard linkedYard in yards.Where(y => !string.IsNullOrWhiteSpace(y.LinkedLogspecs)))
@@ -532,12 +532,12 @@ namespace LMSMobile
 						}
 					}
 				}
-				AddTask.Enabled = true;
 			}
 			catch (Exception ex)
 			{
 				CustomToast.DispatchNotification(this, ex.Message, Sound.Type.Error);
 			}
+			AddTask.Enabled = true;
 			pgbar.Visibility = ViewStates.Gone;
 		}
 

@@ -116,6 +116,15 @@ namespace LMSMobile.Tests
             run.Device.Tap("btnAddTask");
             Assert.Equal("Task 306 created", run.Device.Toasts.Single());
             Assert.Equal(2, run.Store.Tasks.Count(t => t.TaskTypeID == 2 && t.RowID == 300 && t.CloseDate == null));
+
+            // A log of another spec gets the yards of its own spec, so South Yard offers C6 of the linked spec.
+            Scan("8000104");
+            run.Device.Pick("cmbtoyard", "South Yard");
+            run.Device.Pick("cmbtorow", "C6");
+            // With the server gone the task cannot be added, and the button stays for a retry.
+            run.Server.StopAsync().GetAwaiter().GetResult();
+            run.Device.Tap("btnAddTask");
+            run.Device.Tap("btnAddTask");
         }
 
         [Fact]
