@@ -447,9 +447,11 @@ namespace LMSMobile
         private void TxtScan_KeyPress(object sender, View.KeyEventArgs e)
         {
             e.Handled = false;
-            if (!Scanstopwatch.IsRunning)
+            // The first key of an entry, or any key while the box is empty, starts the timing
+            // afresh, so no earlier entry adds to it.
+            if (!Scanstopwatch.IsRunning || string.IsNullOrEmpty(txtScan.Text))
             {
-                Scanstopwatch.Start();
+                Scanstopwatch.Restart();
             }
             // EnterPressed lets only the first Enter through until BarcodeLookUp clears it, so a
             // scanner that sends several Enter keys does not record the barcode twice.
@@ -673,7 +675,7 @@ namespace LMSMobile
         {
             // DocketIDs holds dockets that have a confirmation open or a move under way. It stops
             // a second dialog for the same docket when several of its logs are scanned. Pressing
-            // No removes the entry, and a successful move removes it too.
+            // No or dismissing the dialog removes the entry, and the move removes it when it ends.
             if (!DocketIDs.Any(id => id == _dockets[0].DeliveryDocketID))
             {
                 DocketIDs.Add(_dockets[0].DeliveryDocketID);
@@ -692,7 +694,7 @@ namespace LMSMobile
                         tcs.TrySetResult(false);
                         DocketIDs.Remove(_dockets[0].DeliveryDocketID);
                     });
-                    builder.Show();
+                    builder.Show().CancelEvent += (s, ev) => DocketIDs.Remove(_dockets[0].DeliveryDocketID);
                 }
             }
         }
@@ -721,6 +723,7 @@ namespace LMSMobile
                 // The moved docket is sent as a check with the scanned log's old row. The
                 // multiple-row flag is derived from the server's MultipleRows value of 1.
                 var Dockets = await WebService.AddDocketChecks(new DocketToLocate { RowID = _dockets[0].RowID, DeliveryDocketID = _dockets[0].DeliveryDocketID, LogSpecificationID = _dockets[0].LogSpecificationID }, barcode, TaskID, _Row.RowID.Value, _dockets[0].MultipleRows == 1, scanned);
+                bool moved = false;
 
                 foreach (var dkt in Dockets)
                 {
@@ -738,11 +741,20 @@ namespace LMSMobile
                                 }
                                 UnidentifiedLogs.AddRange(_dockets);
                                 DocketIDs.Remove(_dockets[0].DeliveryDocketID);
-
+                                moved = true;
                             }
 
                         }
                     }
+                }
+                // A move the server did not confirm shows the cross, and the docket can be asked
+                // about again.
+                if (!moved)
+                {
+                    DocketIDs.Remove(_dockets[0].DeliveryDocketID);
+                    sound.PlayCustomSound(Sound.Type.Error);
+                    ShowCross();
+                    return;
                 }
                 sound.PlayCustomSound(Sound.Type.Success);
                 ShowTick();

@@ -205,6 +205,17 @@ namespace LMSMobile.Tests
             run.Device.Scan("txtScan", "9999999");
             Assert.Equal(new[] { "error" }, run.Device.Sounds);
             run.Device.Scan("txtScan", "9000106");
+            // Back on the move prompt: the next scan of the docket asks again.
+            run.Device.Back();
+            run.Device.Scan("txtScan", "9000106");
+            // A move the server does not confirm (the docket is gone there) is no find, and is asked again.
+            var docket = run.Store.GetDocket(404);
+            lock (run.Store) run.Store.Dockets.Remove(docket);
+            run.Device.DialogButton("positive");
+            Assert.Equal(new[] { "error" }, run.Device.Sounds);
+            Assert.Equal("1", Text(run, "lblFound"));
+            lock (run.Store) run.Store.Dockets.Add(docket);
+            run.Device.Scan("txtScan", "9000106");
             run.Device.DialogButton("positive");
             Assert.Equal(401, run.Store.Logs.Single(l => l.ID == 4006).RowID);
 
