@@ -132,12 +132,15 @@ namespace LMSMobile
             base.OnStop();
             if (DLM != null)
             {
-                // The pending moves are flushed before DLM and the timer are disposed. Disposing
-                // first would lose the moves scanned since the last timer tick.
-                await movelogsandgetcounts();
-                DLM.Dispose();
+                // The timer is disposed and nulled before the flush is awaited, so an OnResume
+                // during the flush starts a new one. The pending moves are flushed before this
+                // screen's DLM is disposed; disposing first would lose the moves scanned since the
+                // last timer tick.
+                var stoppedDLM = DLM;
                 ScanAndNNCountTimer.Dispose();
                 ScanAndNNCountTimer = null;
+                await movelogsandgetcounts();
+                stoppedDLM.Dispose();
 
                 // The email reads the expected count from the label, so it must run on the UI
                 // thread. A label that fails to parse sends a physical count of 0.
@@ -196,7 +199,7 @@ namespace LMSMobile
                             // When a lookup fails, the scan may be several tickets run together.
                             // Each piece is then checked on its own with appendedbarcodes false,
                             // so a piece is never split again. A scan that yields one or no pieces
-                            // falls through with no not-found notice.
+                            // gets the not-found notice below.
                             var newBarcodes = MainActivity.Scannedbarcodes(barcode);
                             if (newBarcodes.Count > 1)
                             {
@@ -212,14 +215,11 @@ namespace LMSMobile
                             }
 
                         }
-                        else
-                        {
-                            movedLogs.Add(barcode + " not found");
-                            CustomToast.DispatchNotification(this, barcode + " " + this.GetString(Resource.String.NotFound), Sound.Type.Error);
-                            sound.PlayCustomSound(Sound.Type.Error);
-                            scanned = false;
-                            return;
-                        }
+                        movedLogs.Add(barcode + " not found");
+                        CustomToast.DispatchNotification(this, barcode + " " + this.GetString(Resource.String.NotFound), Sound.Type.Error);
+                        sound.PlayCustomSound(Sound.Type.Error);
+                        scanned = false;
+                        return;
                     }
 
 
@@ -258,9 +258,12 @@ namespace LMSMobile
                         CustomToast.DispatchNotification(this, GetString(Resource.String.ticket) + ": " + log.Barcode, Sound.Type.Success);
                     }
                     // Logs are deduplicated by LogID so one log is never sent twice in a batch.
-                    if (!logstomove.Any(l => l.LogID == log.LogID))
+                    lock (logstomove)
                     {
-                        logstomove.Add(log);
+                        if (!logstomove.Any(l => l.LogID == log.LogID))
+                        {
+                            logstomove.Add(log);
+                        }
                     }
 
                     log.RowID = TargetRowID;
@@ -294,18 +297,20 @@ namespace LMSMobile
         async System.Threading.Tasks.Task<JObject> movelogsandgetcounts()
         {
             // This takes a snapshot so scans added while the request is in flight are not cleared.
-            // Only the LogIDs that were sent are removed afterwards, and the rest wait for the
-            // next tick.
-            var list = new List<LogsForPulloutBTWorker>(logstomove);
-            var jobj = await DLM.MoveLogsPulloutBackTally(list);
-            foreach (var item in list)
+            // Only the LogIDs that are sent are taken off the queue, under its lock and before the
+            // await, so the timer and OnStop never send the same log twice; the rest wait for the
+            // next tick. A failed move is queued for retry by DLM itself.
+            var list = new List<LogsForPulloutBTWorker>();
+            lock (logstomove)
             {
-                // If MoveLogsPulloutBackTally throws, this line is never reached and the logs stay
-                // queued for retry.
-                logstomove.RemoveAll(l => l.LogID == item.LogID);
+                list.AddRange(logstomove);
+                foreach (var item in list)
+                {
+                    logstomove.RemoveAll(l => l.LogID == item.LogID);
+                }
             }
 
-            return jobj;
+            return await DLM.MoveLogsPulloutBackTally(list);
         }
 
 

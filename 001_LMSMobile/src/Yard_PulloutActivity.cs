@@ -132,9 +132,8 @@ namespace LMSMobile
                 if (ScanAndNNCountTimer == null)
                     ScanAndNNCountTimer = new System.Threading.Timer(new System.Threading.TimerCallback(ScanAndNNCountWorker), null, 1000, 7000);
 
-                // Logs queued before the screen was paused are dropped here. OnStop has already
-                // tried to move them.
-                logstomove = new List<LogsForPulloutBTWorker>();
+                // The queue is kept, so logs scanned before a pause are still moved.
+                logstomove ??= new List<LogsForPulloutBTWorker>();
             }
 
             pgbar.Visibility = ViewStates.Gone;
@@ -184,8 +183,9 @@ namespace LMSMobile
                         lg.RowID = task.TargetRowID.Value;
                         sound.PlayCustomSound(Sound.Type.Success);
                         CustomToast.DispatchNotification(this, $"{GetString(Resource.String.pullout_log_scanned)}: {lg.Barcode}", Sound.Type.Success);
-                        if (!logstomove.Any(l => l.LogID == lg.LogID))
-                            logstomove.Add(lg);
+                        lock (logstomove)
+                            if (!logstomove.Any(l => l.LogID == lg.LogID))
+                                logstomove.Add(lg);
                     }
                     else
                     {
@@ -222,8 +222,9 @@ namespace LMSMobile
                             log.RowID = task.TargetRowID.Value;
                             sound.PlayCustomSound(Sound.Type.Success);
                             CustomToast.DispatchNotification(this, $"{GetString(Resource.String.pullout_log_scanned)}: {log.Barcode}", Sound.Type.Success);
-                            if (!logstomove.Any(l => l.LogID == log.LogID))
-                                logstomove.Add(log);
+                            lock (logstomove)
+                                if (!logstomove.Any(l => l.LogID == log.LogID))
+                                    logstomove.Add(log);
 
                         }
                         else
@@ -294,42 +295,46 @@ namespace LMSMobile
         private async Task<JObject> movelogsandgetcounts()
         {
 
-            // Only the logs copied into templogs are removed after the move, so a log queued by a
-            // scan while the move call is awaiting stays in logstomove and goes out on the next
-            // tick.
+            // The logs copied into templogs are taken off the queue under its lock before the
+            // move is awaited, so the timer and OnStop never send the same log twice, and a log
+            // queued by a scan during the await goes out on the next tick.
             if (logstomove.Count > 0)
             {
                 // The copy is handed to the move call so that scans which add to logstomove during
                 // the await do not change the list being sent.
-                var templogs = new List<LogsForPulloutBTWorker>(logstomove);
-                var o = await DLM.MoveLogsPulloutBackTally(templogs);
-                foreach (LogsForPulloutBTWorker l in templogs)
+                List<LogsForPulloutBTWorker> templogs;
+                lock (logstomove)
                 {
-                    // Removal is by LogID, not by reference, so a log queued twice under different
-                    // objects with the same LogID is cleared as well.
-                    logstomove.RemoveAll(log => log.LogID == l.LogID);
+                    templogs = new List<LogsForPulloutBTWorker>(logstomove);
+                    foreach (LogsForPulloutBTWorker l in templogs)
+                    {
+                        // Removal is by LogID, not by reference, so a log queued twice under
+                        // different objects with the same LogID is cleared as well.
+                        logstomove.RemoveAll(log => log.LogID == l.LogID);
+                    }
                 }
-                return o;
+                return await DLM.MoveLogsPulloutBackTally(templogs);
             }
             return null;
         }
 
         /// <summary>
-        /// Queued logs are flushed before the list manager is disposed. The timer is disposed and
-        /// nulled so OnResume can create a new one.
+        /// Queued logs are flushed before this screen's list manager is disposed. The timer is
+        /// disposed and nulled first, so an OnResume during the flush creates a new one.
         /// </summary>
         protected override async void OnStop()
         {
             base.OnStop();
-            if (DLM != null)
-            {
-                await movelogsandgetcounts();
-                DLM.Dispose();
-            }
             if (ScanAndNNCountTimer != null)
             {
                 ScanAndNNCountTimer.Dispose();
                 ScanAndNNCountTimer = null;
+            }
+            if (DLM != null)
+            {
+                var stoppedDLM = DLM;
+                await movelogsandgetcounts();
+                stoppedDLM.Dispose();
             }
         }
 

@@ -40,6 +40,8 @@ namespace LMSMobile.Tests
             Assert.Contains("C8-BT", Text(run, "txtname"));
             run.Device.Wait(1500);
             Assert.Contains("\"2\"", Text(run, "txtLogcount"));
+            run.Device.Scan("txtScan", "8000999");
+            Assert.Equal("8000999 not found", run.Device.Toasts.Single());
             run.Device.Back();
 
             run.Device.Tap("lstmenuitem", 3, "TaskName");
