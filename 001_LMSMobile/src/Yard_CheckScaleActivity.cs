@@ -111,9 +111,9 @@ namespace LMSMobile
         {
             if (cmbCondition.SelectedItem is CustomList cond && cond.ID > 0)
             {
-                // Appends the first display string of the chosen condition; any selection with ID
-                // 0 starts a new empty builder.
-                condition.Append(cond.Displaydata[0]);
+                // Holds the first display string of the chosen condition, replacing any earlier
+                // choice; any selection with ID 0 starts a new empty builder.
+                condition.Clear().Append(cond.Displaydata[0]);
             }
             else
             {

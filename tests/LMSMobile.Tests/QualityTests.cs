@@ -45,6 +45,8 @@ namespace LMSMobile.Tests
             using var run = Yard(2);
             Assert.Equal("Yard_CheckScaleActivity", run.Screen);
             run.Device.DialogButton("positive");
+            // The condition changed before the pair is done: only the last one chosen is kept.
+            run.Device.Pick("cmbCondition", "SPL");
             run.Device.Pick("cmbCondition", "BRK");
             run.Device.Scan("txtScanTicket", "9000101");
             run.Device.Scan("txtScanTicket", "17");
