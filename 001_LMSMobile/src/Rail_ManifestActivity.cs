@@ -274,6 +274,31 @@ namespace LMSMobile
                         // Each warning dialog must be confirmed before the next step runs: first
                         // unscaled dockets, then empty wagons, then the route prompt. Answering No
                         // at any dialog stops the manifest.
+                        void EmptyWagonsPrompt()
+                        {
+                            if (rake.EmptyWagons > 0)
+                            {
+                                //Opening dialog for empty packet  - start
+                                using (var builder1 = new AlertDialog.Builder(this))
+                                {
+                                    builder1.SetMessage(GetString(Resource.String.msg_havingemptywagons));
+                                    builder1.SetTitle(GetString(Resource.String.title_havingemptywagons));
+                                    builder1.SetCancelable(true);
+                                    builder1.SetPositiveButton(GetString(Resource.String.btn_yes), (senderAlert1, args1) =>
+                                    {
+                                        MarshallerPrompt(emailto, train.ID, rake);
+                                    });
+                                    builder1.SetNegativeButton(GetString(Resource.String.btn_no), (senderAlert1, args1) =>
+                                    { return; });
+                                    builder1.Create().Show();
+                                }
+                                //Opening dialog for empty packet  - end
+                            }
+                            else
+                            {
+                                MarshallerPrompt(emailto, train.ID, rake);
+                            }
+                        }
                         if (rake.UnscaledDockets > 0)
                         {
                             using (var builder = new AlertDialog.Builder(this))
@@ -283,28 +308,7 @@ namespace LMSMobile
                                 builder.SetCancelable(true);
                                 builder.SetPositiveButton(GetString(Resource.String.btn_yes), (senderAlert, args) =>
                                 {
-                                    if (rake.EmptyWagons > 0)
-                                    {
-                                        //Opening dialog for empty packet  - start
-                                        using (var builder1 = new AlertDialog.Builder(this))
-                                        {
-                                            builder1.SetMessage(GetString(Resource.String.msg_havingemptywagons));
-                                            builder1.SetTitle(GetString(Resource.String.title_havingemptywagons));
-                                            builder1.SetCancelable(true);
-                                            builder1.SetPositiveButton(GetString(Resource.String.btn_yes), (senderAlert1, args1) =>
-                                            {
-                                                MarshallerPrompt(emailto, train.ID, rake);
-                                            });
-                                            builder1.SetNegativeButton(GetString(Resource.String.btn_no), (senderAlert1, args1) =>
-                                            { return; });
-                                            builder1.Create().Show();
-                                        }
-                                        //Opening dialog for empty packet  - end
-                                    }
-                                    else
-                                    {
-                                        MarshallerPrompt(emailto, train.ID, rake);
-                                    }
+                                    EmptyWagonsPrompt();
                                 });
                                 builder.SetNegativeButton(GetString(Resource.String.btn_no), (senderAlert, args) =>
                                 { return; });
@@ -313,9 +317,8 @@ namespace LMSMobile
                         }
                         else
                         {
-                            // With no unscaled dockets the empty wagon check is not reached, so
-                            // empty wagons are only warned about after the unscaled warning.
-                            MarshallerPrompt(emailto, train.ID, rake);
+                            // With no unscaled dockets the empty wagon check comes first.
+                            EmptyWagonsPrompt();
                         }
                     }
                     else

@@ -199,6 +199,9 @@ namespace LMSMobile.Tests
             run.Device.Pick("cmbiNrakes", "ROT-602");
             run.Device.Pick("cmbTrainiN", "T1101 ROTORUA - MOUNT MAUNGANUI");
             run.Device.Tap("btnManifest");
+            // Its empty wagon is warned about although no docket is unscaled.
+            Assert.Contains("-- dialog: Having empty wagons", run.Show());
+            run.Device.DialogButton("positive");
             Assert.Equal(new[] { "Rack empty" }, run.Device.Toasts);
             Assert.Contains("btnManifest Button \"Manifest\" [disabled]", run.Show());
             Assert.Null(run.Store.GetRake(602).TrainID);
