@@ -57,8 +57,8 @@ namespace LMSMobile
         {
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.rowinspection);
-            // With no signed-in user the views stay unset, and bindImgs below would then use a
-            // null rowImgs.
+            // With no signed-in user the views stay unset, so the photo strip is bound only with
+            // a user.
             if (MainActivity.CurrentUser != null)
             {
                 drawerLayout = FindViewById<DrawerLayout>(Resource.Id.drawer_layout);
@@ -83,9 +83,8 @@ namespace LMSMobile
                 EditText txtComment = FindViewById<EditText>(Resource.Id.txtComment);
                 txtComment.FocusChange += TxtComment_FocusChange;
 
+                bindImgs();
             }
-
-            bindImgs();
 
         }
 
@@ -164,11 +163,11 @@ namespace LMSMobile
         }
 
         /// <summary>
-        /// base.OnResume is only reached when a user is signed in; with no user the call is skipped
-        /// entirely.
+        /// With no user signed in, only base.OnResume runs.
         /// </summary>
         protected override void OnResume()
         {
+            base.OnResume();
             if (MainActivity.CurrentUser != null)
             {
                 if (Location != MainActivity.CurrentUser.LocationFullName)
@@ -178,7 +177,6 @@ namespace LMSMobile
                     base.OnBackPressed();
                 }
 
-                base.OnResume();
                 // Row details are reloaded on every resume, so returning from the camera or the
                 // fail-reason screen refreshes them.
                 bindData();
