@@ -299,7 +299,7 @@ namespace LMSMobile
             // This takes a snapshot so scans added while the request is in flight are not cleared.
             // Only the LogIDs that are sent are taken off the queue, under its lock and before the
             // await, so the timer and OnStop never send the same log twice; the rest wait for the
-            // next tick. A failed move is queued for retry by DLM itself.
+            // next tick. A move the server refuses is queued for retry by DLM itself.
             var list = new List<LogsForPulloutBTWorker>();
             lock (logstomove)
             {
