@@ -139,7 +139,8 @@ public class PullOutBTListManager : IDisposable
             // All log IDs go in one call, so every log in the batch gets the same return code.
             var result = await WebService.MoveLogsPulloutBackTally(String.Join(",", logs.Select(l => l.LogID)), taskID, _targetRowID, TaskTypeId);
 
-            foreach (KeyValuePair<string, JToken> pair in result)
+            // No answer at all (the call failed) also leaves -1, so those logs are queued too.
+            foreach (KeyValuePair<string, JToken> pair in result ?? new JObject())
             {
                 if (pair.Key == "Result")
                 {
