@@ -296,18 +296,14 @@ namespace LMSMobile
         }
         async System.Threading.Tasks.Task<JObject> movelogsandgetcounts()
         {
-            // This takes a snapshot so scans added while the request is in flight are not cleared.
-            // Only the LogIDs that are sent are taken off the queue, under its lock and before the
-            // await, so the timer and OnStop never send the same log twice; the rest wait for the
-            // next tick. A move the server refuses is queued for retry by DLM itself.
+            // The whole queue is taken, under its lock and before the await, so the timer and
+            // OnStop never send the same log twice; scans added while the request is in flight
+            // wait for the next tick. A move the server refuses is queued for retry by DLM itself.
             var list = new List<LogsForPulloutBTWorker>();
             lock (logstomove)
             {
                 list.AddRange(logstomove);
-                foreach (var item in list)
-                {
-                    logstomove.RemoveAll(l => l.LogID == item.LogID);
-                }
+                logstomove.Clear();
             }
 
             return await DLM.MoveLogsPulloutBackTally(list);

@@ -306,12 +306,7 @@ namespace LMSMobile
                 lock (logstomove)
                 {
                     templogs = new List<LogsForPulloutBTWorker>(logstomove);
-                    foreach (LogsForPulloutBTWorker l in templogs)
-                    {
-                        // Removal is by LogID, not by reference, so a log queued twice under
-                        // different objects with the same LogID is cleared as well.
-                        logstomove.RemoveAll(log => log.LogID == l.LogID);
-                    }
+                    logstomove.Clear();
                 }
                 return await DLM.MoveLogsPulloutBackTally(templogs);
             }
