@@ -238,6 +238,12 @@ namespace LMSMobile
             // The key is left unhandled, so the EditText still gets its normal key processing.
             e.Handled = false;
         }
+        protected override void OnDestroy()
+        {
+            // The retry timer started in OnCreate ends with the screen.
+            failedLogsTimer?.Dispose();
+            base.OnDestroy();
+        }
         protected override void OnStop()
         {
             base.OnStop();
@@ -647,6 +653,7 @@ namespace LMSMobile
                 {
                     faceinfo.loginFace = new List<LoginFace>();
                 }
+                createImagesForFace(faceinfo);
 
                 // A stored Logcount of 0 falls back to the number of scanned logs on the face.
                 int fcntcount = faceinfo.Logcount == 0 ? faceinfo.loginFace.Count : faceinfo.Logcount;
@@ -672,7 +679,6 @@ namespace LMSMobile
                     infofacePieces.PaintFlags = PaintFlags.StrikeThruText;
                     lblfacePieces.PaintFlags = PaintFlags.StrikeThruText;
                 }
-                createImagesForFace(faceinfo);
             }
         }
         async void CmbContainer_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
@@ -1238,7 +1244,8 @@ namespace LMSMobile
                     if (selectedContainer.LogCount > 0)
                     {
 
-                        var faces = selectedContainer.ContainerfaceImages.Select(f => f.loginFace).FirstOrDefault();
+                        // The face holding the scanned log comes first; else the first face with logs.
+                        var faces = selectedContainer.ContainerfaceImages.Select(f => f.loginFace).Where(l => l != null && l.Count > 0).OrderBy(l => l.All(lf => lf.Barcode != _barcode)).FirstOrDefault();
                         if (faces != null && faces.Count > 0)
                         {
                             if (MainActivity.NetworkAvailable(this))
@@ -1329,10 +1336,10 @@ namespace LMSMobile
                                 finditem.StatusID = item.StatusID;
                                 finditem.ReturnCode = item.ReturnCode;
                                 // An entry is dropped on success, after more than two tries, or
-                                // when the server reports any status other than 3. Otherwise it
-                                // stays queued for the next 30-second tick with its try count
-                                // raised by one.
-                                if (item.ReturnCode == 0 || (finditem.SaveTryCount > 2 || finditem.StatusID != 3))
+                                // when the server reports status 3 (loaded). Otherwise it stays
+                                // queued for the next 30-second tick with its try count raised by
+                                // one.
+                                if (item.ReturnCode == 0 || (finditem.SaveTryCount > 2 || finditem.StatusID == 3))
                                 {
                                     FailedLogs.Remove(finditem);
                                 }

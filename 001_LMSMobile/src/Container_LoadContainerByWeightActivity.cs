@@ -599,7 +599,7 @@ namespace LMSMobile
         /// <summary>
         /// Reloads the selected container: total weight (rounded to 3 places) and piece count from
         /// its loaded logs, then face thumbnails padded so faces 1 to 6 each have an entry. Totals
-        /// labels are left unchanged when the container has no loaded logs.
+        /// labels show 0 when the container has no loaded logs.
         /// </summary>
         async Task getupdateddata()
         {
@@ -621,6 +621,11 @@ namespace LMSMobile
                     // The first loaded log's specification stands for the container when
                     // bindLogspecs restricts non-mixed loads.
                     loadedLogspecId = _updatedloglist[0].LogSpecificationID;
+                }
+                else if (_updatedloglist != null)
+                {
+                    lblWeight.Text = "0";
+                    lblPieces.Text = "0";
                 }
                 selectedContainer.ContainerfaceImages = await WebService.GetContainerFaceImagesThumbNails(selectedContainer.ID ?? 0);
 

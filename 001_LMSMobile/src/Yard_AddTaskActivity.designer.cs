@@ -420,6 +420,10 @@ namespace LMSMobile
 								{
 									NewRowName = Guid.NewGuid().ToString() + "-" + _log.Species + _log.Grade + _log.Treatment + (_log.SaleLength * 10f).ToString() + "-" + DateTime.Now.Date.ToString("ddMMyy");
 								}
+								else
+								{
+									NewRowName = "";
+								}
 								var selectedRow = torow.SelectedItem as CustomList;
 								var selectedYard = toyard.SelectedItem as CustomList;
 								if (selectedYard == null || selectedYard.ID < 1)

@@ -161,7 +161,7 @@ namespace LMSMobile
         /// <summary>
         /// Checks a scanned barcode against the cached log list first and then against the server.
         /// A log is queued only when its LogSpecificationID equals the task's TargetLogSpecID. Any
-        /// exception is swallowed so that _Scanned is still reset.
+        /// exception is shown as an error notice, and _Scanned is still reset.
         /// </summary>
         private async void ValidateTicket(String barcode, bool appendedbarcodes)
         {
@@ -241,7 +241,11 @@ namespace LMSMobile
                     pgbar.Visibility = ViewStates.Gone;
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                CustomToast.DispatchNotification(this, ex.Message, Sound.Type.Error);
+                pgbar.Visibility = ViewStates.Gone;
+            }
             _Scanned = false;
         }
 

@@ -179,6 +179,8 @@ namespace LMSMobile.Tests
             run.Device.Pick("cmbContainer", "TCLU1000148");
             run.Device.Pick("cmbFace", "1");
             Assert.Equal(("Single", "2", "1.6", "2"), (Text(run, "lblMixed"), Text(run, "lblPieces"), Text(run, "lblVolume"), Text(run, "lblfacePieces")));
+            // Face 1 has no count of its own, so the count box offers the number of its logs.
+            Assert.Equal("2", Text(run, "txtLogCount"));
 
             run.Device.Scan("etxtscaninput", "1000101");
             Assert.Equal("Added: 1000101", Text(run, "lblMsg"));
@@ -204,6 +206,20 @@ namespace LMSMobile.Tests
             Assert.Equal("1000101 removed from container", Text(run, "lblMsg"));
             WaitFor(run, () => Text(run, "lblPieces") == "3");
             Assert.Equal((2, null), (run.Store.GetLog("1000101").StatusID, run.Store.GetLog("1000101").ContainerID));
+
+            // A log on face 2 of a container whose face 1 holds only a photo is taken out of face 2.
+            run.Device.Pick("cmbmode", "Scan container");
+            run.Device.Pick("cmbContainer", "TCLU1000153");
+            run.Device.Pick("cmbFace", "1");
+            run.Device.Tap("btnimage");
+            run.Device.Camera(run.Jpeg());
+            run.Device.Pick("cmbFace", "2");
+            run.Device.Scan("etxtscaninput", "1000102");
+            WaitFor(run, () => Text(run, "lblPieces") == "1");
+            run.Device.Pick("cmbmode", "Adjust container");
+            run.Device.Pick("cmbContainer", "TCLU1000153");
+            run.Device.Scan("etxtscaninput", "1000102");
+            Assert.Equal("1000102 removed from container", Text(run, "lblMsg"));
         }
 
         [Fact]
@@ -255,6 +271,7 @@ namespace LMSMobile.Tests
         public void LoadByWeightProcessesAFaceAndTakesItsPhoto()
         {
             using var run = Open(4);
+            lock (run.Store) run.Store.GetContainer(505).OrderID = 501;
             run.Device.Tap("lstLoadingWork", 0);
             Assert.Equal("Container_LoadContainerByWeightActivity", run.Screen);
             run.Device.Pick("Cnt_Cmb_Cntnr_IntransitLoc", "TCLU1000169");
@@ -272,6 +289,10 @@ namespace LMSMobile.Tests
             run.Device.Camera(run.Jpeg());
             Assert.Equal(new[] { "Face lift Success" }, run.Device.Toasts);
             Assert.Contains("Cnt_Btn_limg ImageButton image 64x48", run.Show());
+
+            // An empty container shows no weight or pieces of the one before.
+            run.Device.Pick("Cnt_Cmb_Cntnr_IntransitLoc", "TCLU1000153");
+            Assert.Equal(("0", "0"), (Text(run, "Cnt_Lbl_Weight"), Text(run, "Cnt_Lbl_Pieces")));
         }
     }
 }

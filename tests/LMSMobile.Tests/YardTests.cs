@@ -57,6 +57,12 @@ namespace LMSMobile.Tests
             run.Device.Back();
             run.Device.Tap("lstmenuitem", 0);
             Assert.DoesNotContain("303 CS-C1 | X", run.Rows("lstmenuitem"));
+
+            // With the server gone the pull-out task does not load, and a scan is answered, not dropped.
+            run.Server.StopAsync().GetAwaiter().GetResult();
+            run.Device.Tap("lstmenuitem", 1, "TaskName");
+            run.Device.Scan("txtScan", "8000110");
+            Assert.Single(run.Device.Toasts);
         }
 
         [Fact]
@@ -104,9 +110,17 @@ namespace LMSMobile.Tests
 
             Scan("8000101");
             run.Device.Pick("cmbtoyard", "South Yard");
+            // A new row the server refuses, then an existing row: the task goes to that row.
+            run.Device.Pick("cmbtorow", "Create new row");
+            var southYard = run.Store.Yards.Single(y => y.YardName == "South Yard");
+            lock (run.Store) run.Store.Yards.Remove(southYard);
+            run.Device.Tap("btnAddTask");
+            Assert.Single(run.Device.Toasts);
+            lock (run.Store) run.Store.Yards.Add(southYard);
             run.Device.Pick("cmbtorow", "C2");
             run.Device.Tap("btnAddTask");
             Assert.Equal("Task 305 created", run.Device.Toasts.Single());
+            Assert.Equal(301, run.Store.GetTask(305).TargetRowID);
             Scan("8000102");
             run.Device.Pick("cmbtoyard", "South Yard");
             run.Device.Pick("cmbtorow", "C2");
